@@ -1,0 +1,6 @@
+public class EL_Native : EL_Singleton<EL_Native>
+{
+	protected override void Initialize()
+	{
+	}
+}

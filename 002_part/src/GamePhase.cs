@@ -1,0 +1,20 @@
+/*
+ * Game phases run from TITLE (0) to PUZZLE_ENDING (9); NONE is 10 and MAX is 11.
+ */
+using UnityEngine;
+
+public enum GamePhase
+{
+	TITLE,
+	MAP2D,
+	MAP3D_GIMMICK,
+	MAP3D_AREA,
+	MAP3D_STAGE,
+	MAP3D_BUILDING_LIST,
+	MAP3D_BUILDING_LIST_FOCUS,
+	PUZZLE_OPENING,
+	PUZZLE,
+	PUZZLE_ENDING,
+	NONE,
+	MAX,
+}

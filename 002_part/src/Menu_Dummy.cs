@@ -1,0 +1,6 @@
+/*
+ * 非表示メニューが前で表示されているのをごまかす為
+ */
+public class Menu_Dummy : GARRILIX_Menu
+{
+}

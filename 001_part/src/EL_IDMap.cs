@@ -14,7 +14,7 @@ public class EL_IDMap<T_ID, T_VALUE> : Dictionary<T_ID, T_VALUE> where T_ID : IC
     /// </summary>
     private readonly T_ID mInvalidID;
 
-	public EL_IDMap(T_VALUE[] iArray, T_ID iInvalidID)
+	public EL_IDMap(T_VALUE[] iArray, T_ID iInvalidID = default(T_ID))
     {
         mInvalidID = iInvalidID;
 

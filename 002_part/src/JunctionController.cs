@@ -56,7 +56,7 @@ public class JunctionController : MonoBehaviour {
 		return JunctionPosition.NONE;
 	}
 	private bool IsCanCurveDirection(JunctionPosition iPosition, JunctionCurve iCurve) {
-		if(iPosition == JunctionPosition.FRONT && iCurve == JunctionCurve.FRONT) {
+		if(iPosition == JunctionPosition.FRONT && iCurve == JunctionCurve.STRAIGHT) {
 			return false;
 		}
 		if(iPosition == JunctionPosition.RIGHT && iCurve == JunctionCurve.RIGHT) {
@@ -120,7 +120,7 @@ public class JunctionController : MonoBehaviour {
 			}
 		}
 		else if(lPosition == JunctionPosition.RIGHT) {
-			if(iCurve == JunctionCurve.FRONT) {
+			if(iCurve == JunctionCurve.STRAIGHT) {
 				return (!mFrontLeft && !mFrontRight);
 			}
 			else if(iCurve == JunctionCurve.LEFT) {
@@ -128,7 +128,7 @@ public class JunctionController : MonoBehaviour {
 			}
 		}
 		else if(lPosition == JunctionPosition.LEFT) {
-			if(iCurve == JunctionCurve.FRONT) {
+			if(iCurve == JunctionCurve.STRAIGHT) {
 				return (!mBackLeft && !mBackRight);
 			}
 			else if(iCurve == JunctionCurve.RIGHT) {
@@ -166,7 +166,7 @@ public class JunctionController : MonoBehaviour {
 			}
 		}
 		else if(lPosition == JunctionPosition.RIGHT) {
-			if(iCurve == JunctionCurve.FRONT) {
+			if(iCurve == JunctionCurve.STRAIGHT) {
 				mFrontLeft = mFrontRight = iStart;
 			}
 			else if(iCurve == JunctionCurve.LEFT) {
@@ -174,7 +174,7 @@ public class JunctionController : MonoBehaviour {
 			}
 		}
 		else if(lPosition == JunctionPosition.LEFT) {
-			if(iCurve == JunctionCurve.FRONT) {
+			if(iCurve == JunctionCurve.STRAIGHT) {
 				mBackLeft = mBackRight = iStart;
 			}
 			else if(iCurve == JunctionCurve.RIGHT) {

@@ -226,7 +226,7 @@ public class Menu_2DMapMain : GARRILIX_Menu
                                 "MoveBuildingDialogConfirm_Build");
         GUIManager.BootCommonDialog (gameObject,
             string.Format (message, Buildings.GetBuilding (mBuildableID).Name),
-            new int[]{GARRILIX_Dialog.RESULT_YES, GARRILIX_Dialog.RESULT_NO});
+            new int[]{GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO});
         mDialogState = DIALOG_MOVE_BUILDINGBYDRAFT;
     }
 
@@ -402,8 +402,8 @@ public class Menu_2DMapMain : GARRILIX_Menu
         }
         GUIManager.BootCommonDialog(iResumeObject, message,
                                           new int[] {
-                                              GARRILIX_Dialog.RESULT_YES,
-                                              GARRILIX_Dialog.RESULT_NO
+                                              GUIManager.DIALOG_BUTTON_YES,
+                                              GUIManager.DIALOG_BUTTON_NO
                                           });
         return dialogState;
     }
@@ -469,7 +469,7 @@ public class Menu_2DMapMain : GARRILIX_Menu
                 string formatString = GameStrings.GetString("Message_DayClearBonus");
                 string messsage = string.Format(formatString, day, newGold);
                 GUIManager.BootCommonDialog(gameObject, messsage,
-                    new int[] {GARRILIX_Dialog.RESULT_OK});
+                    new int[] {GUIManager.DIALOG_BUTTON_OK});
                 iTween.MoveAdd(mDayClearBonus.gameObject,
                                iTween.Hash("y", 380f, "time", 0.4f));
 
@@ -561,7 +561,7 @@ public class Menu_2DMapMain : GARRILIX_Menu
                 string message = Buildings.GetBuilding (Buildings.GetNewBuildableID ()).Name;
                 GUIManager.BootCommonDialog (gameObject,
                                              string.Format (GameStrings.GetString ("MoveBuidlingDialogMessage"), message),
-                                             new int[]{GARRILIX_Dialog.RESULT_OK});
+                                             new int[]{GUIManager.DIALOG_BUTTON_OK});
                 // The buildable ID is refreshed after its name is shown, so the notice appears
                 // once.
                 mDialogState = DIALOG_DAYCLEAR_AND_BUILDINGBYDRAFT;
@@ -575,21 +575,21 @@ public class Menu_2DMapMain : GARRILIX_Menu
             }
         }
         else if (mDialogState == DIALOG_GUTSITEM_USE) {
-            if (iDialog.GetResult () == GARRILIX_Dialog.RESULT_YES) {
+            if (iDialog.GetResult () == GUIManager.DIALOG_BUTTON_YES) {
                 Stamina.FullHeal ();
                 Items.GetItem (1).AddCount (-1);
                 GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Message_StaminaFullHealed"),
-                    new int[]{GARRILIX_Dialog.RESULT_OK});
+                    new int[]{GUIManager.DIALOG_BUTTON_OK});
             }
         }
         else if (mDialogState == DIALOG_GUTSITEM_BUY) {
-            if (iDialog.GetResult () == GARRILIX_Dialog.RESULT_YES) {
+            if (iDialog.GetResult () == GUIManager.DIALOG_BUTTON_YES) {
                 Menu_Shop menu = GUIManager.PreLoadMenu<Menu_Shop>("Menu_Shop");
-                menu.SetupTab (Menu_Shop.TAB_ID_SALES_ITEMS);
+                menu.SetupTab (Menu_Shop.LAYOUT_ITEMS);
                 GUIManager.BootMenu(null, "Menu_Shop");
             }
         } else if (mDialogState == DIALOG_MOVE_BUILDINGBYDRAFT) {
-            if (iDialog.GetResult () == GARRILIX_Dialog.RESULT_YES) {
+            if (iDialog.GetResult () == GUIManager.DIALOG_BUTTON_YES) {
                 SetEnable(false);
                 SceneManager.LoadScene("Main");
             } else {

@@ -230,7 +230,7 @@ public class Menu_DailyBonus : GARRILIX_Menu
 
 		EL_InputManager.Touch touch = new EL_InputManager.Touch();
 		//-- タッチフェイズを取得する
-		if( EL_InputManager.GetTouch(ref touch))
+		if( EL_InputManager.GetTouch(out touch))
 		{
 			// タッチ開始 かつ タッチ終了 の際に 成立
 			if( mIsTouchBegan && touch.phase == TouchPhase.Ended)

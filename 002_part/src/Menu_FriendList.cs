@@ -61,7 +61,7 @@ public class Menu_FriendList : Menu_CommunicationBase
         if (!CommunicationManager.IsInitialize())
         {
             string message = GameStrings.GetString("Communication_InitializeFailed");
-            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GARRILIX_ButtonAction.ID.OK});
+            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK});
         }
         else if (CommunicationManager.GetFriendList())
         {
@@ -85,7 +85,7 @@ public class Menu_FriendList : Menu_CommunicationBase
         if(CommunicationManager.GetError() != null)
         {
             string message = GameStrings.GetString("Communication_CommunicationFailed");
-            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GARRILIX_ButtonAction.ID.OK });
+            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
             mState = MenuFriendListState.NONE;
         }
 
@@ -158,7 +158,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 }
                 message_approve = string.Format(message_approve, mTargetFriend.FriendName);
 
-                GUIManager.BootCommonDialog(gameObject, message_approve, new int[] { (int)GARRILIX_ButtonAction.ID.OK });
+                GUIManager.BootCommonDialog(gameObject, message_approve, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
                 mState = MenuFriendListState.NONE;
                 break;
             case MenuFriendListState.FRIEND_REMOVE:
@@ -171,7 +171,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 }
                 message_remove = string.Format(message_remove, mTargetFriend.FriendName);
 
-                GUIManager.BootCommonDialog(gameObject, message_remove, new int[] { (int)GARRILIX_ButtonAction.ID.OK });
+                GUIManager.BootCommonDialog(gameObject, message_remove, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
                 mState = MenuFriendListState.NONE;
                 break;
             case MenuFriendListState.FRIEND_VISIT:
@@ -186,7 +186,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 }
                 else
                 {
-                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { (int)GARRILIX_ButtonAction.ID.OK });
+                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
                 }
                 mState = MenuFriendListState.NONE;
                 break;
@@ -198,7 +198,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 }
                 else
                 {
-                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { (int)GARRILIX_ButtonAction.ID.OK });
+                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
                 }
                 // mState stays VISIT_POPULARCITY and mCityLoadStarted stays set, so after a
                 // failure the popular city button stays ignored until the menu boots again.
@@ -311,7 +311,7 @@ public class Menu_FriendList : Menu_CommunicationBase
 
             if (message != null)
             {
-                GUIManager.BootCommonDialog(gameObject, string.Format(message, mTargetFriend.FriendName), new int[] { (int)GARRILIX_ButtonAction.ID.YES, (int)GARRILIX_ButtonAction.ID.NO });
+                GUIManager.BootCommonDialog(gameObject, string.Format(message, mTargetFriend.FriendName), new int[] { (int)GUIManager.DIALOG_BUTTON_YES, (int)GUIManager.DIALOG_BUTTON_NO });
             }
         }
     }
@@ -320,7 +320,7 @@ public class Menu_FriendList : Menu_CommunicationBase
     {
         int result = iDialog.GetResult();
 
-        if (result == (int)GARRILIX_ButtonAction.ID.YES)
+        if (result == (int)GUIManager.DIALOG_BUTTON_YES)
         {
             switch (mState)
             {
@@ -344,7 +344,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                     break;
             }
         }
-        else if (result == (int)GARRILIX_ButtonAction.ID.NO && mState == MenuFriendListState.FRIEND_VISIT)
+        else if (result == (int)GUIManager.DIALOG_BUTTON_NO && mState == MenuFriendListState.FRIEND_VISIT)
         {
             // On YES, mCityLoadStarted stays set even if GetFriendCity returns false, so Visit
             // stays locked.

@@ -69,7 +69,7 @@ public class Menu_Prologue : GARRILIX_Menu
 		else
 		{
 			EL_InputManager.Touch touch = default( EL_InputManager.Touch );
-			if( EL_InputManager.GetTouch( ref touch ) )
+			if( EL_InputManager.GetTouch( out touch ) )
 			{
 				// Only the release of a touch advances the text, so a single tap fades once.
 				if( touch.phase == TouchPhase.Ended )

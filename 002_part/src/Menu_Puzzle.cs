@@ -136,7 +136,7 @@ public class Menu_Puzzle : GARRILIX_Menu
 		if (mIsDisplayedSerif) { return; }
 		
 		EL_InputManager.Touch touch = default(EL_InputManager.Touch);
-		bool touched = EL_InputManager.GetTouch(ref touch);
+		bool touched = EL_InputManager.GetTouch(out touch);
 		
 		// タップ終了したら
 		if (touched && touch.phase == TouchPhase.Ended)

@@ -148,7 +148,7 @@ public class NoticeCountWatcher : MonoBehaviour
                     break;
             }
                 
-            GUIManager.BootCommonDialog(this.gameObject, aText, (int)GUIManager.DialogResult.OK);
+            GUIManager.BootCommonDialog(this.gameObject, aText, (int)GUIManager.DIALOG_BUTTON_OK);
             mIsDialogBooted = true;
         }
         /// ===========================================================

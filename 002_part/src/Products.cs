@@ -231,17 +231,17 @@ public class Products : EL_XMLImportSingleton<Products>
 		if (purchase.State == PURCHASE_STATE_SUCCEEDED) {
 			analytics_label = purchase.ProductID.Replace("_", string.Empty);
 			
-			if (product.Type == ProductType.STONE) {
+			if (product.Type == ProductType.GOLD) {
 				EL_Singleton<Player>.GetInstance().AddMoney(product.Count);
 			}
 			else if (product.Type == ProductType.ITEM_GUTS) {
-				Items.GetItem((int)(ItemID.GUTS)).AddCount(product.Count);
+				Items.GetItem((int)(Items.ITEM_GUTS_HEAL)).AddCount(product.Count);
 			}
 			else if (product.Type == ProductType.ITEM_REVENGE) {
-				Items.GetItem((int)(ItemID.REVENGE)).AddCount(product.Count);
+				Items.GetItem((int)(Items.ITEM_REVENGE)).AddCount(product.Count);
 			}
 			else if (product.Type == ProductType.ITEM_BONUS) {
-				Items.GetItem((int)(ItemID.BONUS)).AddCount(product.Count);
+				Items.GetItem((int)(Items.ITEM_BONUS_BOOST)).AddCount(product.Count);
 			}
 
 			var		menu_shop = GUIManager.GetMenu<Menu_Shop>("Menu_Shop");
@@ -250,17 +250,17 @@ public class Products : EL_XMLImportSingleton<Products>
 			}
 		}
 		else if (purchase.State == PURCHASE_STATE_REFUNDED) {
-			if (product.Type == ProductType.STONE) {
+			if (product.Type == ProductType.GOLD) {
 				EL_Singleton<Player>.GetInstance().SubMoney(product.Count);
 			}
 			else if (product.Type == ProductType.ITEM_GUTS) {
-				Items.GetItem((int)(ItemID.GUTS)).AddCount(-product.Count);
+				Items.GetItem((int)(Items.ITEM_GUTS_HEAL)).AddCount(-product.Count);
 			}
 			else if (product.Type == ProductType.ITEM_REVENGE) {
-				Items.GetItem((int)(ItemID.REVENGE)).AddCount(-product.Count);
+				Items.GetItem((int)(Items.ITEM_REVENGE)).AddCount(-product.Count);
 			}
 			else if (product.Type == ProductType.ITEM_BONUS) {
-				Items.GetItem((int)(ItemID.BONUS)).AddCount(-product.Count);
+				Items.GetItem((int)(Items.ITEM_BONUS_BOOST)).AddCount(-product.Count);
 			}
 
 			var		menu_shop = GUIManager.GetMenu<Menu_Shop>("Menu_Shop");

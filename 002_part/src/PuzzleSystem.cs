@@ -1207,10 +1207,10 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
             Buildings.UpdateBuildableFlags(true);
         }
 
-        // A quest that is already END is never set back to ENABLE by a loss.
-        if (mEnemy.GetQuestState() != (int)QuestState.END)
+        // A quest that is already CLEARED is never set back to CHALLENGED by a loss.
+        if (mEnemy.GetQuestState() != (int)QuestState.CLEARED)
         {
-            mEnemy.SetQuestState(iIsWin ? QuestState.END : QuestState.ENABLE);
+            mEnemy.SetQuestState(iIsWin ? QuestState.CLEARED : QuestState.CHALLENGED);
         }
 
         //勝って終わったなら0っちに戻す。負けたなら少し回復

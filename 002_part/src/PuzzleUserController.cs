@@ -19,7 +19,7 @@ public class PuzzleUserController : MonoBehaviour
 	public int DestructionEffectFrame = 20;
 	
 	//ChainEvaluation中、判定しているパネルの数
-	private int[] mPanelCounts = new int[(int)PanelType.TYPE_NUM];
+	private int[] mPanelCounts = new int[(int)PanelType.MAX];
 	
 	//予爆を除去するパネルとのつながりをもっとも小さくする（常に先頭から判定を行う）
 	private const int DestructionEffectPerPanelMax = 2;
@@ -99,7 +99,7 @@ public class PuzzleUserController : MonoBehaviour
 	// Use this for initialization
 	void Awake()
 	{
-		mPuzzlePanelMask = Game.GetLayerMask(GameLayerMask.PUZZLE_PANEL);
+		mPuzzlePanelMask = Game.GetLayerMask(Game.LAYER_PUZZLEPIECE);
 		mIsFlushChecked = true;
         mEnable = true;
         mChainCount = 0;
@@ -178,7 +178,7 @@ public class PuzzleUserController : MonoBehaviour
         mPuzzleSystem.AddDraftPoint(mPanelCounts[(int)PanelType.PRIZE]);
 
         // Counts are zeroed after being handed out, so the next chain starts from zero.
-        for (int i = 0; i < (int)PanelType.TYPE_NUM; i++)
+        for (int i = 0; i < (int)PanelType.MAX; i++)
         {
             mPanelCounts[i] = 0;
         }
@@ -312,7 +312,7 @@ public class PuzzleUserController : MonoBehaviour
             }
             else
             {
-                mIsTouch = EL_InputManager.GetTouch(ref aTouch);
+                mIsTouch = EL_InputManager.GetTouch(out aTouch);
 
                 //タッチ系の制御。
                 if (mIsTouch)
@@ -440,7 +440,7 @@ public class PuzzleUserController : MonoBehaviour
                             // with null rather than a previous panel.
                             if (mChainCount == 0)
                             {
-                                mBoard.CombinePanels(null, aVisit);
+                                mBoard.CombinePanels(null, aVisit, -1);
 
                                 // A sound plays only when the slot is empty; slots are nulled on
                                 // flush and step-back, so this guards against replaying into a

@@ -125,7 +125,7 @@ public class Quests : EL_XMLImportSingleton<Quests>
     {
         sQuests = this.QuestList;
         // The map is built once from the serialized list; IDs are looked up through GetQuest.
-        sQuestMap = new EL_IDMap<int, Quest>(sQuests, (uint)0);
+        sQuestMap = new EL_IDMap<int, Quest>(sQuests, 0);
         sQuestControllers = new QuestControler[sQuests.Length];
     }
 
@@ -142,7 +142,7 @@ public class Quests : EL_XMLImportSingleton<Quests>
         // advances.
         for (int i = 0; i < GetValidQuestCount(); i++)
         {
-            isAllClear = isAllClear && (sQuestControllers[i].GetQuestState() == (int)QuestState.CLEAR);
+            isAllClear = isAllClear && (sQuestControllers[i].GetQuestState() == (int)QuestState.CLEARED);
         }
 
         if (isAllClear)

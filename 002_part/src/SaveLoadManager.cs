@@ -10,7 +10,6 @@
 using UnityEngine;
 using System;
 
-using Core;
 
 /// <summary>
 /// セーブ・ロード機能管理クラス

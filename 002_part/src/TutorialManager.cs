@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-using DeviceUtil;
-using Galviren;
-using Galviren.Tables;
-using Galviren.UI;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -195,7 +191,7 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 	{
 		mIsTouch = false;
 		EL_InputManager.Touch aTouch = new EL_InputManager.Touch();
-		if ( EL_InputManager.GetTouch( ref aTouch ) )
+		if ( EL_InputManager.GetTouch( out aTouch ) )
 		{
 			// A tap counts only as a Began followed by an Ended seen on polled frames. Touches
 			// that start and end between polls are not counted, and no Began is seen during a wait

@@ -63,7 +63,7 @@ public class TutorialManagerTemplate : EL_Singleton<TutorialManagerTemplate>
 	{
 		mIsTouch = false;
 		EL_InputManager.Touch iTouch = default(EL_InputManager.Touch);
-		if (EL_InputManager.GetTouch(ref iTouch))
+		if (EL_InputManager.GetTouch(out iTouch))
 		{
 			// A tap counts only when an Ended phase follows a Began seen earlier, so a release
 			// without a recorded press is ignored.

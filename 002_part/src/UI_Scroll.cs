@@ -194,7 +194,7 @@ public class UI_Scroll : MonoBehaviour
 	protected virtual void Update()
 	{
 		EL_InputManager.Touch touch = default(EL_InputManager.Touch);
-		if (this.mEnabled && EL_InputManager.GetTouch(ref touch))
+		if (this.mEnabled && EL_InputManager.GetTouch(out touch))
 		{
 			// ﾀﾃ
 			if (touch.phase == TouchPhase.Began)

@@ -78,11 +78,11 @@ public class UserController : MonoBehaviour
     /** ú¡ﾟ */
     void Awake()
     {	
-		this.mUILayerMask				=	Game.GetLayerMask((int)Game.EC_Layers.UI ,(int)Game.EC_Layers.UI_3D); 
-        this.mGroundLayerMask			=   Game.GetLayerMask((int)Game.EC_Layers.GROUND);
+		this.mUILayerMask				=	Game.GetLayerMask(Game.LAYER_UI ,Game.LAYER_UI_BLOCK_LAYCAST); 
+        this.mGroundLayerMask			=   Game.GetLayerMask(Game.LAYER_GROUND);
         this.mScreenScroll              =   GetComponent<ScreenScroll>();
-        this.mAIObjectLayerMask         =   Game.GetLayerMask( (int)Game.EC_Layers.ENEMY );
-        this.mPurchaseWindowLayerMask   =   Game.GetLayerMask((int)Game.EC_Layers.PURCHASEWINDOW);
+        this.mAIObjectLayerMask         =   Game.GetLayerMask( Game.LAYER_AIOBJECT );
+        this.mPurchaseWindowLayerMask   =   Game.GetLayerMask(Game.LAYER_AREA_PURCHASE_WINDOW);
         this.mIsAreaActive              =   false; 
         this.mIsFriendMode              =   false;
         this.mAreaController            =   null;
@@ -121,7 +121,7 @@ public class UserController : MonoBehaviour
         // ͏擾
         //--------------------------------------------------------------------------------
     	EL_InputManager.Touch	iTouch = default(EL_InputManager.Touch);
-    	if(!EL_InputManager.GetTouch(ref iTouch))
+    	if(!EL_InputManager.GetTouch(out iTouch))
     	{
         	//	^bulj
     		mIsCursorControl	=	false;
@@ -197,7 +197,7 @@ public class UserController : MonoBehaviour
         // ͏擾
         //--------------------------------------------------------------------------------
 		EL_InputManager.Touch	iTouch = default(EL_InputManager.Touch);
-		if(EL_InputManager.GetTouch(ref iTouch))
+		if(EL_InputManager.GetTouch(out iTouch))
 		{
 			if(iTouch.phase == TouchPhase.Began)
 			{
@@ -338,7 +338,7 @@ public class UserController : MonoBehaviour
         // ͏擾
         //--------------------------------------------------------------------------------
     	EL_InputManager.Touch iTouch = default(EL_InputManager.Touch);
-    	if(!EL_InputManager.GetTouch(ref iTouch))
+    	if(!EL_InputManager.GetTouch(out iTouch))
     	{
         	//	^bulj
     		return;
@@ -387,7 +387,7 @@ public class UserController : MonoBehaviour
             {
                 // Moving the whole object to the ground layer stops it from being hit again while
                 // it flies; it is destroyed after 3 seconds.
-                i.gameObject.layer = (int)Game.EC_Layers.GROUND;
+                i.gameObject.layer = Game.LAYER_GROUND;
             }
             Destroy( parent.gameObject , 3f);
 

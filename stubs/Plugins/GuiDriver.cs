@@ -1,14 +1,15 @@
 /*
  * The driver of the EZ GUI stand-in (not plugin API): the host and the tests press buttons by
  * object name through their OnInput, as a finger would (a button behind a disabled collider cannot
- * be reached), drag a control onto another object, and read what the screen shows.
+ * be reached, nor one without a collider), drag a control onto another object, and read what the
+ * screen shows.
  */
 using System.Collections.Generic;
 using UnityEngine;
 
 public static class GuiDriver
 {
-    /// <summary>Buttons a finger can reach: active, shown, enabled, collider (if any) on.</summary>
+    /// <summary>Buttons a finger can reach: active, shown, enabled, with a collider that is on.</summary>
     public static List<UIButton> Reachable()
     {
         List<UIButton> list = new List<UIButton>();
@@ -18,7 +19,7 @@ public static class GuiDriver
             UIButton b = go.GetComponent<UIButton>();
             if (b == null || !b.enabled || b.IsHidden() || !b.controlIsEnabled) continue;
             Collider c = go.GetComponent<Collider>();
-            if (c != null && !c.enabled) continue;
+            if (c == null || !c.enabled) continue;
             list.Add(b);
         }
         return list;

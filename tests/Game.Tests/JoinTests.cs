@@ -60,10 +60,12 @@ public class JoinTests
         GameObject group = new GameObject("Group");
         group.active = false;
         group.AddComponent<GARRILIX_ButtonGroup>();
+        group.AddComponent<BoxCollider>();
         group.transform.parent = root.transform;
         GameObject inner = new GameObject("Inner");
         inner.active = false;
         inner.AddComponent<GARRILIX_Button>();
+        inner.AddComponent<BoxCollider>();
         inner.transform.parent = group.transform;
         GameObject plain = new GameObject("Plain");
         plain.active = false;
@@ -89,6 +91,7 @@ public class JoinTests
         GameObject back = new GameObject("Back");
         back.active = false;
         back.AddComponent<GARRILIX_Button>().Type = GARRILIX_ButtonAction.SystemType.BACK;
+        back.AddComponent<BoxCollider>();
         back.transform.parent = menuObject.transform;
         menuObject.SetActiveRecursively(true);
         Resume resume = new GameObject("Resume").AddComponent<Resume>();

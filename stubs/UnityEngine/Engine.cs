@@ -3,7 +3,8 @@
  * engine at the game's views, load a scene, run frames and feed input. It also holds the player
  * loop, 30 frames a second: Start before an object's first Update, Update, invokes, coroutines,
  * animations, LateUpdate, OnGUI, end-of-frame coroutines, deferred destroys, then a pending scene
- * load.
+ * load. Messages posted from outside the engine (the phone's UnitySendMessage) are delivered at the
+ * start of the next frame, before Start and Update.
  */
 using System;
 using System.Collections;
@@ -33,6 +34,7 @@ namespace UnityEngine
         private static readonly List<Invocation> sInvokes = new List<Invocation>();
         private static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
         internal static readonly List<WWW> sRequests = new List<WWW>();
+        private static readonly List<(string Object, string Method, string Text)> sPosted = new List<(string, string, string)>();
 
         private sealed class Invocation
         {
@@ -51,6 +53,7 @@ namespace UnityEngine
             sInvokes.Clear();
             sCoroutines.Clear();
             sRequests.Clear();
+            sPosted.Clear();
             Errors.Clear();
             Resources.Clear();
             sFrame = 0;
@@ -86,6 +89,7 @@ namespace UnityEngine
             foreach (WWW w in sRequests.ToArray()) w.Wait();
             sRequests.Clear();
             Input.BeginFrame();
+            DeliverPosted();
 
             foreach (MonoBehaviour b in Behaviours())
             {
@@ -187,6 +191,24 @@ namespace UnityEngine
                 foreach (Component c in go.mComponents) if (c is MonoBehaviour mb && !Object.IsNull(mb)) list.Add(mb);
             }
             return list;
+        }
+
+        /// <summary>UnitySendMessage: the text goes to the active object of that name on the next frame.</summary>
+        internal static void Post(string objectName, string method, string text)
+        {
+            sPosted.Add((objectName, method, text));
+        }
+
+        private static void DeliverPosted()
+        {
+            var posted = sPosted.ToArray();
+            sPosted.Clear();
+            foreach (var p in posted)
+            {
+                GameObject go = GameObject.Find(p.Object);
+                if (go == null) Debug.LogError("SendMessage: object " + p.Object + " not found!");
+                else Messages.Send(go, p.Method, p.Text, true, SendMessageOptions.RequireReceiver);
+            }
         }
 
         internal static void Register(GameObject go) { sObjects.Add(go); }

@@ -1,6 +1,6 @@
 /*
- * Stand-in of Unity's AndroidJNI and jvalue, the game's only way to the phone. There is no phone
- * here: FindClass answers zero, so the code's own not-found branch runs.
+ * Stand-in of Unity's AndroidJNI and jvalue, the game's only way to the phone. Every handle and
+ * call goes to the phone stand-in (Phone.cs), which finds any class and answers by method name.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -23,15 +23,15 @@ namespace UnityEngine
 
     public static class AndroidJNI
     {
-        public static IntPtr FindClass(string name) { return IntPtr.Zero; }
+        public static IntPtr FindClass(string name) { return Phone.Class(name); }
         public static void ExceptionClear() { }
-        public static IntPtr NewStringUTF(string bytes) { return IntPtr.Zero; }
+        public static IntPtr NewStringUTF(string bytes) { return Phone.String(bytes); }
         public static IntPtr NewGlobalRef(IntPtr obj) { return obj; }
-        public static IntPtr GetStaticFieldID(IntPtr clazz, string name, string sig) { return IntPtr.Zero; }
-        public static IntPtr GetStaticObjectField(IntPtr clazz, IntPtr fieldID) { return IntPtr.Zero; }
-        public static IntPtr GetMethodID(IntPtr clazz, string name, string sig) { return IntPtr.Zero; }
-        public static void CallVoidMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { }
-        public static bool CallBooleanMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return false; }
-        public static string CallStringMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return null; }
+        public static IntPtr GetStaticFieldID(IntPtr clazz, string name, string sig) { return Phone.Field(clazz, name, sig); }
+        public static IntPtr GetStaticObjectField(IntPtr clazz, IntPtr fieldID) { return Phone.Instance(clazz, fieldID); }
+        public static IntPtr GetMethodID(IntPtr clazz, string name, string sig) { return Phone.Method(clazz, name, sig); }
+        public static void CallVoidMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { Phone.Call(obj, methodID, args); }
+        public static bool CallBooleanMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return Phone.Call(obj, methodID, args) is bool b && b; }
+        public static string CallStringMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return Phone.Call(obj, methodID, args) as string; }
     }
 }

@@ -54,6 +54,7 @@ namespace UnityEngine
             sCoroutines.Clear();
             sRequests.Clear();
             sPosted.Clear();
+            Phone.Reset();
             Errors.Clear();
             Resources.Clear();
             sFrame = 0;

@@ -140,17 +140,27 @@ public class JoinTests
     }
 
     [Fact]
-    public void PurchaseManagerRefusesEverythingWithoutBilling()
+    public void PurchaseManagerRefusesUntilEnabledAndSupportedAndARequestEndsCancelled()
     {
         Play.Fresh();
-        EL_PurchaseManager manager = new GameObject("Purchase").AddComponent<EL_PurchaseManager>();
+        EL_PurchaseManager manager = new GameObject("EL_PurchaseManager").AddComponent<EL_PurchaseManager>();
+        Assert.False(manager.RequestPurchase("coin_01"));
         manager.SetEnable(true);
         Assert.True(manager.Is());
-        Assert.False(manager.RegisterProductBegin());
+        Assert.True(manager.RegisterProductBegin());
         Assert.False(manager.IsPurchase());
         Assert.False(manager.RequestPurchase("coin_01"));
+        Engine.Frame();
+        Assert.True(manager.IsPurchase());
+        Assert.True(manager.RequestPurchase("coin_01"));
+        Assert.True(manager.IsPurchasingProcess());
+        Engine.Frame();
+        Assert.False(manager.IsPurchasingProcess());
+        Assert.True(manager.IsPurchase());
         manager.SetEnable(false);
         Assert.False(manager.Is());
-        Assert.False(manager.IsPurchasingProcess());
+        Assert.False(manager.IsPurchase());
+        Assert.False(manager.RequestPurchase("coin_01"));
+        Assert.Empty(Engine.Errors);
     }
 }

@@ -75,6 +75,13 @@ namespace UnityEngine
             foreach (GameObject root in roots) Awaken(root);
         }
 
+        /// <summary>Application.LoadLevel's load: the scene, then OnLevelWasLoaded to every running behaviour, before any starts (no build indices here: the level is 0).</summary>
+        internal static void LoadLevel(string name)
+        {
+            LoadScene(name);
+            foreach (MonoBehaviour b in Behaviours()) if (b.mAwoken && Runs(b)) Messages.Call(b, "OnLevelWasLoaded", 0, true);
+        }
+
         public static void Frames(int count) { for (int i = 0; i < count; i++) Frame(); }
         public static void Seconds(float seconds) { Frames((int)Math.Round(seconds * 30f)); }
 
@@ -117,7 +124,7 @@ namespace UnityEngine
             RunCoroutines(true);
             RunDestroys();
             sInFrame = false;
-            if (sPendingScene != null) LoadScene(sPendingScene);
+            if (sPendingScene != null) LoadLevel(sPendingScene);
         }
 
         /// <summary>OnApplicationPause(true/false) to every live behaviour; saving on pause is the game's.</summary>

@@ -30,7 +30,7 @@ namespace UnityEngine
         /// <summary>The scene is switched at the end of the current frame.</summary>
         public static void LoadLevel(string name)
         {
-            if (Engine.sInFrame) Engine.sPendingScene = name; else Engine.LoadScene(name);
+            if (Engine.sInFrame) Engine.sPendingScene = name; else Engine.LoadLevel(name);
         }
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }

@@ -141,6 +141,9 @@ public class PuzzleUserController : MonoBehaviour
             mIndicators[i] = transform.GetComponent<ComboIndicator>();
             mIndicators[i].DisAppear();
         }
+
+        // The battle starts once the Puzzle scene and its Menu_Puzzle are in.
+        mPuzzleSystem.SetupPuzzle();
     }
 
     //======================================================================

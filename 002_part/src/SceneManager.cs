@@ -64,6 +64,15 @@ public class SceneManager : EL_Singleton<SceneManager>
 		}
 	}
 
+	/// <summary>
+	/// The first scene is not loaded through LoadScene; its root menus are booted once every
+	/// system has woken.
+	/// </summary>
+	private void Start()
+	{
+		OnLevelWasLoaded(0);
+	}
+
 	protected override void Initialize()
 	{
 		sLoadSceneName = Application.loadedLevelName;

@@ -33,9 +33,10 @@ public class Session
     public Session(string prefsFile, IDictionary<string, string> settings = null)
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Dictionary<string, string> given = settings == null ? new Dictionary<string, string>() : new Dictionary<string, string>(settings);
         Engine.Start(FindDataRoot(), prefsFile);
         Engine.Settings.Clear();
-        if (settings != null) foreach (KeyValuePair<string, string> s in settings) Engine.Settings[s.Key] = s.Value;
+        foreach (KeyValuePair<string, string> s in given) Engine.Settings[s.Key] = s.Value;
         Engine.LoadScene(FIRST_SCENE);
     }
 

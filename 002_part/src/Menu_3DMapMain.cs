@@ -2,11 +2,12 @@
  * The city's main menu (scenes Main and Main_FromFriend). Button_MenuOpen slides the side menu in
  * and out; its buttons open, as child menus: the realtor (Button_Building, "Menu_Building"), the
  * building editor for the buildings already placed (Button_Edit: Setup with no building, so it
- * starts by selecting one, paying in coins), the city upload dialog (Button_Upload), the status,
- * the shop, the friends and the help; Button_QuestMap goes to the quest map. While a child menu is
+ * starts by selecting one, paying in coins), the city upload dialog (Button_Upload) and the shop;
+ * Button_QuestMap goes to the quest map. While a child menu is
  * open the city camera does not turn. On arriving with a building newly buildable (from the quest
- * map's notice) it opens the realtor, whose Start then opens that building's dialog. Each time it
- * comes in it shows the money and the signs over the areas still for sale.
+ * map's notice) it opens the realtor, whose Start then opens that building's dialog; otherwise it
+ * offers the day's login bonus. Each time it comes in it shows the money and the signs over the
+ * areas still for sale.
  */
 using UnityEngine;
 
@@ -46,6 +47,10 @@ public class Menu_3DMapMain : GARRILIX_Menu
 		{
 			GUIManager.BootChildMenu(this, "Menu_Building");
 		}
+		else
+		{
+			DailyBonuses.TryBootDailyBonus();
+		}
 	}
 
 	public override void OnButtonPressed(GARRILIX_ButtonAction iButton)
@@ -82,17 +87,8 @@ public class Menu_3DMapMain : GARRILIX_Menu
 			case "Upload":
 				GUIManager.BootChildMenu(this, "Menu_UploadCityDataDialog");
 				return;
-			case "Status":
-				GUIManager.BootChildMenu(this, "Menu_Status");
-				return;
 			case "Shop":
 				GUIManager.BootChildMenu(this, "Menu_Shop");
-				return;
-			case "Friend":
-				GUIManager.BootChildMenu(this, "Menu_FriendRoot");
-				return;
-			case "Help":
-				GUIManager.BootChildMenu(this, "Menu_Help");
 				return;
 			case "QuestMap":
 				SetEnable(false);

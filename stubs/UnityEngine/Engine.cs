@@ -70,12 +70,18 @@ namespace UnityEngine
         public static void LoadScene(string name)
         {
             sPendingScene = null;
+            string file = Path.Combine(DataRoot, "Scenes", name + ".xml");
+            if (!File.Exists(file))
+            {
+                Debug.LogError("Level '" + name + "' couldn't be loaded: there is no view " + file);
+                return;
+            }
             foreach (GameObject go in sObjects.ToArray())
             {
                 if (!Object.IsNull(go) && go.transform.parent == null && !go.mDontDestroyOnLoad) DestroyNow(go);
             }
             Application.sLoadedLevelName = name;
-            List<GameObject> roots = Views.Load(Path.Combine(DataRoot, "Scenes", name + ".xml"), false);
+            List<GameObject> roots = Views.Load(file, false);
             foreach (GameObject root in roots) Awaken(root);
         }
 
@@ -83,6 +89,7 @@ namespace UnityEngine
         internal static void LoadLevel(string name)
         {
             LoadScene(name);
+            if (Application.loadedLevelName != name) return;
             foreach (MonoBehaviour b in Behaviours()) if (b.mAwoken && Runs(b)) Messages.Call(b, "OnLevelWasLoaded", 0, true);
         }
 

@@ -148,4 +148,24 @@ public class PhoneTests
         Play.Fresh();
         Assert.False(Phone.Paid);
     }
+
+    [Fact]
+    public void ProductPurchaseIsCancelledUnlessATestPaysAndThenGrantsOnce()
+    {
+        Session s = new Session(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "phone-" + System.Guid.NewGuid().ToString("N") + ".prefs"));
+        s.Run("frames 2");
+        Assert.True(Products.IsPurchase());
+        Assert.True(Products.RequestPurchase("coins_01"));
+        s.Run("frames 10");
+        Assert.Equal(0, Player.GetInstance().GetMoney());
+        Assert.Contains(string.Format(GameStrings.GetString("Products_PurchaseMessage_Cancelled"), "1000 Coins"), Session.Show());
+        s.Run("tap OK");
+        s.Run("frames 10");
+        Phone.Paid = true;
+        Assert.True(Products.RequestPurchase("coins_01"));
+        s.Run("wait 130");
+        Assert.Equal(1000, Player.GetInstance().GetMoney());
+        Assert.Contains(string.Format(GameStrings.GetString("Products_PurchaseMessage_Succeeded"), "1000 Coins"), Session.Show());
+        Assert.Empty(Engine.Errors);
+    }
 }

@@ -88,29 +88,34 @@ public class StartTests : IDisposable
         Assert.False(Booted("Menu_Title"));
     }
 
+    /// <summary>Registers this save with the server, then restarts at the title and answers Yes to the Facebook link.</summary>
+    private void LinkFacebook(GameServer server, Dictionary<string, string> settings)
+    {
+        Session s = new Session(mPrefs);
+        CommunicationManager.GetInstance().ServerURL = server.Address;
+        Assert.True(CommunicationManager.Regist("Mayor"));
+        s.Run("frames 3");
+        Assert.True(CommunicationManager.IsRegister());
+        s = new Session(mPrefs, settings);
+        CommunicationManager.GetInstance().ServerURL = server.Address;
+        s.Run("wait 15");
+        Assert.Null(s.Run("tap Facebook"));
+        s.Run("frames 10");
+        Assert.Contains(GameStrings.GetString("Facebook_TitleLinkCheckConfirm"), Session.Show());
+        Assert.Null(s.Run("tap Yes"));
+        s.Run("frames 10");
+    }
+
     [Fact]
     public void TitleLinksFacebookThroughThePhoneAndTheServer()
     {
         using (GameServer server = new GameServer(GameServer.FreePort()))
         {
             server.Start();
-            Session s = new Session(mPrefs);
-            CommunicationManager.GetInstance().ServerURL = server.Address;
-            Assert.True(CommunicationManager.Regist("Mayor"));
-            s.Run("frames 3");
-            Assert.True(CommunicationManager.IsRegister());
-
-            s = new Session(mPrefs, new Dictionary<string, string> { { "facebook-id", "100042" } });
-            CommunicationManager.GetInstance().ServerURL = server.Address;
-            s.Run("wait 15");
-            Assert.Null(s.Run("tap Facebook"));
-            s.Run("frames 10");
-            Assert.Contains(GameStrings.GetString("Facebook_TitleLinkCheckConfirm"), Session.Show());
-            Assert.Null(s.Run("tap Yes"));
-            s.Run("frames 10");
+            LinkFacebook(server, new Dictionary<string, string> { { "facebook-id", "100042" } });
             Assert.Contains(GameStrings.GetString("Facebook_TitleLinkSuccess"), Session.Show());
             Assert.True(SaveLoadManager.IsFacebookLinked);
-            s.Run("frames 5");
+            Engine.Frames(5);
             Assert.Equal(0, CommunicationManager.GetResult());
             Assert.Empty(Engine.Errors);
         }
@@ -122,16 +127,7 @@ public class StartTests : IDisposable
         using (GameServer server = new GameServer(GameServer.FreePort()))
         {
             server.Start();
-            Session s = new Session(mPrefs);
-            CommunicationManager.GetInstance().ServerURL = server.Address;
-            CommunicationManager.Regist("Mayor");
-            s.Run("frames 3");
-            s = new Session(mPrefs);
-            s.Run("wait 15");
-            s.Run("tap Facebook");
-            s.Run("frames 10");
-            s.Run("tap Yes");
-            s.Run("frames 10");
+            LinkFacebook(server, null);
             Assert.Contains(GameStrings.GetString("Communication_FriendList_Facebook_FacebookError"), Session.Show());
             Assert.False(SaveLoadManager.IsFacebookLinked);
         }

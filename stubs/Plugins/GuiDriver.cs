@@ -9,13 +9,14 @@ using UnityEngine;
 
 public static class GuiDriver
 {
-    /// <summary>Buttons a finger can reach: active, shown, enabled, with a collider that is on.</summary>
+    /// <summary>Buttons a finger can reach: active, shown, enabled, with a collider that is on,
+    /// not scaled to nothing (a zero scale hides a control and its collider, as Unity draws it).</summary>
     public static List<UIButton> Reachable()
     {
         List<UIButton> list = new List<UIButton>();
         foreach (GameObject go in Engine.LiveObjects())
         {
-            if (!go.active) continue;
+            if (!go.active || Flat(go)) continue;
             UIButton b = go.GetComponent<UIButton>();
             if (b == null || !b.enabled || b.IsHidden() || !b.controlIsEnabled) continue;
             Collider c = go.GetComponent<Collider>();
@@ -75,16 +76,22 @@ public static class GuiDriver
         return true;
     }
 
-    /// <summary>Every shown text of an active object, as "path: text".</summary>
+    /// <summary>Every shown text of an active object not scaled to nothing, as "name: text".</summary>
     public static List<string> Texts()
     {
         List<string> list = new List<string>();
         foreach (GameObject go in Engine.LiveObjects())
         {
-            if (!go.active) continue;
+            if (!go.active || Flat(go)) continue;
             SpriteText s = go.GetComponent<SpriteText>();
             if (s != null && !s.IsHidden() && s.Text.Length > 0) list.Add(go.name + ": " + s.Text.Replace("\n", "\\n"));
         }
         return list;
+    }
+
+    private static bool Flat(GameObject go)
+    {
+        Vector3 s = go.transform.lossyScale;
+        return s.x == 0f || s.y == 0f;
     }
 }

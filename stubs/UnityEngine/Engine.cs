@@ -172,12 +172,14 @@ namespace UnityEngine
 
         public static void Key(KeyCode key) { Input.Enqueue(() => Input.Key(key)); }
 
-        /// <summary>Finishes the open TouchScreenKeyboard with this text; false when none is open.</summary>
+        /// <summary>Finishes the open TouchScreenKeyboard with this text; false when none is open.
+        /// As on a phone, the text is there for a frame before the keyboard reports done.</summary>
         public static bool Type(string text)
         {
             TouchScreenKeyboard k = TouchScreenKeyboard.sOpen;
             if (k == null || !k.active || k.done) return false;
             k.text = text;
+            Frame();
             k.done = true;
             return true;
         }

@@ -566,6 +566,13 @@ public class CommunicationManager : EL_Singleton< CommunicationManager >
 		return lSelf == null ? string.Empty : lSelf.mLoadedUserCode;
 	}
 
+	/// <summary>The owner's nickname of the city last loaded, for the friend city's title.</summary>
+	public static string GetLoadedNickname()
+	{
+		CommunicationManager lSelf = GetInstance();
+		return lSelf == null ? null : lSelf.mLoadedNickname;
+	}
+
 	public static int GetNoticeCount()
 	{
 		CommunicationManager lSelf = GetInstance();

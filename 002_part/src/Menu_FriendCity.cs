@@ -74,6 +74,13 @@ public class Menu_FriendCity : Menu_CommunicationBase
         }
     }
 
+    protected override void Awake()
+    {
+        base.Awake();
+        // The scene's menu is made anew on each visit, for the city the visit request loaded.
+        Setup(CommunicationManager.GetLoadedNickname());
+    }
+
     public void AddCrashCount()
     {
         ++mCrashCount;

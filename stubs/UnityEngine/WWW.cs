@@ -1,7 +1,8 @@
 /*
- * Stand-in of Unity's WWW and WWWForm: http(s) through HttpClient (the game server stand-in on
- * loopback), file:// from disk. A request is answered by the start of the next frame; the texture
- * is blank.
+ * Stand-in of Unity's WWW and WWWForm: http(s) through HttpClient to this machine (the game server
+ * stand-in on loopback), file:// from disk; any other host answers at once with an error, as on a
+ * phone without a network. A request is answered by the start of the next frame; the texture is
+ * blank.
  */
 using System;
 using System.Collections.Generic;
@@ -36,6 +37,12 @@ namespace UnityEngine
             {
                 string path = url.Substring(7);
                 if (File.Exists(path)) mBytes = File.ReadAllBytes(path); else mError = "Couldn't open file " + path;
+                mDone = true;
+                return;
+            }
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || !uri.IsLoopback)
+            {
+                mError = "Couldn't resolve host: " + url;
                 mDone = true;
                 return;
             }

@@ -647,7 +647,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
                         if (bottomMessage == null)
                         {
                             bottomMessage = GameStrings.GetString("BuildMessage_Delete");
-                            bottomMessage = string.Format(bottomMessage, mSelectedBuilding.BulidPrice / 2);
+                            bottomMessage = string.Format(bottomMessage, mSelectedBuilding.BulidPrice / 4);
                         }
                         break;
                     case EditState.MOVE_BUY:
@@ -669,7 +669,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
                         if (bottomMessage == null)
                         {
                             bottomMessage = GameStrings.GetString("BuildMessage_Immediate");
-                            bottomMessage = string.Format(bottomMessage, mSelectedBuilding.BulidPrice / 2);
+                            bottomMessage = string.Format(bottomMessage, mSelectedBuilding.BulidPrice / 4);
                         }
                         break;
 

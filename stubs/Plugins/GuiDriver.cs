@@ -75,13 +75,16 @@ public static class GuiDriver
         return true;
     }
 
-    /// <summary>Every shown text of an active object, as "path: text".</summary>
+    /// <summary>Every shown text of an active object, as "path: text"; one scaled to nothing (the
+    /// game hides panels and tabs so) is not drawn.</summary>
     public static List<string> Texts()
     {
         List<string> list = new List<string>();
         foreach (GameObject go in Engine.LiveObjects())
         {
             if (!go.active) continue;
+            Vector3 scale = go.transform.lossyScale;
+            if (scale.x == 0f || scale.y == 0f) continue;
             SpriteText s = go.GetComponent<SpriteText>();
             if (s != null && !s.IsHidden() && s.Text.Length > 0) list.Add(go.name + ": " + s.Text.Replace("\n", "\\n"));
         }

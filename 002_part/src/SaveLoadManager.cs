@@ -388,13 +388,6 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
 
         IsFacebookLinked = (PlayerPrefs.GetInt(KEY_IS_FACEBOOK_LINKED, 0) == 0) ? false : true;
 
-        #region スタミナ
-        // The stamina value is set first, then its recovery base time; with no saved time,
-        // recovery is measured from now.
-        Stamina.Set(PlayerPrefs.GetInt(KEY_STAMINA));
-        Stamina.Initialize(DateTime.Parse(PlayerPrefs.GetString(KEY_STAMINA_HEALING_TIMESTAMP, DateTime.Now.ToString())));
-        #endregion
-
         #region デイリーボーナス
         DailyBonuses.SetLatestTimeStamp(PlayerPrefs.GetString(KEY_LATEST_TIMESTAMP, DateTime.Now.ToString()));
         // With no saved value the login streak starts at 1.
@@ -464,6 +457,13 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
             string aComHave = string.Format(KEY_AIOBJECT_HAVECOUNT_PREFIX, aID);
             aAIObjects[cntAIObject].SetHaveCount(PlayerPrefs.GetInt(aComHave, 0));
         }
+        #endregion
+
+        #region スタミナ
+        // After the player, whose level gives the maximum. The stamina value is set first, then
+        // its recovery base time; with no saved time, recovery is measured from now.
+        Stamina.Set(PlayerPrefs.GetInt(KEY_STAMINA));
+        Stamina.Initialize(DateTime.Parse(PlayerPrefs.GetString(KEY_STAMINA_HEALING_TIMESTAMP, DateTime.Now.ToString())));
         #endregion
 
         #region エリア

@@ -222,9 +222,11 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 		{
 			enabled = false;
 		}
-
-		// Stamina is refilled on every Start, whether or not the tutorial runs.
-		Stamina.FullHeal();
+		else
+		{
+			// The tutorial starts with full stamina; a finished one keeps the saved stamina.
+			Stamina.FullHeal();
+		}
 
 
 		// When this flag is set, the tutorial is marked finished without being played.

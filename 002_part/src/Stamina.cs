@@ -65,7 +65,8 @@ public class Stamina : MonoBehaviour
         #endregion
 
         sIsInitialize = true;
-        sIsHealing = true;
+        // Healing only while below the maximum, as Add decides it.
+        sIsHealing = sStamina < GetCurrentMaxStamina();
     }
 
     /// <summary>

@@ -98,6 +98,8 @@ public class QuestMapTests : IDisposable
         }
         Assert.Equal("CLEAR", Find("Quest_01/Icon/State").GetComponent<SpriteText>().Text);
         Assert.Null(Find("Quest_03"));
+        foreach (string move in new[] { "touch 400 400", "move 300 400", "release", "frames 30" }) s.Run(move);
+        Assert.Equal(-240f, Find("Menu_2DMapMain/QuestMap").localPosition.x, 1);
         Assert.Empty(Engine.Errors);
     }
 

@@ -97,8 +97,8 @@ public class GARRILIX_Dialog : GARRILIX_Menu {
 	}
 
 	override protected void OnTerminateFinish(){
-		CallbackMessage(MESSAGE_ON_DIALOG_FINISH);
 		base.OnTerminateFinish();
+		CallbackMessage(MESSAGE_ON_DIALOG_FINISH);
 	}
 
 	override protected void Awake(){

@@ -44,7 +44,7 @@ public class JoinTests
         Assert.False(GuiDriver.Tap("OK"));
         Assert.True(GuiDriver.Tap("No"));
         Engine.Frames(10);
-        Assert.Equal(new[] { "OnBringIn", "OnBringInFinish", "OnDismiss", "OnDialogFinish 3", "OnDismissFinish" }, resume.Got);
+        Assert.Equal(new[] { "OnBringIn", "OnBringInFinish", "OnDismiss", "OnDismissFinish", "OnDialogFinish 3" }, resume.Got);
         Assert.Equal(3, dialog.GetResult());
         Assert.False(dialog.gameObject.active);
         Assert.False(dialog.IsBoot());

@@ -156,8 +156,10 @@ public class QuestMapTests : IDisposable
         Shows(Str("GutsHealItemUseConfirm", 2));
         s.Run("tap Yes");
         s.Run("frames 12");
-        Shows("StaminaCurrent: 10");
+        Shows("StaminaCurrent: 10", GameStrings.GetString("Message_StaminaFullHealed"));
         Assert.Equal(1, Items.GetItem(1).GetHasCount());
+        s.Run("tap OK");
+        s.Run("frames 8");
 
         Items.GetItem(1).SetItemCount(0);
         Stamina.Set(1);

@@ -125,14 +125,26 @@ public class FriendTests : IDisposable
     /// </summary>
     private void FriendCity(int crashes)
     {
-        GameObject stage = new GameObject("Stage");
-        StageController controller = stage.AddComponent<StageController>();
-        controller.enabled = false;
-        controller.UserInput = stage.AddComponent<UserController>();
-        controller.UserInput.enabled = false;
-        Assert.True(GUIManager.BootMenu(null, "Menu_FriendCity"));
-        for (int i = 0; i < crashes; i++) GUIManager.GetMenu<Menu_FriendCity>("Menu_FriendCity").AddCrashCount();
+        Do("wait 10");
+        Assert.Equal("Friend", Application.loadedLevelName);
+        Assert.True(GUIManager.GetMenu<Menu_FriendCity>("Menu_FriendCity").IsBoot());
+        for (int i = 0; i < crashes; i++)
+        {
+            GameObject car = Array.Find(GameObject.FindGameObjectsWithTag(Game.TAG_AIOBJECT), c => c.layer == Game.LAYER_AIOBJECT);
+            Vector2 p = OnScreen(car.transform.Find("Model").position);
+            Do(FormattableString.Invariant($"touch {p.x} {p.y}"), "release", "frames 2");
+        }
         Do("wait 2");
+    }
+
+    /// <summary>Where the city camera shows a point, in screen pixels.</summary>
+    private static Vector2 OnScreen(Vector3 world)
+    {
+        Transform cam = Camera.main.transform;
+        Vector3 d = world - cam.position;
+        float h = (float)Math.Tan(Camera.main.fieldOfView * Math.PI / 360.0);
+        float z = Vector3.Dot(d, cam.forward);
+        return new Vector2((Vector3.Dot(d, cam.right) / z / (h * 0.6f) + 1f) * 240f, (Vector3.Dot(d, cam.up) / z / h + 1f) * 400f);
     }
 
     [Fact]

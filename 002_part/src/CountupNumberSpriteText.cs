@@ -74,6 +74,7 @@ public class CountupNumberSpriteText : UnityEngine.MonoBehaviour {
 		this.mIsCountup = false;
 		this.mCountUpTimer = 0;
 		// 数値の最終反映
+		this.mValue = this.mChangeToValue;
 		if(null == this.mFormat)
 		{
 			this.mSpriteText.Text = ((int)this.mValue).ToString();

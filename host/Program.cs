@@ -3,6 +3,7 @@
  * (002_part), loads the first scene, then runs frames and applies typed commands, one a line:
  *   frames N | wait SECONDS | tap NAME | touch X Y [X2 Y2] | move X Y [X2 Y2] | release
  *   drag NAME TARGET | type TEXT | key CODE | show | pause | resume | quit
+ *   quest N   (the quest map's hand-off: quest controller N to PuzzleSystem, then the Puzzle scene)
  * Debug output goes to standard error, what show prints to standard output.
  */
 using System;
@@ -67,6 +68,11 @@ public class Session
                 return null;
             case "key": Engine.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); Engine.Flush(); return null;
             case "show": return Show();
+            case "quest":
+                PuzzleSystem.SetPuzzleQuest(Quests.GetQuestController(int.Parse(w[1])));
+                SceneManager.LoadScene("Puzzle");
+                Engine.Frame();
+                return null;
             case "pause": Engine.Pause(true); return null;
             case "resume": Engine.Pause(false); return null;
             case "quit": Engine.Quit(); return null;
@@ -94,6 +100,30 @@ public class Session
         s.AppendLine("menus: " + string.Join(", ", menus));
         foreach (string text in GuiDriver.Texts()) s.AppendLine("  " + text);
         s.Append("buttons: " + string.Join(", ", GuiDriver.Reachable().Select(b => b.name).Distinct()));
+        string board = Board();
+        if (board != null) s.Append("\n" + board);
+        return s.ToString();
+    }
+
+    /// <summary>The battle board as it looks, top row first: a letter per panel (Attack, Heal, Coin,
+    /// Draft, Special, Petrified, time Bomb, Wild, . while empty), # when locked, - when disabled.
+    /// Panel Line_NN/Panel_MM is at pixel x = 30 + 60*NN, y = 40 + 68*MM (+34 on odd lines).</summary>
+    public static string Board()
+    {
+        GameObject go = GameObject.FindGameObjectWithTag("PuzzleBoard");
+        if (go == null || go.transform.FindChild("Line_00/Panel_00")?.GetComponent<Panel>() == null) return null;
+        const string LETTERS = ".AHCDS?PBW";
+        StringBuilder s = new StringBuilder("board: lines 0-7 across (odd lines half a panel up), panels 7-0 down");
+        for (int y = 7; y >= 0; y--)
+        {
+            s.Append("\n  " + y + " ");
+            for (int x = 0; x < 8; x++)
+            {
+                Panel p = go.transform.FindChild(string.Format("Line_{0:00}/Panel_{1:00}", x, y)).GetComponent<Panel>();
+                s.Append(" " + LETTERS[(int)p.GetPanelType()]);
+                s.Append(p.GetPanelState() == PanelState.LOCKED ? '#' : p.IsNeutralized() ? '-' : ' ');
+            }
+        }
         return s.ToString();
     }
 }

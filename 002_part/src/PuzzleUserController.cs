@@ -630,8 +630,12 @@ public class PuzzleUserController : MonoBehaviour
                 break;
         }
 
-        // Each extra effect grows by 20%: index 1 gives 1.2x, index 2 gives 1.4x.
-        aEffect.localScale *= (1.0f + 0.2f * iChainIndex);
+        // Each extra effect grows by 20%: index 1 gives 1.2x, index 2 gives 1.4x. Wild, stone
+        // and bomb panels have no effect.
+        if (aEffect != null)
+        {
+            aEffect.localScale *= (1.0f + 0.2f * iChainIndex);
+        }
 
         switch (iType)
         {

@@ -72,9 +72,9 @@ public class Menu_Result : GARRILIX_Menu
         TextManager.SetString("GetExperience", iIsWin == true ? iQuest.GetExp().ToString() : "0");
 
         PlayerGrowth nextLvExp = PlayerGrowthTable.GetGrowthInfo(iPlayer.mLv);
-        // Shows experience including this quest's gain, against what PlayerGrowthTable gives for
-        // the current level.
-        TextManager.SetString("MyExp", string.Format("Exp.{0}/{1}", iPlayer.mExp + iQuest.GetExp(), nextLvExp.Exp));
+        // Shows experience including this quest's gain (none on a loss), against what
+        // PlayerGrowthTable gives for the current level.
+        TextManager.SetString("MyExp", string.Format("Exp.{0}/{1}", iPlayer.mExp + (iIsWin == true ? iQuest.GetExp() : 0), nextLvExp.Exp));
         TextManager.SetString("MyLv", string.Format("Lv.{0}", iPlayer.mLv));
     }
     protected override void OnBootFinish()

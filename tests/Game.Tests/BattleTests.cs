@@ -360,6 +360,7 @@ public class BattleTests : IDisposable
         s.Run("frames 10");
         Assert.True(Booted("Menu_Result"));
         Assert.Contains("GetPrize: $0", Session.Show());
+        Assert.Contains("MyExp: Exp.0/30", Session.Show());
         Assert.Equal((int)QuestState.CHALLENGED, q.GetQuestState());
         Assert.Equal(Math.Min(q.GetMaxHp(), hp + (int)(q.GetMaxHp() * 0.3f)), q.GetHp());
         Assert.Equal(120, Player.GetInstance().GetCurrentHp());

@@ -106,7 +106,8 @@ public class Session
     }
 
     /// <summary>The battle board as it looks, top row first: a letter per panel (Attack, Heal, Coin,
-    /// Draft, Special, Petrified, time Bomb, Wild, . while empty), # when locked, - when disabled.
+    /// Draft, Special, Petrified, time Bomb, Wild, . while empty), # when locked, - when disabled,
+    /// * while in the chain being traced.
     /// Panel Line_NN/Panel_MM is at pixel x = 30 + 60*NN, y = 40 + 68*MM (+34 on odd lines).</summary>
     public static string Board()
     {
@@ -121,7 +122,7 @@ public class Session
             {
                 Panel p = go.transform.FindChild(string.Format("Line_{0:00}/Panel_{1:00}", x, y)).GetComponent<Panel>();
                 s.Append(" " + LETTERS[(int)p.GetPanelType()]);
-                s.Append(p.GetPanelState() == PanelState.LOCKED ? '#' : p.IsNeutralized() ? '-' : ' ');
+                s.Append(p.GetPanelState() == PanelState.LOCKED ? '#' : p.IsNeutralized() ? '-' : p.IsSelected() ? '*' : ' ');
             }
         }
         return s.ToString();

@@ -94,6 +94,31 @@ public class Session
         s.AppendLine("menus: " + string.Join(", ", menus));
         foreach (string text in GuiDriver.Texts()) s.AppendLine("  " + text);
         s.Append("buttons: " + string.Join(", ", GuiDriver.Reachable().Select(b => b.name).Distinct()));
+        string board = Board();
+        if (board != null) s.Append("\n" + board);
+        return s.ToString();
+    }
+
+    /// <summary>The battle board as it looks, top row first: a letter per panel (Attack, Heal, Coin,
+    /// Draft, Special, Petrified, time Bomb, Wild, . while empty), # when locked, - when disabled,
+    /// * while in the chain being traced.
+    /// Panel Line_NN/Panel_MM is at pixel x = 30 + 60*NN, y = 40 + 68*MM (+34 on odd lines).</summary>
+    public static string Board()
+    {
+        GameObject go = GameObject.FindGameObjectWithTag("PuzzleBoard");
+        if (go == null || go.transform.FindChild("Line_00/Panel_00")?.GetComponent<Panel>() == null) return null;
+        const string LETTERS = ".AHCDS?PBW";
+        StringBuilder s = new StringBuilder("board: lines 0-7 across (odd lines half a panel up), panels 7-0 down");
+        for (int y = 7; y >= 0; y--)
+        {
+            s.Append("\n  " + y + " ");
+            for (int x = 0; x < 8; x++)
+            {
+                Panel p = go.transform.FindChild(string.Format("Line_{0:00}/Panel_{1:00}", x, y)).GetComponent<Panel>();
+                s.Append(" " + LETTERS[(int)p.GetPanelType()]);
+                s.Append(p.GetPanelState() == PanelState.LOCKED ? '#' : p.IsNeutralized() ? '-' : p.IsSelected() ? '*' : ' ');
+            }
+        }
         return s.ToString();
     }
 }

@@ -44,11 +44,12 @@ namespace UnityEngine
             public float Repeat;
         }
 
-        /// <summary>Clears every object and the clock, points at the views and opens the prefs file.</summary>
+        /// <summary>A new launch: clears every object, the scripts' statics and the clock, points at the views and opens the prefs file.</summary>
         public static void Start(string dataRoot, string prefsFile)
         {
             foreach (GameObject go in sObjects.ToArray()) DestroyNow(go);
             sObjects.Clear();
+            Launch.Fresh();
             sDestroys.Clear();
             sInvokes.Clear();
             sCoroutines.Clear();

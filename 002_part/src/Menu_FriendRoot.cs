@@ -852,6 +852,12 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			mOperationFinishMessage = string.Format(iSuccessMessage, selectFriend.FriendName);
 			FriendsListRequest();
 		} else {
+			// The chain ends here, as in UpdateFacebookFriendState, so the hub takes presses again.
+			Dialog_DuringCommunication dialog = GUIManager.GetMenu<Dialog_DuringCommunication>("Dialog_DuringCommunication");
+			if (dialog != null) {
+				mIsChainCommunication = false;
+				dialog.enabled = true;
+			}//if
 			string messageString = string.Format(iFailedMessage, selectFriend.FriendName);
 			GUIManager.BootCommonDialog(this.gameObject, messageString, 0);
 		}

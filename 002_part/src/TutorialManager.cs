@@ -1029,7 +1029,9 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 
 	void Tutorial_PuzzleAttackBigWait()
 	{
-		if( mPuzzleUser.IsFlushChecked() == false )
+		// The clear of 8 outlasts the 2 s before PuzzleDamaged re-arms the flag, so the step also
+		// waits for the clear to end; otherwise the clear clears the re-armed flag again.
+		if( mPuzzleUser.IsFlushChecked() == false && mPuzzleUser.IsTerminatable() )
 		{
 			foreach( Panel aPanel in mPanels )
 			{

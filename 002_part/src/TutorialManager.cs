@@ -1029,8 +1029,9 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 
 	void Tutorial_PuzzleAttackBigWait()
 	{
-		// The clear of 8 outlasts the 2 s before PuzzleDamaged re-arms the flag, so the step also
-		// waits for the clear to end; otherwise the clear clears the re-armed flag again.
+		// The clear of 8 lasts 90 frames, longer than the 2 s before PuzzleDamaged re-arms the
+		// flag, so the step also waits for the clear to end; otherwise the running clear resets
+		// the flag and PuzzleHealWait passes without the heal chain.
 		if( mPuzzleUser.IsFlushChecked() == false && mPuzzleUser.IsTerminatable() )
 		{
 			foreach( Panel aPanel in mPanels )

@@ -133,7 +133,7 @@ public class EL_FSM<T_ID, T_TYPE> where T_ID : IComparable
                 mCurrentState.Exit();
             }
 
-            // mPreviousState is never assigned, so GetPreviousState returns default(T_ID).
+            mPreviousState = mCurrentState;
             mCurrentState = mRequestState;
 
             if (mCurrentState != null)

@@ -131,12 +131,6 @@ public class Menu_BuildingDialog : GARRILIX_Menu
 		if (mBuilding != null)
 		{
 			mBuilding.SetUnlocked(true);
-			// The realtor's list item drops its lock.
-			Menu_Realtor realtor = GUIManager.GetMenu<Menu_Realtor>("Menu_Building");
-			if (realtor != null)
-			{
-				realtor.SilentContentUpdate(mBuilding.ID);
-			}
 		}
 		else
 		{
@@ -148,6 +142,12 @@ public class Menu_BuildingDialog : GARRILIX_Menu
 			{
 				stage.GenerateAIObject(mAIObject.GetID(), Random.Range(0, 3));
 			}
+		}
+		// The realtor's list item drops its lock.
+		Menu_Realtor realtor = GUIManager.GetMenu<Menu_Realtor>("Menu_Building");
+		if (realtor != null)
+		{
+			realtor.SilentContentUpdate((mBuilding != null) ? mBuilding.ID : mAIObject.GetID());
 		}
 		SaveLoadManager.Save();
 		GUIManager.UpdateCoinUI();

@@ -435,9 +435,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
             default:
                 break;
         }
-        // MOVE_REQUEST is not in this list, so the affordability check in that state compares
-        // against the full price, while the charge in MOVE is a quarter.
-        if (mState == EditState.MOVE || mState == EditState.DELETE || mState == EditState.IMMEDIATE)
+        if (mState == EditState.MOVE_REQUEST || mState == EditState.MOVE || mState == EditState.DELETE || mState == EditState.IMMEDIATE)
         {
             cost /= 4;
             payCost /= 2;

@@ -239,6 +239,13 @@ public class Menu_Realtor : GARRILIX_Menu
         {
             return;
         }
+        // A city object's row is filled as when the list is built: no lock, no price.
+        if (mIsAIObjectContent == true)
+        {
+            UpdateInformationItem(mSelectedItem, true);
+            mSelectedItem = null;
+            return;
+        }
 
         Transform[] children = mSelectedItem.gameObject.GetComponentsInChildren<Transform>();
 

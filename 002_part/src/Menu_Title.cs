@@ -69,9 +69,9 @@ public class Menu_Title : GARRILIX_Menu
             Native.Facebook_GetUser( this.gameObject );
         }
         
-        else if ( iDialog.GetResult() == 0 )
+        else if ( iDialog.GetResult() == 0 || iDialog.GetResult() == 3 )
         {
-            // Only result 0 unblocks input; after result 2 the flag stays set while the Facebook
+            // OK and No unblock input; after result 2 the flag stays set while the Facebook
             // request runs, and the callback does not clear it.
             this.mIsFacebookLinking = false;
         }

@@ -178,6 +178,18 @@ public class CityTests : IDisposable
     }
 
     [Fact]
+    public void TheRealtorUnlocksACarAndItsRowDropsThePrice()
+    {
+        Session s = City();
+        Do(s, "tap Button_Building;frames 10;tap Tab_AIObject;frames 10;tap ListItemButton_001;frames 10;tap UnlockMoney;frames 10");
+        Assert.True(AIObjects.GetAIObject(1).IsUnlocked());
+        Assert.Equal(49500, Money());
+        Assert.Contains("PriceMoney: ----", Session.Show());
+        Assert.NotNull(StageController.GetAIObjectRoot().GetComponentInChildren<AIObjectController>());
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void ANewlyBuildableBuildingOpensItsDialogAndIsBuiltWithDraftsWhereItFits()
     {
         Session s = City(Placed(0, 1, 2, 2, 0).Concat(new object[] { "BuildingUnlock_003", 1 }).ToArray());
@@ -208,7 +220,8 @@ public class CityTests : IDisposable
     [Fact]
     public void TheEditorFinishesMovesAndRemovesBuildings()
     {
-        Session s = City(Placed(0, 1, 2, 2, 0).Concat(Placed(1, 2, 6, 6, 600)).ToArray());
+        // Just the coins for the three edits.
+        Session s = City(Placed(0, 1, 2, 2, 0).Concat(Placed(1, 2, 6, 6, 600)).Concat(new object[] { "Money", 525 }).ToArray());
         Do(s, "tap Button_Edit;frames 20");
         Assert.Contains("CastMessage: " + GameStrings.GetString("BuildMessage_SelectBuilding"), Session.Show());
 
@@ -218,7 +231,7 @@ public class CityTests : IDisposable
         Assert.Contains(string.Format(GameStrings.GetString("BuildMessage_Immediate"), 200), Session.Show());
         Do(s, "tap Button_Yes;frames 2");
         Assert.False(Area0()[1].GetIsBuilding());
-        Assert.Equal(49800, Money());
+        Assert.Equal(325, Money());
 
         // Move the cottage from (2,2) to (4,4) for a quarter of 500; (6,6) is taken.
         Tap(s, CELL_2_2);
@@ -227,7 +240,7 @@ public class CityTests : IDisposable
         Assert.NotNull(s.Run("tap Button_Yes"));
         Tap(s, CELL_4_4);
         Do(s, "tap Button_Yes;frames 2");
-        Assert.Equal(49675, Money());
+        Assert.Equal(200, Money());
         BuildingState cottage = Area0().First(b => b != null && b.mBuildingID == 1);
         Assert.Equal((4, 4), (cottage.mPositionW, cottage.mPositionL));
 
@@ -236,7 +249,7 @@ public class CityTests : IDisposable
         Do(s, "tap Button_Trash;frames 2");
         Assert.Contains(string.Format(GameStrings.GetString("BuildMessage_Delete"), 200), Session.Show());
         Do(s, "tap Button_Yes;frames 2");
-        Assert.Equal(49475, Money());
+        Assert.Equal(0, Money());
         Assert.DoesNotContain(Area0(), b => b != null && b.mBuildingID == 2);
         Do(s, "tap Back;frames 10;quit");
         Assert.False(Booted("Menu_BuildingEdit"));

@@ -33,6 +33,7 @@ public class FrameworkTests
         fsm.Update();
         Assert.Equal(new[] { "enter idle", "exit idle", "enter run", "update run" }, log.Lines);
         Assert.Equal(2, fsm.GetCurrentState());
+        Assert.Equal(1, fsm.GetPreviousState());
     }
 
     [Fact]

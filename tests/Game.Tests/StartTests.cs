@@ -88,6 +88,20 @@ public class StartTests : IDisposable
         Assert.False(Booted("Menu_Title"));
     }
 
+    [Fact]
+    public void TitleTakesPressesAgainAfterTheFacebookLinkIsDeclined()
+    {
+        File.WriteAllText(mPrefs, "{\"Communication_UserCode\":\"U1\"}");
+        Session s = new Session(mPrefs);
+        s.Run("wait 15");
+        Assert.Null(s.Run("tap Facebook"));
+        s.Run("frames 10");
+        Assert.Null(s.Run("tap No"));
+        s.Run("frames 10");
+        Assert.Null(s.Run("tap Start"));
+        Assert.Equal("Main", SceneManager.GetLoadSceneName());
+    }
+
     /// <summary>Registers this save with the server, then restarts at the title and answers Yes to the Facebook link.</summary>
     private void LinkFacebook(GameServer server, Dictionary<string, string> settings)
     {

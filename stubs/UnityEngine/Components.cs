@@ -85,10 +85,13 @@ namespace UnityEngine
         public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
 
-        /// <summary>The ray in the box's own space, then the slab test; the distance stays in world units.</summary>
+        /// <summary>The ray in the box's own space, then the slab test; the distance stays in world units.
+        /// A box scaled to nothing on an axis has no extent and is not hit.</summary>
         internal override bool Intersect(Ray ray, out float distance)
         {
             distance = 0f;
+            Vector3 scale = transform.lossyScale;
+            if (scale.x == 0f || scale.y == 0f || scale.z == 0f) return false;
             Vector3 o = transform.InverseTransformPoint(ray.origin) - center;
             Vector3 d = transform.InverseTransformDirection(ray.direction);
             float near = float.NegativeInfinity, far = float.PositiveInfinity;

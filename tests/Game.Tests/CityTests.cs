@@ -174,6 +174,12 @@ public class CityTests : IDisposable
         Assert.False(built.GetIsBuilding());
         // Saved by the autosave.
         Assert.Equal(1, PlayerPrefs.GetInt("AreaBuildingState_00_00_BuildingID"));
+
+        // The second build lands on the cell touched too: the realtor, scaled to nothing behind the editor, takes no touch.
+        Do(s, "tap Button_Building;frames 10;tap ListItemButton_001;frames 10;tap BuildMoney;frames 20");
+        Tap(s, CELL_1_1);
+        Do(s, "tap Button_Yes;frames 2");
+        Assert.Equal((1, 1, 1), (Area0()[1].mBuildingID, Area0()[1].mPositionW, Area0()[1].mPositionL));
         Assert.Empty(Engine.Errors);
     }
 

@@ -1,6 +1,7 @@
 /*
  * Stand-in of Unity's WWW and WWWForm: http(s) through HttpClient to this machine (the game server
- * stand-in on loopback), file:// from disk; any other host answers at once with an error, as on a
+ * stand-in on loopback), file:// from disk, jar:file://PATH!/ENTRY as the file ENTRY under the
+ * folder PATH (the app's package as a folder); any other host answers at once with an error, as on a
  * phone without a network. A request is answered by the start of the next frame; the texture is
  * blank.
  */
@@ -33,9 +34,10 @@ namespace UnityEngine
         public WWW(string url, WWWForm form)
         {
             this.url = url;
-            if (url.StartsWith("file://"))
+            string file = url.StartsWith("jar:file://") ? url.Substring(4).Replace("!/", "/") : url;
+            if (file.StartsWith("file://"))
             {
-                string path = url.Substring(7);
+                string path = file.Substring(7);
                 if (File.Exists(path)) mBytes = File.ReadAllBytes(path); else mError = "Couldn't open file " + path;
                 mDone = true;
                 return;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -34,6 +35,19 @@ public class FrameworkTests
         Assert.Equal(new[] { "enter idle", "exit idle", "enter run", "update run" }, log.Lines);
         Assert.Equal(2, fsm.GetCurrentState());
         Assert.Equal(1, fsm.GetPreviousState());
+    }
+
+    [Fact]
+    public void StreamingAssetsAreReadFromThePackage()
+    {
+        // The test views' folder stands for the app's package (Application.dataPath).
+        Engine.Start(Path.Combine(Play.Root, "tests", "Game.Tests", "Data"), Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N") + ".prefs"));
+        WWW found = EL_StreamingAssets.Load("Note.txt");
+        WWW missing = EL_StreamingAssets.Load("Missing.txt");
+        Assert.True(found.isDone && missing.isDone);
+        Assert.Null(found.error);
+        Assert.Equal("packaged\n", found.text);
+        Assert.NotNull(missing.error);
     }
 
     [Fact]

@@ -1,9 +1,13 @@
 /*
  * Stand-in of Unity's math types with Unity's semantics: Vector2/3 (== is approximate),
  * Quaternion (Euler in Z, X, Y order, degrees), Color, Rect, Bounds, Mathf (Unity's Clamp),
- * Random (int upper bound excluded, float inclusive), LayerMask, Ray.
+ * Random (int upper bound excluded, float inclusive), LayerMask (the project's layer names from
+ * Layers.xml beside the views), Ray.
  */
 using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 
 namespace UnityEngine
 {
@@ -313,9 +317,15 @@ namespace UnityEngine
 
         private static readonly string[] sBuiltin = { "Default", "TransparentFX", "Ignore Raycast", "", "Water" };
 
+        /// <summary>A built-in layer, else one the project names in its settings (Layers.xml beside the views).</summary>
         public static int NameToLayer(string layerName)
         {
-            return Array.IndexOf(sBuiltin, layerName) is int i && i >= 0 && layerName != "" ? i : -1;
+            if (Array.IndexOf(sBuiltin, layerName) is int i && i >= 0 && layerName != "") return i;
+            string file = Path.Combine(Engine.DataRoot ?? "", "Layers.xml");
+            if (!File.Exists(file)) return -1;
+            XElement layer = XDocument.Load(file).Root.Elements("Layer")
+                .FirstOrDefault(e => (string)e.Attribute("name") == layerName);
+            return layer == null ? -1 : (int)layer.Attribute("index");
         }
     }
 

@@ -51,6 +51,19 @@ public class FrameworkTests
     }
 
     [Fact]
+    public void UICameraShowsTheProjectsUILayerAloneAndTheMainCameraLeavesItOut()
+    {
+        Play.Fresh();
+        GameObject main = new GameObject("Main Camera");
+        main.tag = "MainCamera";
+        Camera mainCamera = main.AddComponent<Camera>();
+        EL_UIManager ui = new GameObject("UICamera").AddComponent<EL_UIManager>();
+        Assert.Equal(Game.LAYER_UI, ui.gameObject.layer);
+        Assert.Equal(1 << Game.LAYER_UI, ui.camera.cullingMask);
+        Assert.Equal(~(1 << Game.LAYER_UI), mainCamera.cullingMask);
+    }
+
+    [Fact]
     public void FixedStepClockCountsFramesNotRealTime()
     {
         EL.Time.Initialize(30);

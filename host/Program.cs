@@ -7,15 +7,21 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 
 public class Session
 {
     public const string FIRST_SCENE = "Title";
+
+    /// <summary>When set, wait lets the clock pass with the frames, as on a phone (the game times
+    /// some things by DateTime.Now); the program sets it, the tests leave it off.</summary>
+    public bool Paced;
 
     public static string FindDataRoot()
     {
@@ -49,7 +55,17 @@ public class Session
         switch (w[0])
         {
             case "frames": Engine.Frames(int.Parse(w[1])); return null;
-            case "wait": Engine.Seconds(float.Parse(w[1], CultureInfo.InvariantCulture)); return null;
+            case "wait":
+                float seconds = float.Parse(w[1], CultureInfo.InvariantCulture);
+                if (!Paced) { Engine.Seconds(seconds); return null; }
+                Stopwatch clock = Stopwatch.StartNew();
+                for (int i = 1; i <= (int)Math.Round(seconds * 30f); i++)
+                {
+                    Engine.Frame();
+                    TimeSpan due = TimeSpan.FromSeconds(i / 30.0);
+                    if (clock.Elapsed < due) Thread.Sleep(due - clock.Elapsed);
+                }
+                return null;
             case "tap":
                 if (!GuiDriver.Tap(rest)) return "no button " + rest;
                 Engine.Frame();
@@ -139,7 +155,7 @@ public static class Program
                 default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
             }
         }
-        Session session = new Session(prefs, settings);
+        Session session = new Session(prefs, settings) { Paced = true };
         Engine.Frame();
         string line;
         while ((line = Console.ReadLine()) != null)

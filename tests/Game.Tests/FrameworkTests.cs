@@ -41,7 +41,7 @@ public class FrameworkTests
     public void StreamingAssetsAreReadFromThePackage()
     {
         // The test views' folder stands for the app's package (Application.dataPath).
-        Engine.Start(Path.Combine(Play.Root, "tests", "Game.Tests", "Data"), Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N") + ".prefs"));
+        Play.Fresh(Path.Combine("tests", "Game.Tests", "Data"));
         WWW found = EL_StreamingAssets.Load("Note.txt");
         WWW missing = EL_StreamingAssets.Load("Missing.txt");
         Assert.True(found.isDone && missing.isDone);

@@ -6,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Starts the engine stand-in on the game's views with a fresh prefs file.</summary>
+/// <summary>Starts the engine stand-in on the game's views (or those under <c>dataRoot</c>) with a fresh prefs file.</summary>
 public static class Play
 {
     public static readonly string Root = FindRoot();
@@ -18,10 +18,10 @@ public static class Play
         return dir;
     }
 
-    public static string Fresh()
+    public static string Fresh(string dataRoot = "002_part")
     {
         string prefs = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".prefs");
-        Engine.Start(Path.Combine(Root, "002_part"), prefs);
+        Engine.Start(Path.Combine(Root, dataRoot), prefs);
         return prefs;
     }
 }

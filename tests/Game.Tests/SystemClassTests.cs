@@ -64,8 +64,7 @@ public class SystemClassTests
     [Fact]
     public void SceneSwitchesAtTheEndOfTheFrameAndBootsItsRootMenuBeforeItsObjectsStart()
     {
-        string prefs = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".prefs");
-        Engine.Start(Path.Combine(Play.Root, "tests", "Game.Tests", "Data"), prefs);
+        Play.Fresh(Path.Combine("tests", "Game.Tests", "Data"));
         Engine.LoadScene("First");
         Assert.Equal("First", SceneManager.GetLoadSceneName());
         Switcher switcher = GameObject.Find("FirstBoard").AddComponent<Switcher>();

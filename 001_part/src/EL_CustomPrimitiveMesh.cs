@@ -228,9 +228,9 @@ public class EL_CustomPrimitiveMesh : MonoBehaviour
             mMesh.uv = CutArray<Vector2>(mTextureCoords, mVertexCount);
             if (mIndexMode == IndexMode.LIST)
             {
-                // The vertex count is used directly in list mode, so a count that is not a
-                // multiple of 3 would need a whole number of triangles.
-                mMesh.triangles = CutArray<int>(mIndices, mVertexCount);
+                // In list mode only whole triangles are uploaded: vertices past the last multiple
+                // of 3 are left out.
+                mMesh.triangles = CutArray<int>(mIndices, mVertexCount - mVertexCount % 3);
             }
             else if (mIndexMode == IndexMode.STRIP)
             {

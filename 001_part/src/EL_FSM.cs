@@ -82,7 +82,7 @@ public class EL_FSM<T_ID, T_TYPE> where T_ID : IComparable
     ChangeState(T_ID iStateID)
     {
         //同じステートには戻さない
-        if ((mCurrentState != null) && (iStateID.CompareTo(mCurrentState.GetID()) == 0)) return;
+        if ((mCurrentState != null) && (iStateID.CompareTo(mCurrentState.GetID()) == 0)) { mRequestState = mCurrentState; return; }
 
         // The switch is deferred: Exit and Enter run at the next Update. An unknown ID throws
         // KeyNotFoundException.

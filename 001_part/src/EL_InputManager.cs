@@ -98,7 +98,7 @@ public class EL_InputManager : EL_Singleton<EL_InputManager>
         if (sIsTouch)
         {
             //指を置いた
-            if (!sPreviousIsTouch)
+            if (!sPreviousIsTouch || sPreviousTouch.phase == TouchPhase.Ended)
             {
                 sTouch.phase = TouchPhase.Began;
             }

@@ -73,6 +73,11 @@ public class EL_Window : MonoBehaviour
   
   public void Close( GameObject iResumeObject, bool iIsAnimation)
   {
+    if( IsControl() == false)
+    {
+      return;
+    }
+    
     mResumeObject = iResumeObject;
     Close( iIsAnimation);
   }

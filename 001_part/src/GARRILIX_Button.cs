@@ -32,7 +32,7 @@ public class GARRILIX_Button : GARRILIX_ButtonAction
 		if(collider == null){ return; }
 		collider.enabled = iEnable;
 	}
-	public bool IsControl(){return GetCollider().enabled;}
+	public bool IsControl(){return GetCollider() != null && GetCollider().enabled;}
 	
 	public void SetHide(bool iIsHide){mButton.Hide(iIsHide);}
 	public bool IsHidden(){return mButton.IsHidden();}

@@ -94,7 +94,7 @@ public class GARRILIX_Menu : GARRILIX_Controller {
 		}
 	}
 	public void BootChild(GARRILIX_Menu iMenu){
-		if(mChild != null){
+		if(mChild != null && mChild != iMenu){
 			// The old child is terminated with a null resume object, so none of its callbacks
 			// reach this menu.
 			mChild.Terminate((GameObject)null);

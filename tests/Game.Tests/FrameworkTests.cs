@@ -107,7 +107,13 @@ public class FrameworkTests
         Step();
         Step();
         Engine.Touch(new Vector2(1, 1), new Vector2(2, 2)); Step();
-        Assert.Equal(new[] { "Began 10", "Stationary 10", "Moved 30", "Stationary 30", "Ended 30", "none", "none" }, seen);
+        // A finger that comes down on the frame after the release frame begins a new touch.
+        Engine.Release(); Step(); Step();
+        Engine.Touch(new Vector2(50, 20)); Step();
+        Engine.Release(); Step(); Step();
+        Engine.Touch(new Vector2(60, 20)); Step();
+        Assert.Equal(new[] { "Began 10", "Stationary 10", "Moved 30", "Stationary 30", "Ended 30", "none", "none",
+            "none", "none", "Began 50", "Stationary 50", "Ended 50", "Began 60" }, seen);
     }
 
     [Fact]

@@ -172,6 +172,8 @@ public class Menu_SkillPowerUpDialog : GARRILIX_Menu
         	Player _player = Player.GetInstance();
         	// Spends the skill point at once; the completion dialog only reports it.
         	_player.UseSkillPoint( Skills.GetPlayerSkillIDBySkillName( this.mSkillName ) );
+        	// Off now, not only once the completion dialog comes in, so a second tap spends nothing.
+        	this.SetEnable( false );
         	
 			GUIManager.BootCommonDialog( this.gameObject , GameStrings.GetString(this.mIsUnlock ? "SkillUnlockComplete" : "SkillPowerUpComplete") ,
 									 new int[]{ 0 } );

@@ -109,7 +109,12 @@ public class Stamina : MonoBehaviour
 
         Set(lBefore + iStamina);
 
-        // Healing continues only while stamina is below the maximum.
+        // Healing continues only while stamina is below the maximum; healing that starts here
+        // counts from now, not from the last heal before stamina was full.
+        if (!sIsHealing && sStamina < GetCurrentMaxStamina())
+        {
+            sPreviousTime = System.DateTime.Now;
+        }
         sIsHealing = !(sStamina == GetCurrentMaxStamina());
 
         // Returns the change actually applied: with 8 of 10, Add(5) sets 10 and returns 2.

@@ -139,8 +139,11 @@ public class QuestMapTests : IDisposable
         Assert.False(Booted("Menu_QuestDialog"));
         s.Run("tap Quest_00/Icon");
         s.Run("frames 8");
+        // Full for an hour (the heal's time stamp aged): the points spent start their count now.
+        typeof(Stamina).GetField("sPreviousTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.Now.AddHours(-1));
         Assert.Null(s.Run("tap Start"));
         Assert.Equal("Puzzle", SceneManager.GetLoadSceneName());
+        s.Run("frames 2");
         Assert.Equal(8, Stamina.Get());
         Assert.Empty(Engine.Errors);
     }
@@ -239,6 +242,9 @@ public class QuestMapTests : IDisposable
         s.Run("tap Plus_00");
         s.Run("frames 8");
         Shows("PowerUpEffect: " + Str("SkillPowerupDialogFormat", GameStrings.GetString("SkillPowerupValue_Attack"), 30, 45));
+        // A second tap on the next frame spends nothing more.
+        s.Run("tap UpGrade");
+        s.Run("frames 1");
         s.Run("tap UpGrade");
         s.Run("frames 8");
         Shows(GameStrings.GetString("SkillPowerUpComplete"));

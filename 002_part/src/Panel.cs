@@ -455,9 +455,9 @@ public class Panel : MonoBehaviour {
         mPastContent = mPanelContent;
         mPanelContent = iPanelContent;
 
-        // The oncomplete callback is sent to the shrinking object, so the DestroyPastContentPanel
-        // below must also be reachable there for mIsChange to be cleared.
-        iTween.ScaleTo( mPastContent, iTween.Hash( "x", 0, "y", 0, "z", 0, "time", CHANGE_TIME, "oncomplete", "DestroyPastContentPanel" ) );
+        // The oncomplete callback is sent to this panel, whose DestroyPastContentPanel clears
+        // mIsChange.
+        iTween.ScaleTo( mPastContent, iTween.Hash( "x", 0, "y", 0, "z", 0, "time", CHANGE_TIME, "oncomplete", "DestroyPastContentPanel", "oncompletetarget", gameObject ) );
         iTween.ScaleTo( mPanelContent, iTween.Hash( "x" , 1, "y", 1, "z", 1, "time", CHANGE_TIME ) );
     }
 

@@ -548,6 +548,11 @@ public class BattleTests : IDisposable
         for (int x = 0; x < 8; x++) for (int y = 0; y < 8; y++) Lay(PanelType.COIN, x, y);
         ps.SkillActuate("Enemy_PanelChange", 5);
         Assert.InRange(Count(c => c.GetPanelType() != PanelType.COIN), 1, 7);
+        // The swap takes 0.4 s; then the panel can change again.
+        s.Run("frames 15");
+        Panel changed = Board.GetBoardPanels().First(c => c.GetPanelType() != PanelType.COIN);
+        Board.ChangePanelContentImmidiate(changed, PanelType.COIN);
+        Assert.Equal(PanelType.COIN, changed.GetPanelType());
         ps.SkillActuate("Enemy_TimeBomb", 1);
         Panel bomb = Board.GetBoardPanels().Single(c => c.IsTimeBomb());
         Assert.Equal(PanelType.TIMEBOMB, bomb.GetPanelType());

@@ -925,8 +925,8 @@ public class BoardController : MonoBehaviour
         if( iPanel == null ) { return; }
         Transform lPanelBigLight = iPanel.transform.FindChild( BigBackLight );
         
-        // When the light is requested and already present, nothing happens; any other call removes
-        // an existing light.
+        // When the light is requested and already present, nothing happens; a call with false
+        // removes an existing light.
         if( iEnable && lPanelBigLight == null )
         {
             lPanelBigLight = (Transform)Instantiate( this.PanelBackLightCommonBig );
@@ -936,7 +936,7 @@ public class BoardController : MonoBehaviour
             lPanelBigLight.localPosition = BigLightLocator;
             lPanelBigLight.localRotation = Quaternion.identity;
         }
-        else if( lPanelBigLight != null )
+        else if( !iEnable && lPanelBigLight != null )
         {
             Destroy( lPanelBigLight.gameObject );
         }

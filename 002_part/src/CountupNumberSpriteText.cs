@@ -61,6 +61,7 @@ public class CountupNumberSpriteText : UnityEngine.MonoBehaviour {
 	void OnCountupStartInner()
 	{
 		this.mIsCountup = true;
+		this.mIsDelayOut = false;
 		// 初期状態のアルファ値を 1 に
 		UnityEngine.Color dsptxtColor = this.mSpriteText.color;
 		dsptxtColor.a = 1.0f;

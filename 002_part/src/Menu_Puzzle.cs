@@ -388,9 +388,8 @@ public class Menu_Puzzle : GARRILIX_Menu
 			
 			TextManager.SetString("PlayerSPCurrent", mPlayerCurrentSp.ToString());
 			mPlayerSP.SetValue((float)mPlayerCurrentSp/(float)mPlayerMaxSp);
-			// The count-up starts from the new SP value and goes to the change reported by the
-			// puzzle system.
-			SPChange.FromToValue(mPlayerCurrentSp, mPuzzleSystem.GetPlayerSPChange());
+			// The count-up starts from zero and goes to the change reported by the puzzle system.
+			SPChange.FromToValue(0, mPuzzleSystem.GetPlayerSPChange());
 		}
 	}
 	

@@ -59,13 +59,12 @@ public class Menu_Result : GARRILIX_Menu
         TextManager.SetString("GetBasePrize", prize);
 
         int rate = (iIsWin == true) ? iQuest.GetPrizeMoneyCount() : 0;
-        // Rates are stored in hundredths, so 150 shows as "x1.50" but 105 shows as "x1.5" since
-        // the remainder is not padded.
-        string strRate = string.Format("x{0}.{1}", rate / 100, rate % 100);
+        // Rates are stored in hundredths, so 150 shows as "x1.50" and 105 as "x1.05".
+        string strRate = string.Format("x{0}.{1:00}", rate / 100, rate % 100);
         TextManager.SetString("GetCoinPanel", strRate);
 
         int limit = (iIsWin == true) ? iQuest.GetPrizeMoneyRateLimit() : 0;
-        string strLimit = string.Format("x{0}.{1}", limit / 100, limit % 100);
+        string strLimit = string.Format("x{0}.{1:00}", limit / 100, limit % 100);
         TextManager.SetString("GetCoinPanelLimit", strLimit);
 
         TextManager.SetString("GetPrize", "$" + (iIsWin == true ? iQuest.GetResultPrizeMoney().ToString() : "0"));

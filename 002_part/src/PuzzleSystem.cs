@@ -1225,7 +1225,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         // ベリーノート使用してたら
         if (sUseItemID != 0)
         {
-            Items.GetItem(3).SubHasCount();
+            Items.GetItem(sUseItemID).SubHasCount();
         }
 
         mDrafts = null;

@@ -554,7 +554,7 @@ public class PuzzleUserController : MonoBehaviour
 
 
             //2個前のパネルをつないでいたリストを削除して、二つをセパレートする。    
-			if (HAS_MINIMUM_CHAIN < i)
+			if (HAS_MINIMUM_CHAIN <= i)
 			{
                 mBoard.SeparatePanels(mChainPanel[i - 2], mChainPanel[i - 1]);
 				mChainPanel[i - 1] = null;
@@ -641,7 +641,7 @@ public class PuzzleUserController : MonoBehaviour
         {
             case PanelType.ATTACK:
                 {
-                    SoundPool.Play("PuzzleBall_Draft");
+                    SoundPool.Play("PuzzleBall_Attack");
                 }
                 break;
             case PanelType.COIN:
@@ -656,7 +656,7 @@ public class PuzzleUserController : MonoBehaviour
                 break;
             case PanelType.PRIZE:
                 {
-                    SoundPool.Play("PuzzleBall_Attack");
+                    SoundPool.Play("PuzzleBall_Draft");
                 }
                 break;
             case PanelType.SPCEICAL:

@@ -115,7 +115,7 @@ public class Menu_2DMapMain : GARRILIX_Menu
 
         // The arrow rotations set here match what OnScroll computes for the centered map position.
         RightArrowLocator.transform.localRotation = Quaternion.Euler(0, 0, 90);
-        LeftArrowLocator.transform.localRotation = Quaternion.Euler(90, 0, -90);
+        LeftArrowLocator.transform.localRotation = Quaternion.Euler(0, 0, -90);
 
         mIsQuestRegeneratedTutorial = false;
 

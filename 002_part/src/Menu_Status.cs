@@ -206,6 +206,7 @@ public class Menu_Status : GARRILIX_Menu
 		
 		else if ( _name.StartsWith( "Plus_" ) )
 		{
+		    this.mIsLvUpButtonPressedTutorial = true;
             _name = _name.Replace( "Plus_" , string.Empty );
             int _id = int.Parse( _name );
             string _skillName = Skills.GetPlayerSkillNameBySkillID( _id );

@@ -91,9 +91,9 @@ public class TutorialManagerTemplate : EL_Singleton<TutorialManagerTemplate>
 
 	private void Start()
 	{
-        // The boot flag is copied from the save data; when it is false the component disables
-        // itself and Update no longer runs.
-        mIsBoot = SaveLoadManager.IsTutorialFinish;
+        // The tutorial runs only while the save data says it is unfinished; otherwise the
+        // component disables itself and Update no longer runs.
+        mIsBoot = !SaveLoadManager.IsTutorialFinish;
 		if (!mIsBoot)
 		{
 			enabled = false;

@@ -115,8 +115,8 @@ public class BGM : EL_ObjectPool<BGM>
             return;
         }
 
-        // Each call instantiates a new clip object from Resources; the previous one is only
-        // stopped here, not removed.
+        // Each call instantiates a new clip object from Resources; the previous one is stopped
+        // and removed below.
         sCurrentBGMClip = null;
         string path = string.Format(RESOURCE_PATH_FORMAT, sSoundMap[iID].ObjectName);
         GameObject go = (GameObject)Resources.Load(path, typeof(GameObject));
@@ -134,6 +134,7 @@ public class BGM : EL_ObjectPool<BGM>
             {
                 sCurrentSoundSource.Stop();
             }
+            Destroy(sCurrentSoundSource.gameObject);
         }
 
         sCurrentSoundSource = sCurrentBGMClip.GetComponent<AudioSource>();
@@ -152,13 +153,13 @@ public class BGM : EL_ObjectPool<BGM>
             return;
         }
 
-        // While muted, volume changes are dropped rather than stored for later.
-        if (IsMute())
+        // While muted, or before any track has played, volume changes are dropped rather than
+        // stored for later.
+        if (IsMute() || sCurrentSoundSource == null)
         {
             return;
         }
 
-        // Throws if called before any track has played, since the source is still null.
         sCurrentSoundSource.volume = iVolume;
     }
 

@@ -96,12 +96,12 @@ public class GUIManager : EL_Singleton< GUIManager > {
 		return sMenuMap.ContainsKey(iName) == true	? (T_MENU)sMenuMap[iName]	: (T_MENU)null;
 	}
 	/// <summary>
-	/// A failed Load still adds a null entry under the name, so later GetMenu calls return null
-	/// without retrying the load.
+	/// A failed Load still adds a null entry under the name, so later GetMenu and PreLoadMenu calls
+	/// return null without retrying the load.
 	/// </summary>
 	public static T_MENU PreLoadMenu<T_MENU>(string iName) where T_MENU : GARRILIX_Menu {
 		T_MENU lMenu = GetMenu< T_MENU >(iName);
-		if(lMenu == null){
+		if(sMenuMap.ContainsKey(iName) == false){
 			lMenu = Load< T_MENU >(iName);
 			sMenuMap.Add(iName, lMenu);
 		}

@@ -81,4 +81,28 @@ public class SystemClassTests
         Assert.True(SceneStartProbe.MenuInAtStart);
         Assert.Empty(Engine.Errors);
     }
+
+    [Fact]
+    public void AMenuWithoutAPrefabStaysMissingWhenPreloadedAgain()
+    {
+        Play.Fresh(Path.Combine("tests", "Game.Tests", "Data"));
+        Engine.LoadScene("First");
+        Assert.Null(GUIManager.PreLoadMenu<GARRILIX_Menu>("Menu_Missing"));
+        Assert.Null(GUIManager.PreLoadMenu<GARRILIX_Menu>("Menu_Missing"));
+        Assert.False(GUIManager.BootMenu(null, "Menu_Missing"));
+    }
+
+    [Fact]
+    public void TheMusicVolumeSetBeforeAnyTrackIsLeftAlone()
+    {
+        Play.Fresh();
+        UnityEngine.Object.Instantiate(Resources.Load("Systems/BGM", typeof(Transform)));
+        Engine.Frame();
+        BGM.SetVolumeBGM(0.2f);
+        BGM.PlayBGM("Puzzle");
+        BGM.SetVolumeBGM(0.5f);
+        AudioSource music = BGM.sCurrentBGMClip.GetComponent<AudioSource>();
+        Assert.True(music.isPlaying);
+        Assert.Equal(0.5f, music.volume);
+    }
 }

@@ -95,8 +95,8 @@ public class Menu_FriendListSection : MonoBehaviour, GARRILIX_IController
             return;
         }
 
-        // Only one selection at a time: the lock stays until NO, a failed start, or
-        // ReleaseFriendSelectState.
+        // Only one selection at a time: the lock stays until NO, a request that cannot be queued or
+        // started, or ReleaseFriendSelectState.
         if (mIsSelected)
         {
             return;
@@ -172,6 +172,10 @@ public class Menu_FriendListSection : MonoBehaviour, GARRILIX_IController
                         mIsSelected = false;
                     }
                 }
+                else
+                {
+                    mIsSelected = false;
+                }
             }
             else if (mOperation == Menu_FriendRoot.Operation.VISIT)
             {
@@ -182,6 +186,10 @@ public class Menu_FriendListSection : MonoBehaviour, GARRILIX_IController
                     {
                         mIsSelected = false;
                     }
+                }
+                else
+                {
+                    mIsSelected = false;
                 }
             }
             else if (mOperation == Menu_FriendRoot.Operation.REQUEST)
@@ -194,6 +202,10 @@ public class Menu_FriendListSection : MonoBehaviour, GARRILIX_IController
                         mIsSelected = false;
                     }
                 }
+                else
+                {
+                    mIsSelected = false;
+                }
             }
             else if (mOperation == Menu_FriendRoot.Operation.APPROVE)
             {
@@ -204,6 +216,10 @@ public class Menu_FriendListSection : MonoBehaviour, GARRILIX_IController
                     {
                         mIsSelected = false;
                     }
+                }
+                else
+                {
+                    mIsSelected = false;
                 }
             }
         }

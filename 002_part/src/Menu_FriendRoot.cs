@@ -389,7 +389,9 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			mIsChainCommunication = false;
 			// 通知通信成功後にフレンドリストを取得
 			if (CommunicationManager.GetFriendList()) {
+				// The preload block below runs on the friend list's reply.
 				AsyncSafetyStartCommunication();
+				return;
 			} else {
 				// With no friend list request queued, the menu goes straight to REGISTERED, and
 				// the preload block below is skipped.

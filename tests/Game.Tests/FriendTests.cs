@@ -83,6 +83,12 @@ public class FriendTests : IDisposable
         foreach (string t in texts) Assert.Contains(t, screen);
     }
 
+    /// <summary>Keeps a request of its own in the manager's line every frame, as a busy line would.</summary>
+    private class BusyLine : MonoBehaviour
+    {
+        private void Update() { CommunicationManager.GetFriendList(); }
+    }
+
     private static void Misses(string text) { Assert.DoesNotContain(text, Session.Show()); }
 
     private static int Money() { return Player.GetInstance().GetMoney(); }
@@ -184,10 +190,22 @@ public class FriendTests : IDisposable
         string aCode = Registered(a, "Alice"), bCode = Registered(b, "Bob");
         Befriend(a, aCode, b, bCode);
         Hub();
+        // The list fetched after the notices is the one kept.
+        Assert.Equal(aCode, Assert.Single(GUIManager.GetMenu<Menu_FriendRoot>("Menu_FriendRoot").FriendListSection.GetStoredFriendList()).UserCode);
         Do("tap FriendList");
         Sees("Friends: Friends", "Information: Alice", "Current: 1", "Max: 80");
         Assert.Contains("TownButton", Session.Show());
         Misses("AcceptButton");
+
+        // A removal that cannot be sent while another request holds the line leaves the list usable.
+        GameObject busy = new GameObject("BusyLine");
+        busy.AddComponent<BusyLine>();
+        Do("tap DeleteButton", "tap Yes");
+        UnityEngine.Object.Destroy(busy);
+        Do("tap DeleteButton");
+        Sees(T("Menu_FriendSection_DissolveConfirm", "Alice"));
+        Do("tap Yes");
+        Sees(T("Communication_FriendList_RemoveSucceeded", "Alice"), "Current: 0");
     }
 
     [Fact]

@@ -48,16 +48,16 @@ public class iTweenCameraVibrate : MonoBehaviour
 		
 		this.mMoveVector	=	new Vector2( Random.Range(-1.0f,1.0f),Random.Range(-1.0f,1.0f) );
 		this.mMoveVector.Normalize();
-		// Each shake moves Px units in a random direction and then to the opposite point, and the
-		// position is restored at the end.
+		// Each shake moves Px units from the resting position in a random direction and then to the
+		// opposite point, and the position is restored at the end.
 		this.mMoveVector	=	this.mMoveVector * Px;
 
 		iTween.MoveTo	(
 							gameObject,
 							iTween.Hash
 							(
-								"x"	     , this.mMoveVector.x,
-								"y"		 , this.mMoveVector.y,
+								"x"	     , this.mDefaultPosition.x + this.mMoveVector.x,
+								"y"		 , this.mDefaultPosition.y + this.mMoveVector.y,
 								"time"	 , VibrateTime /2/VibrateCount,
 								"oncomplete"	, "ReverseAction"
 							)
@@ -71,8 +71,8 @@ public class iTweenCameraVibrate : MonoBehaviour
 							gameObject,
 							iTween.Hash
 							(
-								"x"	     , -this.mMoveVector.x,
-								"y"		 , -this.mMoveVector.y,
+								"x"	     , this.mDefaultPosition.x - this.mMoveVector.x,
+								"y"		 , this.mDefaultPosition.y - this.mMoveVector.y,
 								"time"	 , VibrateTime /2/VibrateCount,
 								"oncomplete"	, "Action"
 							)

@@ -25,8 +25,7 @@ public class iTween_3DMapSideMenuScroll : MonoBehaviour
 			return;
 		}
 		// Because this returns while a tween runs, the iTween.Stop branch in Action() is reached
-		// only when Action() is called directly. That parameterless Stop halts every tween in the
-		// scene.
+		// only when Action() is called directly. That Stop halts only this object's tween.
 		if( this.mIsMoving ){
 			return;
 		}
@@ -38,7 +37,7 @@ public class iTween_3DMapSideMenuScroll : MonoBehaviour
 	public void Action()
 	{
 		if( this.mIsMoving ){
-			iTween.Stop();
+			iTween.Stop(this.gameObject);
 		}
 
 		// Hashtable.Add throws on a duplicate key, so the reused table must be cleared before it

@@ -31,7 +31,7 @@ public class iTween_3DMapSlideButton : MonoBehaviour
 	public void Action()
 	{
 		if( this.mIsMoving ){
-			iTween.Stop();
+			iTween.Stop(this.gameObject);
 		}
 
 		this.table.Clear();

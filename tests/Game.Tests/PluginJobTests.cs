@@ -25,6 +25,43 @@ public class PluginJobTests
     }
 
     [Fact]
+    public void TheCameraShakesAroundWhereItStands()
+    {
+        Play.Fresh();
+        Vector3 rest = new Vector3(100, 50, -1000);
+        GameObject camera = new GameObject("Camera");
+        camera.transform.position = rest;
+        iTweenCameraVibrate vibrate = camera.AddComponent<iTweenCameraVibrate>();
+        vibrate.VibrateCount = 3;
+        vibrate.VibrateTime = 0.05f;
+        vibrate.Px = 6;
+        Engine.Frame();
+        vibrate.RootAction();
+        for (int i = 0; i < 8; i++)
+        {
+            Engine.Frame();
+            Assert.InRange(Vector3.Distance(camera.transform.position, rest), 0f, 6.01f);
+        }
+        Assert.Equal(0f, Vector3.Distance(camera.transform.position, rest), 3);
+    }
+
+    [Fact]
+    public void ASlideTurnedBackMidwayStopsOnlyItsOwnTween()
+    {
+        Play.Fresh();
+        GameObject other = new GameObject("Other");
+        iTween.MoveTo(other, iTween.Hash("x", 100f, "time", 1f, "easetype", iTween.EaseType.linear));
+        iTween_3DMapSlideButton button = new GameObject("Button").AddComponent<iTween_3DMapSlideButton>();
+        button.ButtonInOutSpeed = 300;
+        button.Action(true);
+        Engine.Frames(3);
+        button.Action(false);
+        Engine.Frames(60);
+        Assert.Equal(-145f, button.transform.localPosition.y, 3);
+        Assert.Equal(100f, other.transform.position.x, 3);
+    }
+
+    [Fact]
     public void JsonParametersGiveTypedValues()
     {
         EL_JSONParameters p = new EL_JSONParameters();

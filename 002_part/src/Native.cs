@@ -65,8 +65,7 @@ public class Native : EL_Singleton<Native>
 	
 	public static void SendMail(string iAddress, string iSubject, string iText)
 	{
-		AndroidJNI.CallVoidMethod(sReference_Activity, sFunction_SendMail,
-			MakeParams(iAddress, iSubject, iText));
+		CallVoidMethod(sFunction_SendMail, iAddress, iSubject, iText);
 	}
 
 	public static string GetApplicationURL()
@@ -83,8 +82,7 @@ public class Native : EL_Singleton<Native>
 	
 	public static void SetUsercodeClipboard(string iUsercode)
 	{
-		AndroidJNI.CallVoidMethod(sReference_Activity, sFunction_SetUsercodeClipboard,
-			MakeParams(iUsercode));
+		CallVoidMethod(sFunction_SetUsercodeClipboard, iUsercode);
 	}
 	
 	public static void SetAdmobVisibility(bool iVisibility)
@@ -103,8 +101,7 @@ public class Native : EL_Singleton<Native>
 		{
 			return;
 		}
-		AndroidJNI.CallVoidMethod(sReference_Activity, sFunction_GoogleAnalyticsEvent,
-			MakeParams(iCategory, iAction, iLabel, iValue));
+		CallVoidMethod(sFunction_GoogleAnalyticsEvent, iCategory, iAction, iLabel, iValue);
 	}
 
 	public static bool Facebook_IsLoggedIn()
@@ -141,8 +138,7 @@ public class Native : EL_Singleton<Native>
 			return;
 		}
 		sResponseObject = iResponseObject;
-		AndroidJNI.CallVoidMethod(sReference_Activity, sFunction_Facebook_WallPost,
-			MakeParams(iMessage, iImagePath));
+		CallVoidMethod(sFunction_Facebook_WallPost, iMessage, iImagePath);
 	}
 
 	void Facebook_Callback(string iParameter)
@@ -165,8 +161,7 @@ public class Native : EL_Singleton<Native>
 			return;
 		}
 		sResponseObject = iResponseObject;
-		AndroidJNI.CallVoidMethod(sReference_Activity, sFunction_Twitter_Tweets,
-			MakeParams(iMessage, iImagePath));
+		CallVoidMethod(sFunction_Twitter_Tweets, iMessage, iImagePath);
 	}
 
 	void Twitter_Callback(string iParameter)
@@ -182,14 +177,13 @@ public class Native : EL_Singleton<Native>
 	
 	public static void SendLine(string iMessage)
 	{
-		AndroidJNI.CallVoidMethod(sReference_Activity, sFunction_Line_SendButton,
-			MakeParams(iMessage));
+		CallVoidMethod(sFunction_Line_SendButton, iMessage);
 	}
 	
 	/// <summary>
 	/// Finds the activity class, keeps a global reference to its static sInstance so the reference
-	/// stays valid across JNI calls, and caches every method ID. The initialized flag is set only
-	/// after all the IDs are cached.
+	/// stays valid across JNI calls (releasing the one an earlier run kept), and caches every
+	/// method ID. The initialized flag is set only after all the IDs are cached.
 	/// </summary>
 	protected override void Initialize ()
 	{
@@ -212,6 +206,10 @@ public class Native : EL_Singleton<Native>
 		IntPtr sActivityId      = AndroidJNI.GetStaticFieldID(aClass, "sInstance",
 			JNISignature.Class(aClassName));
 		IntPtr aTemp = AndroidJNI.GetStaticObjectField(aClass, sActivityId);
+		if (!IntPtr.Zero.Equals(sReference_Activity))
+		{
+			AndroidJNI.DeleteGlobalRef(sReference_Activity);
+		}
 		sReference_Activity        = AndroidJNI.NewGlobalRef(aTemp);
 		
 		/// メソッドの取得
@@ -276,8 +274,24 @@ public class Native : EL_Singleton<Native>
 	}
 
     /// <summary>
+    /// Calls a void method of the activity with MakeParams' arguments, then deletes the Java strings
+    /// made for it: local references made outside a Java call are never freed on their own, and
+    /// their table is small.
+    /// </summary>
+    static void CallVoidMethod(IntPtr iMethod, params object[] iParams)
+    {
+        jvalue[] aParams = MakeParams(iParams);
+        AndroidJNI.CallVoidMethod(sReference_Activity, iMethod, aParams);
+        for (int i = 0; i < iParams.Length; ++i)
+        {
+            if (iParams[i] is string) { AndroidJNI.DeleteLocalRef(aParams[i].l); }
+        }
+    }
+
+    /// <summary>
     /// Boxes C# values into JNI arguments by their runtime type. Strings become new Java UTF
-    /// strings, and any other type must already be an IntPtr. A null element throws on GetType.
+    /// strings (local references, which CallVoidMethod deletes after the call), and any other type
+    /// must already be an IntPtr. A null element throws on GetType.
     /// </summary>
     static jvalue[] MakeParams(params object[] iParams)
     {

@@ -27,6 +27,8 @@ namespace UnityEngine
         public static void ExceptionClear() { }
         public static IntPtr NewStringUTF(string bytes) { return Phone.String(bytes); }
         public static IntPtr NewGlobalRef(IntPtr obj) { return obj; }
+        public static void DeleteGlobalRef(IntPtr obj) { }
+        public static void DeleteLocalRef(IntPtr obj) { }
         public static IntPtr GetStaticFieldID(IntPtr clazz, string name, string sig) { return Phone.Field(clazz, name, sig); }
         public static IntPtr GetStaticObjectField(IntPtr clazz, IntPtr fieldID) { return Phone.Instance(clazz, fieldID); }
         public static IntPtr GetMethodID(IntPtr clazz, string name, string sig) { return Phone.Method(clazz, name, sig); }

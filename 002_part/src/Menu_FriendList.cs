@@ -81,12 +81,13 @@ public class Menu_FriendList : Menu_CommunicationBase
     protected override void OnCommunicationFinish()
     {
         // On a failed request mState becomes NONE, so the switch below does nothing and only the
-        // failure dialog shows.
+        // failure dialog shows; a failed city load lets Visit be pressed again.
         if(CommunicationManager.GetError() != null)
         {
             string message = GameStrings.GetString("Communication_CommunicationFailed");
             GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
             mState = MenuFriendListState.NONE;
+            mCityLoadStarted = false;
         }
 
         switch (mState)
@@ -187,6 +188,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 else
                 {
                     GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                    mCityLoadStarted = false;
                 }
                 mState = MenuFriendListState.NONE;
                 break;
@@ -199,9 +201,9 @@ public class Menu_FriendList : Menu_CommunicationBase
                 else
                 {
                     GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                    mCityLoadStarted = false;
                 }
-                // mState stays VISIT_POPULARCITY and mCityLoadStarted stays set, so after a
-                // failure the popular city button stays ignored until the menu boots again.
+                mState = MenuFriendListState.NONE;
                 break;
         }
     }
@@ -341,13 +343,15 @@ public class Menu_FriendList : Menu_CommunicationBase
                     {
                         StartCommunication();
                     }
+                    else
+                    {
+                        mCityLoadStarted = false;
+                    }
                     break;
             }
         }
         else if (result == (int)GUIManager.DIALOG_BUTTON_NO && mState == MenuFriendListState.FRIEND_VISIT)
         {
-            // On YES, mCityLoadStarted stays set even if GetFriendCity returns false, so Visit
-            // stays locked.
             mCityLoadStarted = false;
         }
 

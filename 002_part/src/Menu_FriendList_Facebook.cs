@@ -155,9 +155,8 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
 
                 lFriendList    = CommunicationManager.GetFacebookFriends();
 
-                // Length is read before the null check below, so a null list throws here rather
-                // than falling to the empty branch.
-                this.TextManager.SetString("CurrentFriendCount", lFriendList.Length.ToString());
+                // A null list counts as none and falls to the empty branch below.
+                this.TextManager.SetString("CurrentFriendCount", (lFriendList == null ? 0 : lFriendList.Length).ToString());
 
                 if (
                     (lFriendList != null)

@@ -171,6 +171,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
             else
             {
                 this.mStep    = STEP_GET_FRIENDLIST_FAIL;
+                GUIManager.BootResultDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[]{ 0 });
                 return;
             }
         }
@@ -188,7 +189,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
             }
             else
             {
-                mStep = STEP_GET_FRIENDLIST_FAIL;
+                mStep = STEP_PRESENT_FRIEND_FAIL;
                 string message = GameStrings.GetString("Present_Send_Failed");
                 GUIManager.BootResultDialog(this.gameObject, message, new int[]{ 0 });
             }

@@ -132,6 +132,8 @@ public class Menu_RegistDialog  :   Menu_CommunicationBase
         {
             if (mKeyboard.done == true)
             {
+                // The final text is taken here, since no update may have copied it while typing.
+                mNicknameEdit = mKeyboard.text;
                 // 入力された値が適正かを判断する
                 int result = CommunicationManager.IsValidNickname(mNicknameEdit);
                 // An invalid entry is discarded and the previously accepted nickname stays in

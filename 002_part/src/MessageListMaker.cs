@@ -123,6 +123,7 @@ public class MessageListMaker : MonoBehaviour
 			Destroy(mListItems[i].gameObject);
 		}
 		mListItems = null;
+		mListItemCount = 0;
 	}
 	
 	void OnScroll(Vector2 iVelocity)

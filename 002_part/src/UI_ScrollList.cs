@@ -115,15 +115,15 @@ public class UI_ScrollList : UI_Scroll
     public void AddScrollIndex(int iValue)
     {
         mScrollIndex += iValue;
-        // With an empty list the upper bound is -1, and Mathf.Clamp then yields -1.
-        mScrollIndex = Mathf.Clamp(mScrollIndex, 0, GetItemCount() - 1);
+        // The upper bound is kept at 0 or more, so an empty list gives index 0, not -1.
+        mScrollIndex = Mathf.Clamp(mScrollIndex, 0, Mathf.Max(GetItemCount() - 1, 0));
     }
 
     //--------------------------------------------------------------------------------
     /** XNX */
     public void SetScrollIndex(int iIndex)
     {
-        mScrollIndex = Mathf.Clamp(iIndex, 0, GetItemCount() - 1);
+        mScrollIndex = Mathf.Clamp(iIndex, 0, Mathf.Max(GetItemCount() - 1, 0));
     }    
     
     //--------------------------------------------------------------------------------

@@ -293,6 +293,23 @@ public class CityTests : IDisposable
     }
 
     [Fact]
+    public void AnOwnedHelicopterTurnsHalfRoundAndFliesBack()
+    {
+        City("AIObjectUnlock_08", 1, "AIObjectHave_08", 1);
+        Transform heli = StageController.GetAIObjectRoot().GetComponentInChildren<AIObjectController>().transform;
+        Vector3 start = heli.localPosition;
+        for (int i = 0; i < 700; i++)
+        {
+            Vector3 before = heli.localPosition;
+            Engine.Frame();
+            // While it flies it heads exactly the other way.
+            if (heli.localPosition != before) Assert.Equal(180f, heli.localRotation.eulerAngles.y, 2);
+        }
+        Assert.Equal(start.z - 2f, heli.localPosition.z, 3);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void TheLoginBonusOfANewDayIsPaidOnce()
     {
         Session s = City("TimeStamp", DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture), "Continuance", 1);

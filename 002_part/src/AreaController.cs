@@ -141,28 +141,29 @@ public class AreaController : MonoBehaviour
             Debug.LogError("Area not setup yet.");
             return;
         }
-		// Stops at the first null slot or zero building ID, so buildings after a gap are not
-		// instantiated.
+		// Skips null slots and zero building IDs, so buildings after a gap are instantiated too.
 		for(int i = 0; i < mAreaBuildings.Length; i++) {
 			if(mAreaBuildings[i] == null || mAreaBuildings[i].mBuildingID == 0) {
-				return;
+				continue;
 			}
 			BuildingByData(i, mAreaBuildings[i]);	
 		}
 	}
 	
 	/// <summary>
-	/// Places one building per frame; unlike the synchronous version it does not stop at null
-	/// slots.
+	/// Places one building per frame; like the synchronous version it skips empty slots.
 	/// </summary>
 	public IEnumerator InstantiateAreaBuildingsAsync()
 	{
         if (!mIsSetup) {
             Debug.LogError("Area not setup yet.");
+            yield break;
         }
 		int index = 0;
 		while(index < mAreaBuildings.Length) {
-			BuildingByData(index, mAreaBuildings[index]);
+			if(mAreaBuildings[index] != null && mAreaBuildings[index].mBuildingID != 0) {
+				BuildingByData(index, mAreaBuildings[index]);
+			}
 			yield return null;
 			
 			index++;
@@ -736,6 +737,7 @@ void Update()
 		// Releases the held object so the next selection does not destroy the placed building.
 		mBuildingObject = null;
 		mHasBuilding = false;
+		mCurrentBuilding = null;
 		UpdateGroundChipCollider();
 	}
 	

@@ -264,6 +264,30 @@ public class CityTests : IDisposable
     }
 
     [Fact]
+    public void BuildingsPastARemovedOneStandWhenTheCityIsBuiltAgain()
+    {
+        Session s = City(Placed(0, 1, 2, 2, 0).Concat(Placed(1, 2, 6, 6, 0)).ToArray());
+        Do(s, "tap Button_Edit;frames 20");
+        Tap(s, CELL_2_2);
+        Do(s, "tap Button_Trash;frames 2;tap Button_Yes;frames 2;tap Back;frames 10");
+        SceneManager.LoadScene("Main");
+        s.Run("frames 10");
+        Assert.Null(Area0()[0]);
+        Assert.True(Area0()[1].mBuilding != null);
+        Assert.Same(Area0()[1], StageController.Get().GetAreaControllerByIndex(0).GetBuildingStateOnGrid(6, 6));
+
+        // Built one a frame, the same.
+        AreaController other = StageController.Get().GetAreaControllerByIndex(1);
+        BuildingState shop = new BuildingState(2, 0, 0, Direction.NORTH);
+        other.LoadAreaBuildingState(new BuildingState[] { null, shop });
+        other.StartCoroutine(other.InstantiateAreaBuildingsAsync());
+        s.Run("frames 3");
+        Assert.Same(shop, other.GetBuildingStateOnGrid(0, 0));
+        Assert.True(shop.mBuilding != null);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void AnOwnedCarDrivesTheRoads()
     {
         Session s = City("AIObjectUnlock_01", 1, "AIObjectHave_01", 1);
@@ -368,6 +392,8 @@ public class CityTests : IDisposable
         area.SetCursorAt(5, 5);
         area.PutCurrentBuilding(false);
         Assert.Same(Area0()[1], area.GetBuildingStateOnGrid(6, 7));
+        // Nothing is in hand once it is put down: the building at the cursor can be picked up.
+        Assert.Same(Area0()[1].mBuilding, area.GetBuildingOnCursor());
         Assert.Null(area.GetBuildingStateOnGrid(7, 7));
         area.SetSelectBuilding(1);
         area.SetCursorAt(6, 7);

@@ -110,6 +110,10 @@ public class DailyBonuses : EL_XMLImportSingleton<DailyBonuses>
         {
             s_IsReady = true;
 
+            // A missed day breaks the streak, which starts again at the first day.
+            if (diff > 1)
+                s_ContinuanceCount = 0;
+
             s_ContinuanceCount++;
 
             // Count is capped; once at MaxContinuanceCount every later day pays that same entry.

@@ -347,6 +347,13 @@ public class CityTests : IDisposable
         Assert.False(DailyBonuses.TryBootDailyBonus());
         Assert.Equal(50200, Money());
         Assert.Empty(Engine.Errors);
+
+        // Days missed: the streak starts again at the first day.
+        s = City("TimeStamp", DateTime.Now.AddDays(-3).ToString(CultureInfo.InvariantCulture), "Continuance", 3);
+        Assert.Contains("PrizeDisplayText: 100", Session.Show());
+        for (int i = 0; i < 4; i++) Do(s, "touch 240 400;release;frames 15");
+        Assert.Equal(50100, Money());
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

@@ -88,14 +88,17 @@ public class Menu_BuildingEdit_SubWindow : GARRILIX_Menu
                 Terminate();
                 return;
             case "Move":
+                mState = STATE_MOVE;
                 resourceString = GameStrings.GetString("Message_BuildingMoveConfirm");
                 lastMessage = string.Format( resourceString, BUILDING_MOVE_COST);
                 break;
             case "Trash":
+                mState = STATE_TRASH;
                 resourceString = GameStrings.GetString("Message_BuildingTrashConfirm");
                 lastMessage = string.Format( resourceString, BUILDING_TRASH_COST);
                 break;
             case "Growth":
+                mState = STATE_GROWTH;
                 resourceString = GameStrings.GetString("Message_BuildingTrash");
                 lastMessage = string.Format( resourceString, BUILDING_GROWTH_COST);
                 break;
@@ -114,20 +117,17 @@ public class Menu_BuildingEdit_SubWindow : GARRILIX_Menu
         // はい を押したら金が足りるかどうか判定
         if (selectedButton == 2)
         {
-            // Nothing in this class sets mState other than to STATE_NONE, so with that state the
-            // default case returns before any money check.
+            // Each action is checked against the fixed cost its message displayed.
             switch (mState)
             {
                 case STATE_TRASH:
-                    // Every action is checked against the full BulidPrice, not the fixed costs
-                    // displayed.
-                    mCost = mBuilding.BulidPrice;
+                    mCost = BUILDING_TRASH_COST;
                     break;
                 case STATE_MOVE:
-                    mCost = mBuilding.BulidPrice;
+                    mCost = BUILDING_MOVE_COST;
                     break;
                 case STATE_GROWTH:
-                    mCost = mBuilding.BulidPrice;
+                    mCost = BUILDING_GROWTH_COST;
                     break;
                 default:
                     return;
@@ -140,6 +140,10 @@ public class Menu_BuildingEdit_SubWindow : GARRILIX_Menu
                 mState = STATE_NONE;
                 return;
             }
+        }
+        else
+        {
+            mState = STATE_NONE;
         }
         Terminate();
         return;

@@ -427,6 +427,32 @@ public class CityTests : IDisposable
     }
 
     [Fact]
+    public void TheEditorsConfirmWindowChecksTheCostItShowsAndClosesOnYes()
+    {
+        Session s = City("Money", 600);
+        Menu_BuildingEdit_SubWindow window = GUIManager.PreLoadMenu<Menu_BuildingEdit_SubWindow>("Menu_BuildingEdit_SubWindow");
+        Menu_3DMapMain main = GUIManager.GetMenu<Menu_3DMapMain>("Menu_3DMapMain");
+        // The flower shop (800 coins to build) is removed for the 500 shown.
+        window.Setup(true, 2);
+        GUIManager.BootChildMenu(main, "Menu_BuildingEdit_SubWindow");
+        Do(s, "frames 10;tap Button_Trash;frames 10");
+        Assert.Contains(string.Format(GameStrings.GetString("Message_BuildingTrashConfirm"), 500), Session.Show());
+        Do(s, "tap Yes;frames 10");
+        Assert.False(Booted("Menu_BuildingEdit_SubWindow"));
+        Assert.Equal(Menu_BuildingEdit_SubWindow.STATE_TRASH, window.GetControlResult());
+
+        // The cottage (500 to build) is not moved for the 1500 shown.
+        window.Setup(true, 1);
+        GUIManager.BootChildMenu(main, "Menu_BuildingEdit_SubWindow");
+        Do(s, "frames 10;tap Button_Move;frames 10;tap Yes;frames 10");
+        Assert.Contains("Message: " + GameStrings.GetString("Message_NotEnoughMoney"), Session.Show());
+        Do(s, "tap OK;frames 10");
+        Assert.False(Booted("Menu_BuildingEdit_SubWindow"));
+        Assert.Equal(Menu_BuildingEdit_SubWindow.STATE_NONE, window.GetControlResult());
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void TheCityRoundTripsThroughItsJson()
     {
         City(Placed(0, 1, 2, 2, 0).Concat(Placed(1, 5, 6, 0, 0)).Concat(new object[] { "AreaUnlock_03", 1, "AIObjectHave_02", 2 }).ToArray());

@@ -430,12 +430,15 @@ public class StageController : MonoBehaviour {
     public void UpdateAIObjectStatus()
     {
         Transform lRoot = transform.FindChild("AIObjectRoot");
-        // Everything returned under the AIObjectRoot child is destroyed. Destroy takes effect at
+        // Everything below the AIObjectRoot child is destroyed. Destroy takes effect at
         // the end of the frame, so the regenerated objects briefly coexist with the old ones.
         Transform[] lAIObjects = lRoot.GetComponentsInChildren<Transform>();
         for (int i = 0; i < lAIObjects.Length; ++i)
         {
-            Destroy(lAIObjects[i].gameObject);
+            if (lAIObjects[i] != lRoot)
+            {
+                Destroy(lAIObjects[i].gameObject);
+            }
         }
 
         // 保有しているAIを生成
@@ -472,8 +475,14 @@ public class StageController : MonoBehaviour {
             AreaController[] lAreaControllers = GetAreaControllers();
             foreach (AreaController lAreaController in lAreaControllers)
             {
+                // Preset areas are not built, as in the player's own city.
+                if (lAreaController.transform.name.EndsWith("Preset"))
+                {
+                    continue;
+                }
+
                 // The area index comes from the child's name, so Area_04 reads slot 4 of the
-                // status array; every area child must follow that naming.
+                // status array; every other area child must follow that naming.
                 int lAreaID = int.Parse(lAreaController.name.Replace("Area_", string.Empty));
                 lAreaController.LoadAreaBuildingState(lStatus[lAreaID]);
                 lAreaController.InstantiateAreaBuildings();

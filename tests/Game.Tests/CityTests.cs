@@ -313,6 +313,12 @@ public class CityTests : IDisposable
                 foreach (int to in map[c].Where(t => t != from)) Assert.NotNull(iTweenPath.GetPath(point(from, "S") + "J" + c + point(to, "E")));
             }
         }
+
+        // Refreshed, the owned car is made again under the same root.
+        StageController.Get().UpdateAIObjectStatus();
+        s.Run("frames 2");
+        Assert.True(car == null);
+        Assert.NotNull(StageController.GetAIObjectRoot().GetComponentInChildren<AIObjectController>());
         Assert.Empty(Engine.Errors);
     }
 

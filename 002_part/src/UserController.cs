@@ -205,6 +205,11 @@ public class UserController : MonoBehaviour
 			}
 			else
 			{				
+                // A finger that moved was turning the camera, so its release is no tap.
+                if(iTouch.phase == TouchPhase.Moved)
+                {
+                    mIsCameraMove	=	true;
+                }
                 // Handles only a release with no camera movement while exactly one menu is open,
                 // so taps over other menus are ignored.
                 if( mIsCameraMove == false && iTouch.phase == TouchPhase.Ended && GUIManager.GetBootMenuCount() == 1)
@@ -223,16 +228,14 @@ public class UserController : MonoBehaviour
 							{
         						return;
 							}
-							// The flag is set before the later checks, so if the edit menu is open
-							// or the name fails to parse it stays set until a dialog result clears
-							// it.
-							this.mIsOpenDialog	=	true;
-							
 							Menu_BuildingEdit _edit	=	GUIManager.GetMenu<Menu_BuildingEdit>("Menu_BuildingEdit");
         					if( _edit != null && _edit.IsBoot() )       return; 
                 			
                             string HitName = RayResult.collider.name;
                             if( int.TryParse( HitName.Replace("AreaPurchaseWindow_", string.Empty), out mPurchaseID ) == false )   return;  
+
+							// Set only now that the dialog opens, so its result clears it.
+							this.mIsOpenDialog	=	true;
                     	  
 							// The window number is zero-based while area IDs start at 1; the
 							// unlock call below subtracts 1 again.

@@ -120,6 +120,9 @@ public class CityTests : IDisposable
         GameObject sign = GameObject.Find("AreaPurchaseWindow_4");
         Assert.True(sign.active);
         Assert.False(GameObject.Find("PurchaseDialogs").transform.Find("AreaPurchaseWindow_0").gameObject.active);
+        // A drag that ends over the sign moves the camera and opens nothing.
+        Do(s, "touch 240 300;frames 2;move 240 318;frames 2;release;frames 10");
+        Assert.DoesNotContain(string.Format(GameStrings.GetString("Message_ConfirmBuyArea"), 20000, "Station Square").Replace("\n", "\\n"), Session.Show());
         Tap(s, SIGN_4);
         Assert.Contains(string.Format(GameStrings.GetString("Message_ConfirmBuyArea"), 20000, "Station Square").Replace("\n", "\\n"), Session.Show());
         Do(s, "tap Yes;frames 20");

@@ -113,9 +113,9 @@ public class Areas : EL_XMLImportSingleton<Areas>
 		}
 		int index = 0;
 		for(int i = 0; i < AREA_COUNT; i++) {
-			// If several areas share the minimum, the last one wins; the result is an information
-			// ID starting at 1, and 0 means none.
-			if(GetAreaInformation(i + 1).UnlockNumber == minPrice) {
+			// If several locked areas share the minimum, the last one wins; the result is an
+			// information ID starting at 1, and 0 means none.
+			if(sLockStatus[i] == false && GetAreaInformation(i + 1).UnlockNumber == minPrice) {
 				index = i + 1;
 			}
 		}

@@ -155,11 +155,10 @@ public class CityData {
 			int j = 0;
 			for(j = 0; j < BUILDNG_MAX; ++j)
 			{
-				// Unlike Encode, a null slot stops reading the rest of that area, so later slots
-				// keep their old values.
+				// As in Encode, a null slot is skipped and the later slots are still read.
 				if(mBuildingStatus[i][j] == null)
 				{
-					break;
+					continue;
 				}
 
 				//ビルごとにセットする

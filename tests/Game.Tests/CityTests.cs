@@ -120,6 +120,9 @@ public class CityTests : IDisposable
         GameObject sign = GameObject.Find("AreaPurchaseWindow_4");
         Assert.True(sign.active);
         Assert.False(GameObject.Find("PurchaseDialogs").transform.Find("AreaPurchaseWindow_0").gameObject.active);
+        // A drag that ends over the sign moves the camera and opens nothing.
+        Do(s, "touch 240 300;frames 2;move 240 318;frames 2;release;frames 10");
+        Assert.DoesNotContain(string.Format(GameStrings.GetString("Message_ConfirmBuyArea"), 20000, "Station Square").Replace("\n", "\\n"), Session.Show());
         Tap(s, SIGN_4);
         Assert.Contains(string.Format(GameStrings.GetString("Message_ConfirmBuyArea"), 20000, "Station Square").Replace("\n", "\\n"), Session.Show());
         Do(s, "tap Yes;frames 20");
@@ -264,6 +267,30 @@ public class CityTests : IDisposable
     }
 
     [Fact]
+    public void BuildingsPastARemovedOneStandWhenTheCityIsBuiltAgain()
+    {
+        Session s = City(Placed(0, 1, 2, 2, 0).Concat(Placed(1, 2, 6, 6, 0)).ToArray());
+        Do(s, "tap Button_Edit;frames 20");
+        Tap(s, CELL_2_2);
+        Do(s, "tap Button_Trash;frames 2;tap Button_Yes;frames 2;tap Back;frames 10");
+        SceneManager.LoadScene("Main");
+        s.Run("frames 10");
+        Assert.Null(Area0()[0]);
+        Assert.True(Area0()[1].mBuilding != null);
+        Assert.Same(Area0()[1], StageController.Get().GetAreaControllerByIndex(0).GetBuildingStateOnGrid(6, 6));
+
+        // Built one a frame, the same.
+        AreaController other = StageController.Get().GetAreaControllerByIndex(1);
+        BuildingState shop = new BuildingState(2, 0, 0, Direction.NORTH);
+        other.LoadAreaBuildingState(new BuildingState[] { null, shop });
+        other.StartCoroutine(other.InstantiateAreaBuildingsAsync());
+        s.Run("frames 3");
+        Assert.Same(shop, other.GetBuildingStateOnGrid(0, 0));
+        Assert.True(shop.mBuilding != null);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void AnOwnedCarDrivesTheRoads()
     {
         Session s = City("AIObjectUnlock_01", 1, "AIObjectHave_01", 1);
@@ -289,6 +316,29 @@ public class CityTests : IDisposable
                 foreach (int to in map[c].Where(t => t != from)) Assert.NotNull(iTweenPath.GetPath(point(from, "S") + "J" + c + point(to, "E")));
             }
         }
+
+        // Refreshed, the owned car is made again under the same root.
+        StageController.Get().UpdateAIObjectStatus();
+        s.Run("frames 2");
+        Assert.True(car == null);
+        Assert.NotNull(StageController.GetAIObjectRoot().GetComponentInChildren<AIObjectController>());
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AnOwnedHelicopterTurnsHalfRoundAndFliesBack()
+    {
+        City("AIObjectUnlock_08", 1, "AIObjectHave_08", 1);
+        Transform heli = StageController.GetAIObjectRoot().GetComponentInChildren<AIObjectController>().transform;
+        Vector3 start = heli.localPosition;
+        for (int i = 0; i < 700; i++)
+        {
+            Vector3 before = heli.localPosition;
+            Engine.Frame();
+            // While it flies it heads exactly the other way.
+            if (heli.localPosition != before) Assert.Equal(180f, heli.localRotation.eulerAngles.y, 2);
+        }
+        Assert.Equal(start.z - 2f, heli.localPosition.z, 3);
         Assert.Empty(Engine.Errors);
     }
 
@@ -305,6 +355,13 @@ public class CityTests : IDisposable
         Assert.False(Booted("Menu_DailyBonus"));
         Assert.False(DailyBonuses.TryBootDailyBonus());
         Assert.Equal(50200, Money());
+        Assert.Empty(Engine.Errors);
+
+        // Days missed: the streak starts again at the first day.
+        s = City("TimeStamp", DateTime.Now.AddDays(-3).ToString(CultureInfo.InvariantCulture), "Continuance", 3);
+        Assert.Contains("PrizeDisplayText: 100", Session.Show());
+        for (int i = 0; i < 4; i++) Do(s, "touch 240 400;release;frames 15");
+        Assert.Equal(50100, Money());
         Assert.Empty(Engine.Errors);
     }
 
@@ -351,6 +408,8 @@ public class CityTests : IDisposable
         area.SetCursorAt(5, 5);
         area.PutCurrentBuilding(false);
         Assert.Same(Area0()[1], area.GetBuildingStateOnGrid(6, 7));
+        // Nothing is in hand once it is put down: the building at the cursor can be picked up.
+        Assert.Same(Area0()[1].mBuilding, area.GetBuildingOnCursor());
         Assert.Null(area.GetBuildingStateOnGrid(7, 7));
         area.SetSelectBuilding(1);
         area.SetCursorAt(6, 7);
@@ -373,6 +432,32 @@ public class CityTests : IDisposable
         Assert.Equal(1, Buildings.GetBuilding(3).GetDraftCount());
         Assert.Equal(50000, Money());
         Assert.Null(Area0()[0]);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheEditorsConfirmWindowChecksTheCostItShowsAndClosesOnYes()
+    {
+        Session s = City("Money", 600);
+        Menu_BuildingEdit_SubWindow window = GUIManager.PreLoadMenu<Menu_BuildingEdit_SubWindow>("Menu_BuildingEdit_SubWindow");
+        Menu_3DMapMain main = GUIManager.GetMenu<Menu_3DMapMain>("Menu_3DMapMain");
+        // The flower shop (800 coins to build) is removed for the 500 shown.
+        window.Setup(true, 2);
+        GUIManager.BootChildMenu(main, "Menu_BuildingEdit_SubWindow");
+        Do(s, "frames 10;tap Button_Trash;frames 10");
+        Assert.Contains(string.Format(GameStrings.GetString("Message_BuildingTrashConfirm"), 500), Session.Show());
+        Do(s, "tap Yes;frames 10");
+        Assert.False(Booted("Menu_BuildingEdit_SubWindow"));
+        Assert.Equal(Menu_BuildingEdit_SubWindow.STATE_TRASH, window.GetControlResult());
+
+        // The cottage (500 to build) is not moved for the 1500 shown.
+        window.Setup(true, 1);
+        GUIManager.BootChildMenu(main, "Menu_BuildingEdit_SubWindow");
+        Do(s, "frames 10;tap Button_Move;frames 10;tap Yes;frames 10");
+        Assert.Contains("Message: " + GameStrings.GetString("Message_NotEnoughMoney"), Session.Show());
+        Do(s, "tap OK;frames 10");
+        Assert.False(Booted("Menu_BuildingEdit_SubWindow"));
+        Assert.Equal(Menu_BuildingEdit_SubWindow.STATE_NONE, window.GetControlResult());
         Assert.Empty(Engine.Errors);
     }
 

@@ -308,7 +308,7 @@ public class AIObjectController : MonoBehaviour
 			Vector3 localPosition = mTransform.localPosition;
 			localPosition += HELICOPTER_FOWARD_PERFRAME * (mHelicopterReturn ? -1.0f: 1.0f);
 			mTransform.localPosition = localPosition;
-			if (mStateTimeCount < HELICOPTER_FOWARD_FRAME)
+			if (mStateTimeCount <= HELICOPTER_FOWARD_FRAME)
 			{
 				break;
 			}

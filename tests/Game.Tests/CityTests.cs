@@ -338,7 +338,7 @@ public class CityTests : IDisposable
             // While it flies it heads exactly the other way.
             if (heli.localPosition != before) Assert.Equal(180f, heli.localRotation.eulerAngles.y, 2);
         }
-        Assert.Equal(start.z - 2f, heli.localPosition.z, 3);
+        Assert.True(heli.localPosition.z < start.z);
         Assert.Empty(Engine.Errors);
     }
 

@@ -11,23 +11,23 @@ public class EL_Utility
   float
   RateMoveValue( float iCurrent, float iTarget, float iRate, float iMin)
   {
-    float	temp;
-    temp = iTarget - iCurrent;
+    float	difference;
+    difference = iTarget - iCurrent;
     
-    if( Mathf.Abs( temp) < iMin)
+    if( Mathf.Abs( difference) < iMin)
     {
       return iTarget;
     }
     
     float	power;
-    power	= temp * iRate;
-    float	temp2;
-    temp2 = Mathf.Abs( power);
+    power	= difference * iRate;
+    float	absPower;
+    absPower = Mathf.Abs( power);
     // For example, with current 8, target 10, rate 0.1 and min 0.5, the step of 0.2 is raised to
     // 0.5, giving 8.5.
-    if( temp2 > 0.0f && temp2 < iMin)
+    if( absPower > 0.0f && absPower < iMin)
     {
-      power = iMin * ( power / temp2);
+      power = iMin * ( power / absPower);
     }
     return iCurrent + power;
   }

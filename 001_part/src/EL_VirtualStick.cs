@@ -94,27 +94,27 @@ public class EL_VirtualStick : MonoBehaviour
           mValue -= mBasePoint;
         }
         
-        float	score;
-        score = MoveRadius - StickPlay;
+        float	range;
+        range = MoveRadius - StickPlay;
         float	moveDistance;
         // This applies a dead zone and a clamp. With MoveRadius 100 and StickPlay 10, a drag of 55
         // gives (55-10)/90 = 0.5. A drag within 10 gives 0, and a drag past 100 gives 1.
-        moveDistance = Mathf.Clamp( mValue.magnitude - StickPlay, 0f, score);
+        moveDistance = Mathf.Clamp( mValue.magnitude - StickPlay, 0f, range);
         float	rate;
-        rate = moveDistance / score;
+        rate = moveDistance / range;
         mValue.Normalize();
         mValue *= rate;
         
         mCursorPoint = mBasePoint + mValue * MoveRadius;
       }
       
-      Vector3	temp;
-      temp = Vector3.zero;
-      temp.x = mCursorPoint.x;
-      temp.y = mCursorPoint.y;
-      temp.z = -1f;
+      Vector3	position;
+      position = Vector3.zero;
+      position.x = mCursorPoint.x;
+      position.y = mCursorPoint.y;
+      position.z = -1f;
       
-      CursorPoint.position = temp;
+      CursorPoint.position = position;
       // Alpha rises by FadeSpeed per second up to 1 while active and falls back to 0 otherwise.
       // The colour is pushed to both sprites every frame.
       mColor.a = Mathf.Min( mColor.a + FadeSpeed * Time.deltaTime, 1f);

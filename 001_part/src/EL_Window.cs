@@ -213,15 +213,15 @@ public class EL_Window : MonoBehaviour
 	void
 	CheckAnimationName( ref string oName, AnimationState iTarget, string iSuffix)
 	{
-		string	temp;
-		temp = iTarget.name;
+		string	stateName;
+		stateName = iTarget.name;
 		// Names shorter than the suffix are skipped so that Substring never gets a negative start.
 		// For example, "DialogOpen" matches "Open".
-		if( temp.Length < iSuffix.Length)
+		if( stateName.Length < iSuffix.Length)
 		{
 			return;
 		}
-		if( temp.Substring( temp.Length - iSuffix.Length) != iSuffix)
+		if( stateName.Substring( stateName.Length - iSuffix.Length) != iSuffix)
 		{
 			return;
 		}

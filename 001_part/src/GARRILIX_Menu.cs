@@ -84,9 +84,8 @@ public class GARRILIX_Menu : GARRILIX_Controller {
 
 	
 	override public void OnButtonPressed(GARRILIX_ButtonAction iButton){
-		GARRILIX_ButtonAction.SystemType saType = iButton.Type;
 		// Only BACK is handled. Every other type is ignored at this level.
-		switch(saType){
+		switch(iButton.Type){
 
 			case GARRILIX_ButtonAction.SystemType.BACK:
 				OnBack();

@@ -68,8 +68,8 @@ public class GARRILIX_Dialog : GARRILIX_Menu {
 		for(int i = 0; i < Buttons.Length; i++){
 			bool tIsActive = false;
 			if(mButtons != null){
-			foreach(int num in mButtons){
-					if(num == i){
+			foreach(int tIndex in mButtons){
+					if(tIndex == i){
 						tIsActive = true;
 						break;
 					}

@@ -35,7 +35,7 @@ public class GARRILIX_ButtonAction : MonoBehaviour {
 	}
 
 	public void SetParameter<T_TYPE>(T_TYPE iParameter){
-		mParameter = (object) iParameter;
+		mParameter = iParameter;
 	}
 	
 

@@ -18,9 +18,9 @@ public class EL_ObjectPool<T_TYPE> : EL_Singleton<EL_ObjectPool<T_TYPE>>
 	
 	public static void Clear()
 	{
-		foreach (Transform component in sTransform) {
-			if (component.parent == sTransform) {
-				Destroy (component.gameObject);
+		foreach (Transform child in sTransform) {
+			if (child.parent == sTransform) {
+				Destroy (child.gameObject);
 			}
 		}
 	}

@@ -32,10 +32,10 @@ public class JNISignature {
 	/// "(ILjava/lang/String;)V".
 	/// </summary>
 	public static string Function(string iReturn, params string[] iArguments) {
-		string lArgus = string.Empty;
+		string lArguments = string.Empty;
 		for(int i=0; i<iArguments.Length ; i++){
-			lArgus += iArguments[i];
+			lArguments += iArguments[i];
 		}
-		return string.Format(FUNCTION, lArgus, iReturn);
+		return string.Format(FUNCTION, lArguments, iReturn);
 	}
 }

@@ -27,7 +27,7 @@ public class Systems : EL_Singleton<Systems>
     /// </summary>
     override protected void Initialize()
     {
-        Application.targetFrameRate = 30;
+        Application.targetFrameRate = Game.FPS;
 
         foreach (System lSystem in SystemList)
         {

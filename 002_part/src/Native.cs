@@ -203,14 +203,14 @@ public class Native : EL_Singleton<Native>
 		}
 		
 		/// Activityのインスタンスを記録しておく
-		IntPtr sActivityId      = AndroidJNI.GetStaticFieldID(aClass, "sInstance",
+		IntPtr aActivityId      = AndroidJNI.GetStaticFieldID(aClass, "sInstance",
 			JNISignature.Class(aClassName));
-		IntPtr aTemp = AndroidJNI.GetStaticObjectField(aClass, sActivityId);
+		IntPtr aActivity = AndroidJNI.GetStaticObjectField(aClass, aActivityId);
 		if (!IntPtr.Zero.Equals(sReference_Activity))
 		{
 			AndroidJNI.DeleteGlobalRef(sReference_Activity);
 		}
-		sReference_Activity        = AndroidJNI.NewGlobalRef(aTemp);
+		sReference_Activity        = AndroidJNI.NewGlobalRef(aActivity);
 		
 		/// メソッドの取得
 		sFunction_CreateUUID = AndroidJNI.GetMethodID(aClass, "CreateUUID",

@@ -70,9 +70,7 @@ public class Native : EL_Singleton<Native>
 
 	public static string GetApplicationURL()
 	{
-		string aURL = null;
-		aURL = AndroidJNI.CallStringMethod(sReference_Activity, sFunction_GetApplicationURL, NO_PARAMS);
-		return aURL;
+		return AndroidJNI.CallStringMethod(sReference_Activity, sFunction_GetApplicationURL, NO_PARAMS);
 	}
 	
 	public static void LoadMarketURL()
@@ -106,9 +104,7 @@ public class Native : EL_Singleton<Native>
 
 	public static bool Facebook_IsLoggedIn()
 	{
-		bool aIsLoggedIn = false;
-		aIsLoggedIn = AndroidJNI.CallBooleanMethod(sReference_Activity, sFunction_Facebook_IsLoggedIn, NO_PARAMS);
-		return aIsLoggedIn;
+		return AndroidJNI.CallBooleanMethod(sReference_Activity, sFunction_Facebook_IsLoggedIn, NO_PARAMS);
 	}
 
 	public static void Facebook_GetUser(GameObject iResponseObject)

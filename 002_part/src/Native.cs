@@ -306,7 +306,7 @@ public class Native : EL_Singleton<Native>
             else if (aType == typeof(long)) { aParam.j = (long)aObject; }
             else if (aType == typeof(float)) { aParam.f = (float)aObject; }
             else if (aType == typeof(double)) { aParam.d = (double)aObject; }
-            else if (aType == typeof(string)) { aParam.l = (System.IntPtr)AndroidJNI.NewStringUTF((string)aObject); }
+            else if (aType == typeof(string)) { aParam.l = AndroidJNI.NewStringUTF((string)aObject); }
             else { aParam.l = (System.IntPtr)aObject; }
 
             aParams[i] = aParam;

@@ -22,7 +22,7 @@ public class Menu_Pause : GARRILIX_Menu
 			Terminate();
 			break;
 		case "Button_QuitGame":
-			GUIManager.BootCommonDialog( gameObject, GameStrings.GetString( "MessageConfirm_Surrender" ), new int[] { 2, 3 } );
+			GUIManager.BootCommonDialog( gameObject, GameStrings.GetString( "MessageConfirm_Surrender" ), new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO } );
 			break;
 		default:
 			break;
@@ -52,7 +52,7 @@ public class Menu_Pause : GARRILIX_Menu
 
 	private void OnDialogFinish( GARRILIX_Dialog iDialog )
 	{
-		if( iDialog.GetResult() == 2 )
+		if( iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES )
 		{
 			// The puzzle is ended before the scene load, and Terminate runs last so that puzzle
 			// input is re-enabled.

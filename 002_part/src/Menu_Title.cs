@@ -48,7 +48,7 @@ public class Menu_Title : GARRILIX_Menu
         
         if ( iButton.name == "Facebook" )
         {
-            GUIManager.BootCommonDialog( this.gameObject , GameStrings.GetString( "Facebook_TitleLinkCheckConfirm" ) , new int[]{ 2 , 3 } );
+            GUIManager.BootCommonDialog( this.gameObject , GameStrings.GetString( "Facebook_TitleLinkCheckConfirm" ) , new int[]{ GUIManager.DIALOG_BUTTON_YES , GUIManager.DIALOG_BUTTON_NO } );
             // Blocks further input until the dialog result or the link callback settles.
             this.mIsFacebookLinking = true;
         }
@@ -64,14 +64,14 @@ public class Menu_Title : GARRILIX_Menu
     
     private void OnDialogFinish( GARRILIX_Dialog iDialog )
     {
-        if ( iDialog.GetResult() == 2 )
+        if ( iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES )
         {
             Native.Facebook_GetUser( this.gameObject );
         }
         
-        else if ( iDialog.GetResult() == 0 || iDialog.GetResult() == 3 )
+        else if ( iDialog.GetResult() == GUIManager.DIALOG_BUTTON_OK || iDialog.GetResult() == GUIManager.DIALOG_BUTTON_NO )
         {
-            // OK and No unblock input; after result 2 the flag stays set while the Facebook
+            // OK and No unblock input; after Yes the flag stays set while the Facebook
             // request runs, and the callback does not clear it.
             this.mIsFacebookLinking = false;
         }
@@ -90,7 +90,7 @@ public class Menu_Title : GARRILIX_Menu
             {
                 SaveLoadManager.FacebookLinked();
                 
-                GUIManager.BootCommonDialog( this.gameObject , GameStrings.GetString( "Facebook_TitleLinkSuccess" ) , new int[]{ 0 } );
+                GUIManager.BootCommonDialog( this.gameObject , GameStrings.GetString( "Facebook_TitleLinkSuccess" ) , new int[]{ GUIManager.DIALOG_BUTTON_OK } );
                 this.FacebookButton.SetActiveRecursively( false );   
             }
             
@@ -98,14 +98,14 @@ public class Menu_Title : GARRILIX_Menu
             else
             {
                 string _message = GameStrings.GetString( "Communication_FriendList_Facebook_FacebookError" );
-                GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ 0 } );
+                GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ GUIManager.DIALOG_BUTTON_OK } );
             }
         }
         
         else
         {
             string _message = GameStrings.GetString( "Communication_FriendList_Facebook_FacebookError" );
-            GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ 0 } );
+            GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ GUIManager.DIALOG_BUTTON_OK } );
         }
     }
     

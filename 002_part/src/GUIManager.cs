@@ -93,7 +93,7 @@ public class GUIManager : EL_Singleton< GUIManager > {
 		}
 	}
 	public static T_MENU GetMenu<T_MENU>(string iName) where T_MENU : GARRILIX_Menu {
-		return sMenuMap.ContainsKey(iName) == true	? (T_MENU)sMenuMap[iName]	: (T_MENU)null;
+		return sMenuMap.ContainsKey(iName) == true	? (T_MENU)sMenuMap[iName]	: null;
 	}
 	/// <summary>
 	/// A failed Load still adds a null entry under the name, so later GetMenu and PreLoadMenu calls
@@ -229,7 +229,7 @@ public class GUIManager : EL_Singleton< GUIManager > {
 		Transform lMenu = Resources.Load(lPath, typeof(Transform)) as Transform;
 		
 		if(lMenu == null){
-			return (T_TYPE)null;
+			return null;
 		}
 		
 		// Parent is set before local position, rotation and scale, so those values stay relative

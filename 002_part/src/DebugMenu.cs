@@ -66,9 +66,9 @@ public class DebugMenu : GARRILIX_Menu
 		{
 			building.SetUnlocked(iUnlock);
 		}
-		foreach (AIObject building in AIObjects.GetAIObjects())
+		foreach (AIObject aiObject in AIObjects.GetAIObjects())
 		{
-			building.SetUnlocked(iUnlock);
+			aiObject.SetUnlocked(iUnlock);
 		}
 	}
 

@@ -70,9 +70,7 @@ public class Native : EL_Singleton<Native>
 
 	public static string GetApplicationURL()
 	{
-		string aURL = null;
-		aURL = AndroidJNI.CallStringMethod(sReference_Activity, sFunction_GetApplicationURL, NO_PARAMS);
-		return aURL;
+		return AndroidJNI.CallStringMethod(sReference_Activity, sFunction_GetApplicationURL, NO_PARAMS);
 	}
 	
 	public static void LoadMarketURL()
@@ -106,9 +104,7 @@ public class Native : EL_Singleton<Native>
 
 	public static bool Facebook_IsLoggedIn()
 	{
-		bool aIsLoggedIn = false;
-		aIsLoggedIn = AndroidJNI.CallBooleanMethod(sReference_Activity, sFunction_Facebook_IsLoggedIn, NO_PARAMS);
-		return aIsLoggedIn;
+		return AndroidJNI.CallBooleanMethod(sReference_Activity, sFunction_Facebook_IsLoggedIn, NO_PARAMS);
 	}
 
 	public static void Facebook_GetUser(GameObject iResponseObject)
@@ -203,14 +199,14 @@ public class Native : EL_Singleton<Native>
 		}
 		
 		/// Activityのインスタンスを記録しておく
-		IntPtr sActivityId      = AndroidJNI.GetStaticFieldID(aClass, "sInstance",
+		IntPtr aActivityId      = AndroidJNI.GetStaticFieldID(aClass, "sInstance",
 			JNISignature.Class(aClassName));
-		IntPtr aTemp = AndroidJNI.GetStaticObjectField(aClass, sActivityId);
+		IntPtr aActivity = AndroidJNI.GetStaticObjectField(aClass, aActivityId);
 		if (!IntPtr.Zero.Equals(sReference_Activity))
 		{
 			AndroidJNI.DeleteGlobalRef(sReference_Activity);
 		}
-		sReference_Activity        = AndroidJNI.NewGlobalRef(aTemp);
+		sReference_Activity        = AndroidJNI.NewGlobalRef(aActivity);
 		
 		/// メソッドの取得
 		sFunction_CreateUUID = AndroidJNI.GetMethodID(aClass, "CreateUUID",
@@ -310,7 +306,7 @@ public class Native : EL_Singleton<Native>
             else if (aType == typeof(long)) { aParam.j = (long)aObject; }
             else if (aType == typeof(float)) { aParam.f = (float)aObject; }
             else if (aType == typeof(double)) { aParam.d = (double)aObject; }
-            else if (aType == typeof(string)) { aParam.l = (System.IntPtr)AndroidJNI.NewStringUTF((string)aObject); }
+            else if (aType == typeof(string)) { aParam.l = AndroidJNI.NewStringUTF((string)aObject); }
             else { aParam.l = (System.IntPtr)aObject; }
 
             aParams[i] = aParam;

@@ -207,9 +207,9 @@ public class Menu_Help : GARRILIX_Menu
             {
                 // A positive x velocity (finger moving right) goes back one page; a negative one
                 // goes forward.
-                bool iReverse = (LimitPageScrollDiv < iVelocity.x);
+                bool reverse = (LimitPageScrollDiv < iVelocity.x);
 
-                FlickHelpNodes(mCurrentNode, mCurrentNodePage, iReverse);
+                FlickHelpNodes(mCurrentNode, mCurrentNodePage, reverse);
 
                 // 連続でフリックされると、ノードの移動が安定しないため、スクロールを一度止める
                 Scroll.Stop();

@@ -69,7 +69,7 @@ public class Menu_FriendCity : Menu_CommunicationBase
         // per save rather than on every boot.
         if (!SaveLoadManager.IsFriendCityFirstVisit)
         {
-            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("TryEliminateLecklessDrivers"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("TryEliminateLecklessDrivers"), new int[] { GUIManager.DIALOG_BUTTON_OK });
             SaveLoadManager.FirstVisitFriendCity();
         }
     }
@@ -116,7 +116,7 @@ public class Menu_FriendCity : Menu_CommunicationBase
         {
             string message = GameStrings.GetString("FriendCityExit");
             message = string.Format(message, mMayorName);
-            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
             mIsSendActivity = true;
         }
         else if(CommunicationManager.AddActivity(mVisitCityUserCode, mCrashCount))
@@ -125,7 +125,7 @@ public class Menu_FriendCity : Menu_CommunicationBase
         }
         else
         {
-            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("FriendCityRewardFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("FriendCityRewardFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
             mIsCommunicationFail = true;
         }
     }
@@ -156,12 +156,12 @@ public class Menu_FriendCity : Menu_CommunicationBase
                 message = string.Format(message, mMayorName);
             }
 
-            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
             mIsSendActivity = true;
         }
         else
         {
-            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("FriendCityRewardFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("FriendCityRewardFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
             mIsCommunicationFail = true;
         }
     }

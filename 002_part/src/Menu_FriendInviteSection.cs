@@ -90,7 +90,7 @@ public class Menu_FriendInviteSection : MonoBehaviour, GARRILIX_IController
                 if (!mFacebookQuestion)
                 {
                     mFacebookQuestion = true;
-                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Facebook_InviteQuestion"), new int[] { (int)GUIManager.DIALOG_BUTTON_YES, (int)GUIManager.DIALOG_BUTTON_NO });
+                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Facebook_InviteQuestion"), new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
                 }
                 break;
             case "Mail":
@@ -113,7 +113,7 @@ public class Menu_FriendInviteSection : MonoBehaviour, GARRILIX_IController
             case "UserNameWindow":
                 Native.SetUsercodeClipboard(CommunicationManager.GetUserCode());
                 GUIManager.BootCommonDialog(gameObject, string.Format(GameStrings.GetString("UsercodeCopyed"), CommunicationManager.GetUserCode()),
-                    new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                    new int[] { GUIManager.DIALOG_BUTTON_OK });
                 break;
         }
     }
@@ -126,7 +126,7 @@ public class Menu_FriendInviteSection : MonoBehaviour, GARRILIX_IController
     {
         string key = string.Format("Facebook_Invite_{0}", iParameter);
         string message = GameStrings.GetString(key);
-        GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+        GUIManager.BootCommonDialog(gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 
         mFacebookQuestion = false;
     }
@@ -139,7 +139,7 @@ public class Menu_FriendInviteSection : MonoBehaviour, GARRILIX_IController
         // does not post a second time.
         if (mFacebookQuestion)
         {
-            if (iDialog.GetResult() == (int)GUIManager.DIALOG_BUTTON_YES)
+            if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
             {
                 string message = string.Format(GameStrings.GetString("InviteMessage"), CommunicationManager.GetUserCode());
                 Native.Facebook_WallPost(gameObject, message, string.Empty);

@@ -61,7 +61,7 @@ public class Menu_FriendList : Menu_CommunicationBase
         if (!CommunicationManager.IsInitialize())
         {
             string message = GameStrings.GetString("Communication_InitializeFailed");
-            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK});
+            GUIManager.BootCommonDialog(gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK});
         }
         else if (CommunicationManager.GetFriendList())
         {
@@ -85,7 +85,7 @@ public class Menu_FriendList : Menu_CommunicationBase
         if(CommunicationManager.GetError() != null)
         {
             string message = GameStrings.GetString("Communication_CommunicationFailed");
-            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
             mState = MenuFriendListState.NONE;
             mCityLoadStarted = false;
         }
@@ -159,7 +159,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 }
                 message_approve = string.Format(message_approve, mTargetFriend.FriendName);
 
-                GUIManager.BootCommonDialog(gameObject, message_approve, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                GUIManager.BootCommonDialog(gameObject, message_approve, new int[] { GUIManager.DIALOG_BUTTON_OK });
                 mState = MenuFriendListState.NONE;
                 break;
             case MenuFriendListState.FRIEND_REMOVE:
@@ -172,7 +172,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 }
                 message_remove = string.Format(message_remove, mTargetFriend.FriendName);
 
-                GUIManager.BootCommonDialog(gameObject, message_remove, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                GUIManager.BootCommonDialog(gameObject, message_remove, new int[] { GUIManager.DIALOG_BUTTON_OK });
                 mState = MenuFriendListState.NONE;
                 break;
             case MenuFriendListState.FRIEND_VISIT:
@@ -187,7 +187,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 }
                 else
                 {
-                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
                     mCityLoadStarted = false;
                 }
                 mState = MenuFriendListState.NONE;
@@ -200,7 +200,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 }
                 else
                 {
-                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
                     mCityLoadStarted = false;
                 }
                 mState = MenuFriendListState.NONE;
@@ -313,7 +313,7 @@ public class Menu_FriendList : Menu_CommunicationBase
 
             if (message != null)
             {
-                GUIManager.BootCommonDialog(gameObject, string.Format(message, mTargetFriend.FriendName), new int[] { (int)GUIManager.DIALOG_BUTTON_YES, (int)GUIManager.DIALOG_BUTTON_NO });
+                GUIManager.BootCommonDialog(gameObject, string.Format(message, mTargetFriend.FriendName), new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
             }
         }
     }
@@ -322,7 +322,7 @@ public class Menu_FriendList : Menu_CommunicationBase
     {
         int result = iDialog.GetResult();
 
-        if (result == (int)GUIManager.DIALOG_BUTTON_YES)
+        if (result == GUIManager.DIALOG_BUTTON_YES)
         {
             switch (mState)
             {
@@ -350,7 +350,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                     break;
             }
         }
-        else if (result == (int)GUIManager.DIALOG_BUTTON_NO && mState == MenuFriendListState.FRIEND_VISIT)
+        else if (result == GUIManager.DIALOG_BUTTON_NO && mState == MenuFriendListState.FRIEND_VISIT)
         {
             mCityLoadStarted = false;
         }

@@ -150,12 +150,12 @@ public class Menu_FriendListSection : MonoBehaviour, GARRILIX_IController
             mOperation = Menu_FriendRoot.Operation.REQUEST;
             dialogText = string.Format(GameStrings.GetString("Communication_FriendRequest_Question"), friendName);
         }
-        GUIManager.BootCommonDialog(gameObject, dialogText, new int[] { (int)GUIManager.DIALOG_BUTTON_YES, (int)GUIManager.DIALOG_BUTTON_NO });
+        GUIManager.BootCommonDialog(gameObject, dialogText, new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
     }
 
     private void OnDialogFinish(GARRILIX_Dialog iDialog)
     {
-        if (iDialog.GetResult() == (int)GUIManager.DIALOG_BUTTON_YES)
+        if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
         {
             Menu_FriendRoot menuRoot = GUIManager.GetMenu<Menu_FriendRoot>("Menu_FriendRoot");
             

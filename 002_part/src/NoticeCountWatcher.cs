@@ -148,7 +148,7 @@ public class NoticeCountWatcher : MonoBehaviour
                     break;
             }
                 
-            GUIManager.BootCommonDialog(this.gameObject, aText, (int)GUIManager.DIALOG_BUTTON_OK);
+            GUIManager.BootCommonDialog(this.gameObject, aText, GUIManager.DIALOG_BUTTON_OK);
             mIsDialogBooted = true;
         }
         /// ===========================================================

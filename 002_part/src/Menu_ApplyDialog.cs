@@ -48,7 +48,7 @@ public class Menu_ApplyDialog : Menu_CommunicationBase
             // An empty or malformed code never reaches the server.
             if (CommunicationManager.IsValidUserCode(mUserCode) != 0)
             {
-                GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_InvalidUserCode"), new int[] { 0 });
+                GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_InvalidUserCode"), new int[] { GUIManager.DIALOG_BUTTON_OK });
             }
             else if (CommunicationManager.RequestFriend(mUserCode))
             {
@@ -103,7 +103,7 @@ public class Menu_ApplyDialog : Menu_CommunicationBase
                 break;
             }
         }
-        GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+        GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
     }
 
     private void OnDialogFinish(GARRILIX_Dialog iDialog)
@@ -142,15 +142,15 @@ public class Menu_ApplyDialog : Menu_CommunicationBase
 
                 if (result == 1)
                 {
-                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_InvalidUserCode"), new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_InvalidUserCode"), new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
                 else if (result == 2)
                 {
-                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_RegisterUser_NicknameInvalidCharacter"), new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_RegisterUser_NicknameInvalidCharacter"), new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
                 else if (result == 3)
                 {
-                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_RegisterUser_NicknameOverCount"), new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_RegisterUser_NicknameOverCount"), new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
             }
             else

@@ -115,7 +115,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                 this.mSelectFriend = lFriend;
 
                 lMessage    = string.Format(GameStrings.GetString("Communication_FriendRequest_Question"),lFriend.FriendName);
-                GUIManager.BootCommonDialog(base.gameObject,lMessage,new int[]{ 2, 3 });
+                GUIManager.BootCommonDialog(base.gameObject,lMessage,new int[]{ GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
             }
         }
         else
@@ -140,7 +140,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
             {
                 // エラーダイアログ表示
                 string lMessage = GameStrings.GetString("Communication_FriendList_Facebook_FacebookError");
-                GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ 0 });
+                GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ GUIManager.DIALOG_BUTTON_OK });
 
                 // STEP_NONE makes OnDialogFinish close the screen when the error dialog is
                 // dismissed.
@@ -175,7 +175,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
             {
                 // エラーダイアログ表示
                 string lMessage = GameStrings.GetString("Communication_FriendList_Facebook_FacebookError");
-                GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ 0 });
+                GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ GUIManager.DIALOG_BUTTON_OK });
 
                 this.mStep    = STEP_NONE;
             }
@@ -239,7 +239,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                 break;
             }
 
-            GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ 0 });
+            GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ GUIManager.DIALOG_BUTTON_OK });
 
             // Only a successful request marks the friend as REQUESTING; every other result leaves
             // its state alone.
@@ -289,7 +289,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                     GUIManager.BootCommonDialog(
                         base.gameObject,
                         lMessage,
-                        new int[]{ 0 });
+                        new int[]{ GUIManager.DIALOG_BUTTON_OK });
                 }
             }
             else
@@ -302,7 +302,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                 GUIManager.BootCommonDialog(
                     base.gameObject,
                     lMessage,
-                    new int[]{ 0 });
+                    new int[]{ GUIManager.DIALOG_BUTTON_OK });
             }
         }
         else if (this.mStep == STEP_FACEBOOK_GET_FRIENDS)
@@ -349,7 +349,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                         GUIManager.BootCommonDialog(
                             base.gameObject,
                             lMessage,
-                            new int[]{ 0 });
+                            new int[]{ GUIManager.DIALOG_BUTTON_OK });
                     }
                 }
                 else
@@ -362,7 +362,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                     GUIManager.BootCommonDialog(
                         base.gameObject,
                         lMessage,
-                        new int[]{ 0 });
+                        new int[]{ GUIManager.DIALOG_BUTTON_OK });
                 }
             }
             else
@@ -375,7 +375,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                 GUIManager.BootCommonDialog(
                     base.gameObject,
                     lMessage,
-                    new int[]{ 0 });
+                    new int[]{ GUIManager.DIALOG_BUTTON_OK });
             }
         }
 
@@ -399,7 +399,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
         {
             // Dialog button 2 confirms; if RequestFriend refuses to queue the call, the selection
             // is dropped.
-            if ((iDialog.GetResult() == 2)
+            if ((iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
             &&  (CommunicationManager.RequestFriend(this.mSelectFriend.UserCode)))
             {
                 this.StartCommunication();

@@ -86,7 +86,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
             string      message = GameStrings.GetString("SuggestUserRegistry");
             // This dialog has only button 0, so its close fails the result-2 check and terminates
             // the screen.
-            GUIManager.BootResultDialog(this.gameObject,message, new int[]{ 0 });
+            GUIManager.BootResultDialog(this.gameObject,message, new int[]{ GUIManager.DIALOG_BUTTON_OK });
         }
         else
         {
@@ -96,7 +96,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
                 this.mIsFacebookLinkSuggest = true;
 
                 string message = GameStrings.GetString("Facebook_TitleLinkCheckConfirm");
-                GUIManager.BootResultDialog(this.gameObject,message, new int[]{ 2, 3 });
+                GUIManager.BootResultDialog(this.gameObject,message, new int[]{ GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
             }
             else
             {
@@ -115,7 +115,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
             lUpgradeBuildingName = Buildings.GetBuilding(this.mSendDraftID).Name;
 
             message = string.Format(message, lUpgradeBuildingName);
-            GUIManager.BootResultDialog(this.gameObject,message, new int[]{ 2, 3 });
+            GUIManager.BootResultDialog(this.gameObject,message, new int[]{ GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
         }
     }
 
@@ -147,7 +147,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
         if(CommunicationManager.GetError() != null)
         {
             string message = GameStrings.GetString("Communication_CommunicationFailed");
-            GUIManager.BootResultDialog(this.gameObject, message, new int[]{ 0 });
+            GUIManager.BootResultDialog(this.gameObject, message, new int[]{ GUIManager.DIALOG_BUTTON_OK });
 
             this.mStep = STEP_NONE;
         }
@@ -163,7 +163,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
                 {
                     this.mStep = STEP_HASNT_FRIENDLIST;
                     string message = GameStrings.GetString("Present_CantSend_NoFriend");
-                    GUIManager.BootResultDialog(this.gameObject, message, new int[]{ 0 });
+                    GUIManager.BootResultDialog(this.gameObject, message, new int[]{ GUIManager.DIALOG_BUTTON_OK });
                     return;
                 }
                 Section.UpdateListState(lFriendList);
@@ -171,7 +171,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
             else
             {
                 this.mStep    = STEP_GET_FRIENDLIST_FAIL;
-                GUIManager.BootResultDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[]{ 0 });
+                GUIManager.BootResultDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[]{ GUIManager.DIALOG_BUTTON_OK });
                 return;
             }
         }
@@ -191,7 +191,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
             {
                 mStep = STEP_PRESENT_FRIEND_FAIL;
                 string message = GameStrings.GetString("Present_Send_Failed");
-                GUIManager.BootResultDialog(this.gameObject, message, new int[]{ 0 });
+                GUIManager.BootResultDialog(this.gameObject, message, new int[]{ GUIManager.DIALOG_BUTTON_OK });
             }
         }
 
@@ -200,14 +200,14 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
             if (CommunicationManager.GetResult() != 0)
             {
                 string message = GameStrings.GetString("Present_Send_Failed");
-                GUIManager.BootResultDialog(this.gameObject, message, new int[]{ 0 });
+                GUIManager.BootResultDialog(this.gameObject, message, new int[]{ GUIManager.DIALOG_BUTTON_OK });
 
                 mStep = STEP_PRESENT_FRIEND_FAIL;
             }
             else
             {
                 string message = GameStrings.GetString("Present_Send_Success");
-                GUIManager.BootResultDialog(this.gameObject, message, new int[]{ 0 });
+                GUIManager.BootResultDialog(this.gameObject, message, new int[]{ GUIManager.DIALOG_BUTTON_OK });
 
                 mStep = STEP_PRESENT_FRIEND_SUCCESS;
             }
@@ -221,7 +221,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
         {
             // Button 2 starts linking; any other answer skips linking and goes straight to the
             // send confirmation.
-            if (iDialog.GetResult() == 2)
+            if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
             {
                 Native.Facebook_GetUser(base.gameObject);
             }
@@ -237,7 +237,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
 
         int lDialogResult = iDialog.GetResult();
         // Any answer but 2 to the confirmation or a result dialog ends the screen.
-        if (lDialogResult != 2)
+        if (lDialogResult != GUIManager.DIALOG_BUTTON_YES)
         {
             this.Terminate();
             return;
@@ -259,7 +259,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
                 GUIManager.BootResultDialog(
                                                     this.gameObject,
                                                     "getfriendlistfail",
-                                                    new int[]{ 0 }
+                                                    new int[]{ GUIManager.DIALOG_BUTTON_OK }
                                                 );
             }
         }
@@ -299,7 +299,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
             GUIManager.BootCommonDialog(
                 base.gameObject,
                 lMessage,
-                new int[]{ 0 });
+                new int[]{ GUIManager.DIALOG_BUTTON_OK });
 
             // Marks the failure so closing the error dialog terminates the screen.
             this.mStep = STEP_FACEBOOK_LINK_FAIL;

@@ -166,7 +166,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			// エラーメッセージ設定
 			mCommunicationState = CommunicationState.ERROR;
 			string stringID = GameStrings.GetString("Communication_InitializeFailed");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, 0);
+			GUIManager.BootCommonDialog(this.gameObject, stringID, GUIManager.DIALOG_BUTTON_OK);
 			return;
 		}
 
@@ -288,7 +288,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 		if (CommunicationManager.GetError() != null) {
 			// エラーメッセージ設定
 			string stringID = GameStrings.GetString("Communication_CommunicationFailed");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, 0);
+			GUIManager.BootCommonDialog(this.gameObject, stringID, GUIManager.DIALOG_BUTTON_OK);
 			// エラーステートへ
 			mCommunicationState = CommunicationState.ERROR;
 			mIsChainCommunication = false;
@@ -466,7 +466,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			else
 			{// エラーメッセージ設定
 				string stringID = GameStrings.GetString("Communication_CommunicationFailed");
-				GUIManager.BootCommonDialog(this.gameObject, stringID, 0);
+				GUIManager.BootCommonDialog(this.gameObject, stringID, GUIManager.DIALOG_BUTTON_OK);
 				FriendListSection.ReleaseFriendSelectState();
 				mCommunicationState = CommunicationState.ERROR;
 			}
@@ -636,9 +636,9 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			if (mOperationFinishMessage != null) {
 				ReserveAPIRequestOnDialogFinish(
 					"RefreshOperationFinishMessage",
-					0
+					GUIManager.DIALOG_BUTTON_OK
 				);
-				GUIManager.BootCommonDialog(this.gameObject, mOperationFinishMessage, 0);
+				GUIManager.BootCommonDialog(this.gameObject, mOperationFinishMessage, GUIManager.DIALOG_BUTTON_OK);
 			}
 		}//if
 
@@ -707,7 +707,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			FacebookTutorialManager.GetInstance().Communication_FriendList_Facebook_FacebookError();
 		} else {
 			string stringID = GameStrings.GetString("Communication_FriendList_Facebook_FacebookError");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, 0);
+			GUIManager.BootCommonDialog(this.gameObject, stringID, GUIManager.DIALOG_BUTTON_OK);
 		}
 
 		mIsChainCommunication = false;
@@ -861,7 +861,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 				dialog.enabled = true;
 			}//if
 			string messageString = string.Format(iFailedMessage, selectFriend.FriendName);
-			GUIManager.BootCommonDialog(this.gameObject, messageString, 0);
+			GUIManager.BootCommonDialog(this.gameObject, messageString, GUIManager.DIALOG_BUTTON_OK);
 		}
 	}//RemoveFriendFromList
 
@@ -883,7 +883,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 				mIsChainCommunication = false;
 				dialog.enabled = true;
 				string messageString = string.Format(iFailedMessage, selectFriend.FriendName);
-				GUIManager.BootCommonDialog(this.gameObject, messageString, 0);
+				GUIManager.BootCommonDialog(this.gameObject, messageString, GUIManager.DIALOG_BUTTON_OK);
 			}//if
 		}//if
 	}//UpdateFacebookFriendState
@@ -896,7 +896,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 		if ( iIsLoadingSuccess ) {
 			SceneManager.LoadScene("Friend");
 		} else {	// エラーメッセージ設定
-			GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), 0);
+			GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), GUIManager.DIALOG_BUTTON_OK);
 			FriendListSection.ReleaseFriendSelectState();
 		}
 	}//VisitOtherTown
@@ -991,10 +991,10 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			// ダイアログ終了処理で通信再スタート
 			ReserveAPIRequestOnDialogFinish(
 				"NoticeListRequest",
-				0
+				GUIManager.DIALOG_BUTTON_OK
 			);
 			// こちらの結果に対するレビバックを要求しないことで連鎖制御を行わない
-			GUIManager.BootCommonDialog(this.gameObject, messageString, 0);
+			GUIManager.BootCommonDialog(this.gameObject, messageString, GUIManager.DIALOG_BUTTON_OK);
 
 
 
@@ -1015,7 +1015,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			NoticeSection.UpdateListState(updateItems);
 
 		} else {	// エラーメッセージ設定
-			GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), 0);
+			GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), GUIManager.DIALOG_BUTTON_OK);
 			NoticeSection.ReleaseNoticeSelectState();
 		} //if
 		
@@ -1033,7 +1033,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 		// the menu.
 		if (false == StartCommunication()) {
 			string stringID = GameStrings.GetString("Communication_CommunicationFailed");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, 0);
+			GUIManager.BootCommonDialog(this.gameObject, stringID, GUIManager.DIALOG_BUTTON_OK);
 			mCommunicationState = CommunicationState.ERROR;
 		}
 	}//AsyncSafetyStartCommunication

@@ -32,8 +32,8 @@ public class Menu_Invite : GARRILIX_Menu
 				string iText = GameStrings.GetString("Facebook_InviteQuestion");
 				GUIManager.BootCommonDialog(base.gameObject, iText, new int[]
 				{
-					2,
-					3
+					GUIManager.DIALOG_BUTTON_YES,
+					GUIManager.DIALOG_BUTTON_NO
 				});
 			}
 			return;
@@ -60,8 +60,8 @@ public class Menu_Invite : GARRILIX_Menu
 				string questionText = GameStrings.GetString("Twitter_InviteQuestion");
 				GUIManager.BootCommonDialog(base.gameObject, questionText, new int[]
 				{
-					2,
-					3
+					GUIManager.DIALOG_BUTTON_YES,
+					GUIManager.DIALOG_BUTTON_NO
 				});
 			}
 			return;
@@ -85,7 +85,7 @@ public class Menu_Invite : GARRILIX_Menu
 	{
 		string key = string.Format("Facebook_Invite_{0}", iParameter);
 		string iText = GameStrings.GetString(key);
-		GUIManager.BootCommonDialog(base.gameObject, iText, new int[1]);
+		GUIManager.BootCommonDialog(base.gameObject, iText, new int[] { GUIManager.DIALOG_BUTTON_OK });
 		this.mFacebookPost = false;
 	}
 
@@ -93,14 +93,14 @@ public class Menu_Invite : GARRILIX_Menu
 	{
 		string key = string.Format("Twitter_Invite_{0}", iParameter);
 		string iText = GameStrings.GetString(key);
-		GUIManager.BootCommonDialog(base.gameObject, iText, new int[1]);
+		GUIManager.BootCommonDialog(base.gameObject, iText, new int[] { GUIManager.DIALOG_BUTTON_OK });
 		this.mTwitterPost = false;
 	}
 
 	private void OnDialogFinish(GARRILIX_Dialog iDialog)
 	{
 		// Any answer other than 2 simply clears both question flags, so declining sends nothing.
-		if (iDialog.GetResult() == 2)
+		if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
 		{
 			if (this.mFacebookQuestion)
 			{

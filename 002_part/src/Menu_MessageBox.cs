@@ -37,7 +37,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		if (!CommunicationManager.IsInitialize())
 		{
 			string iText = GameStrings.GetString("Communication_InitializeFailed");
-			GUIManager.BootCommonDialog(base.gameObject, iText, new int[1]);
+			GUIManager.BootCommonDialog(base.gameObject, iText, new int[] { GUIManager.DIALOG_BUTTON_OK });
 		}
 		else if (!this.StepInitialize())
 		{
@@ -96,7 +96,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		if (CommunicationManager.GetError() != null)
 		{
 			string iText = GameStrings.GetString("Communication_CommunicationFailed");
-			GUIManager.BootCommonDialog(base.gameObject, iText, new int[1]);
+			GUIManager.BootCommonDialog(base.gameObject, iText, new int[] { GUIManager.DIALOG_BUTTON_OK });
 			this.mState = Menu_MessageBox.State.NONE;
 			this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
 			return;
@@ -218,12 +218,12 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				string format = GameStrings.GetString("PresentType_BuildingDraft");
 				string itemText = string.Format(format, text);
 				string iText2 = string.Format(succeededFormat, itemText);
-				GUIManager.BootCommonDialog(base.gameObject, iText2, new int[1]);
+				GUIManager.BootCommonDialog(base.gameObject, iText2, new int[] { GUIManager.DIALOG_BUTTON_OK });
 				this.UpdateTabState();
 			}
 			else
 			{
-				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetPresentFailed"), new int[1]);
+				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetPresentFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
 			}
 			this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
 			break;
@@ -243,12 +243,12 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				// "$500".
 				string rewardText = string.Format("${0}", accessReward);
 				string iText3 = string.Format(succeededFormat, rewardText);
-				GUIManager.BootCommonDialog(base.gameObject, iText3, new int[1]);
+				GUIManager.BootCommonDialog(base.gameObject, iText3, new int[] { GUIManager.DIALOG_BUTTON_OK });
 				this.UpdateTabState();
 			}
 			else
 			{
-				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetActivityFailed"), new int[1]);
+				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetActivityFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
 			}
 			this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
 			break;
@@ -264,12 +264,12 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				string succeededFormat = GameStrings.GetString("MessageBox_GetRewardSucceeded");
 				string inviteReward = CommunicationManager.GetInviteReward();
 				string iText4 = string.Format(succeededFormat, inviteReward);
-				GUIManager.BootCommonDialog(base.gameObject, iText4, new int[1]);
+				GUIManager.BootCommonDialog(base.gameObject, iText4, new int[] { GUIManager.DIALOG_BUTTON_OK });
 				this.UpdateTabState();
 			}
 			else
 			{
-				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetRewardFailed"), new int[1]);
+				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetRewardFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
 			}
 			this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
 			break;

@@ -120,13 +120,13 @@ public class Menu_NoticeListSection : MonoBehaviour, GARRILIX_IController
 		}
 
 		// Both OnDialogFinish implementations treat result 2 as the "yes" choice.
-		GUIManager.BootCommonDialog( gameObject, message, new int[] { 2, 3 } );
+		GUIManager.BootCommonDialog( gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO } );
 	}
 
 	private void OnDialogFinish( GARRILIX_Dialog iDialog )
 	{
 		// ダイアログで「はい」が押されたら
-		if( iDialog.GetResult() == 2 )
+		if( iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES )
 		{
 			Menu_FriendRoot menu = GUIManager.GetMenu<Menu_FriendRoot>( "Menu_FriendRoot" );
 

@@ -61,12 +61,12 @@ public class Menu_PresentListSection : MonoBehaviour, GARRILIX_IController
 
 		// 「(friend_name)にプレゼントを送りますか？」
 		string message = string.Format( GameStrings.GetString( "PresentConfirmFormat" ), mSelectedFriend.FriendName );
-		GUIManager.BootCommonDialog( gameObject, message, new int[]{ 2, 3 } );
+		GUIManager.BootCommonDialog( gameObject, message, new int[]{ GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO } );
 	}
 
 	private void OnDialogFinish( GARRILIX_Dialog iDialog )
 	{
-		if( iDialog.GetResult() == 2 )
+		if( iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES )
 		{
 			// The selection stays locked here; the present menu reads it through
 			// GetSelectedFriend.

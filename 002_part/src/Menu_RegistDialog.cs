@@ -64,7 +64,7 @@ public class Menu_RegistDialog  :   Menu_CommunicationBase
             case 1:
                 {
                     string message = GameStrings.GetString("Communication_RegisterUser_NicknameNoInput");
-                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
                 break;
 
@@ -72,7 +72,7 @@ public class Menu_RegistDialog  :   Menu_CommunicationBase
             case 2:
                 {
                     string message = GameStrings.GetString("Communication_RegisterUser_NicknameInvalidCharacter");
-                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
                 break;
 
@@ -80,7 +80,7 @@ public class Menu_RegistDialog  :   Menu_CommunicationBase
             case 3:
                 {
                     string message = GameStrings.GetString("Communication_RegisterUser_NicknameOverCount");
-                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
                 break;
             }
@@ -95,18 +95,18 @@ public class Menu_RegistDialog  :   Menu_CommunicationBase
         if (CommunicationManager.GetError() != null)
         {
             string message = GameStrings.GetString("Communication_CommunicationFailed");
-            GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+            GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
         }
         else if (CommunicationManager.IsRegister() == true)
         {
             string message = GameStrings.GetString("Communication_RegisterUser_Succeeded");
-            GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+            GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
         }
         // ニックネーム重複
         else if (CommunicationManager.GetResult() == 2)
         {
             string message = GameStrings.GetString("Communication_RegisterUser_NicknameOverlap");
-            GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+            GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
         }
     }
     private void OnDialogFinish(GARRILIX_Dialog iDialog)
@@ -150,17 +150,17 @@ public class Menu_RegistDialog  :   Menu_CommunicationBase
                 if (result == 1)
                 {
                     string message = GameStrings.GetString("Communication_RegisterUser_NicknameNoInput");
-                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
                 else if (result == 2)
                 {
                     string message = GameStrings.GetString("Communication_RegisterUser_NicknameInvalidCharacter");
-                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
                 else if (result == 3)
                 {
                     string message = GameStrings.GetString("Communication_RegisterUser_NicknameOverCount");
-                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
             }
             else

@@ -73,29 +73,29 @@ public class Menu_ApplyDialog : Menu_CommunicationBase
             // The same codes and texts as the Facebook friend search.
             switch (CommunicationManager.GetResult())
             {
-            case 0:
+            case (int)CommunicationResult.SUCCESS:
                 message = GameStrings.GetString("Communication_FriendRequest_Succeeded");
                 mIsApplied = true;
                 break;
-            case 2:
+            case CommunicationManager.RESULT_INVALID_USERCODE:
                 message = GameStrings.GetString("Communication_InvalidUserCode");
                 break;
-            case 3:
+            case CommunicationManager.RESULT_ALREADY_REQUESTING:
                 message = GameStrings.GetString("Communication_FriendRequest_RequestingUser");
                 break;
-            case 4:
+            case CommunicationManager.RESULT_ALREADY_REQUESTED:
                 message = GameStrings.GetString("Communication_FriendRequest_RequestedUser");
                 break;
-            case 5:
+            case CommunicationManager.RESULT_ALREADY_FRIEND:
                 message = GameStrings.GetString("Communication_FriendRequest_AlreadyApproved");
                 break;
-            case 6:
+            case CommunicationManager.RESULT_NOT_APPROVED:
                 message = GameStrings.GetString("Communication_FriendRequest_NotApproved");
                 break;
-            case 7:
+            case CommunicationManager.RESULT_FRIENDS_MAX_SELF:
                 message = GameStrings.GetString("Communication_FriendRequest_FriendsMaxSelf");
                 break;
-            case 8:
+            case CommunicationManager.RESULT_FRIENDS_MAX_TARGET:
                 message = GameStrings.GetString("Communication_FriendRequest_FriendsMaxTarget");
                 break;
             default:

@@ -139,7 +139,7 @@ public class Menu_FriendCity : Menu_CommunicationBase
             return;
         }
 
-        if(CommunicationManager.GetResult() == 0)
+        if(CommunicationManager.GetResult() == (int)CommunicationResult.SUCCESS)
         {
             // Five coins per car, e.g. 7 cars give 35.
             mCrashPrize = PRIZE_PER_POLICECAR * mCrashCount;

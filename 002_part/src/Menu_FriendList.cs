@@ -150,7 +150,7 @@ public class Menu_FriendList : Menu_CommunicationBase
             case MenuFriendListState.FRIEND_APPROVE:
                 int approveResult = CommunicationManager.GetResult();
                 string message_approve = GameStrings.GetString("Communication_FriendList_ApproveFailed");
-                if (approveResult == 0)
+                if (approveResult == (int)CommunicationResult.SUCCESS)
                 {
                     message_approve = GameStrings.GetString("Communication_FriendList_ApproveSucceeded");
                     // The list is fetched again only after the result dialog closes, in
@@ -165,7 +165,7 @@ public class Menu_FriendList : Menu_CommunicationBase
             case MenuFriendListState.FRIEND_REMOVE:
                 int removeResult = CommunicationManager.GetResult();
                 string message_remove = GameStrings.GetString("Communication_FriendList_RemoveFailed");
-                if(removeResult == 0)
+                if(removeResult == (int)CommunicationResult.SUCCESS)
                 {
                     message_remove = GameStrings.GetString("Communication_FriendList_RemoveSucceeded");
                     mFriendListUpdateRequest = true;
@@ -177,7 +177,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 break;
             case MenuFriendListState.FRIEND_VISIT:
                 int visitResult = CommunicationManager.GetResult();
-                if (visitResult == 0)
+                if (visitResult == (int)CommunicationResult.SUCCESS)
                 {
                     // City data is pulled from the finished request before the scene change that
                     // needs it.
@@ -194,7 +194,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                 break;
             case MenuFriendListState.VISIT_POPULARCITY:
                 int dogeResult = CommunicationManager.GetResult();
-                if (dogeResult == 0)
+                if (dogeResult == (int)CommunicationResult.SUCCESS)
                 {
                     SceneManager.LoadScene("Friend");
                 }

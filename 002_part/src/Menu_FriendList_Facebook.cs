@@ -129,8 +129,8 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
         // The server result 40 is treated as success alongside 0 at this step only.
         if (this.mStep == STEP_SET_FACEBOOK_ID)
         {
-            if (  (CommunicationManager.GetResult() == 0)
-                ||(CommunicationManager.GetResult() == 40))
+            if (  (CommunicationManager.GetResult() == (int)CommunicationResult.SUCCESS)
+                ||(CommunicationManager.GetResult() == (int)CommunicationResult.SKIP))
             {
                 this.mStep    = STEP_FACEBOOK_GET_FRIENDS;
 
@@ -149,7 +149,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
         }
         else if (this.mStep == STEP_GET_FACEBOOK_FRIENDS)
         {
-            if (CommunicationManager.GetResult() == 0)
+            if (CommunicationManager.GetResult() == (int)CommunicationResult.SUCCESS)
             {
                 Friend[] lFriendList;
 
@@ -185,48 +185,48 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
             string    lMessage    = null;
             switch (CommunicationManager.GetResult())
             {
-                case 0:
+                case (int)CommunicationResult.SUCCESS:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_Succeeded");
                 }
                 break;
 
-                case 2:
+                case CommunicationManager.RESULT_INVALID_USERCODE:
                 {
                     lMessage    = GameStrings.GetString("Communication_InvalidUserCode");
                 }
                 break;
-                case 3:
+                case CommunicationManager.RESULT_ALREADY_REQUESTING:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_RequestingUser");
                 }
                 break;
 
-                case 4:
+                case CommunicationManager.RESULT_ALREADY_REQUESTED:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_RequestedUser");
                 }
                 break;
 
-                case 5:
+                case CommunicationManager.RESULT_ALREADY_FRIEND:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_AlreadyApproved");
                 }
                 break;
 
-                case 6:
+                case CommunicationManager.RESULT_NOT_APPROVED:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_NotApproved");
                 }
                 break;
 
-                case 7:
+                case CommunicationManager.RESULT_FRIENDS_MAX_SELF:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_FriendsMaxSelf");
                 }
                 break;
 
-                case 8:
+                case CommunicationManager.RESULT_FRIENDS_MAX_TARGET:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_FriendsMaxTarget");
                 }
@@ -243,7 +243,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
 
             // Only a successful request marks the friend as REQUESTING; every other result leaves
             // its state alone.
-            if (CommunicationManager.GetResult() == 0)
+            if (CommunicationManager.GetResult() == (int)CommunicationResult.SUCCESS)
             {
                 this.mSelectFriend.State = FriendState.REQUESTING;
             }

@@ -154,7 +154,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
 
         if (mStep == STEP_GET_FRIENDLIST)
         {
-            if (CommunicationManager.GetResult() == 0)
+            if (CommunicationManager.GetResult() == (int)CommunicationResult.SUCCESS)
             {
                 mFriendList = CommunicationManager.GetFriends();
                 // Only confirmed friends can receive a present.
@@ -197,7 +197,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
 
         if (mStep == STEP_PRESENT_FRIEND)
         {
-            if (CommunicationManager.GetResult() != 0)
+            if (CommunicationManager.GetResult() != (int)CommunicationResult.SUCCESS)
             {
                 string message = GameStrings.GetString("Present_Send_Failed");
                 GUIManager.BootResultDialog(this.gameObject, message, new int[]{ GUIManager.DIALOG_BUTTON_OK });

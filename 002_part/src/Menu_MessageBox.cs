@@ -110,7 +110,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 			this.mPresents = null;
 			this.mPresentMessage = null;
 			int result = CommunicationManager.GetResult();
-			if (result == 0)
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mPresents = CommunicationManager.GetPresents();
 				int count = this.mPresents.Length;
@@ -141,7 +141,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 			this.mActivities = null;
 			this.mActivityMessage = null;
 			int result2 = CommunicationManager.GetResult();
-			if (result2 == 0)
+			if (result2 == (int)CommunicationResult.SUCCESS)
 			{
 				this.mActivities = CommunicationManager.GetActivities();
 				int count = this.mActivities.Length;
@@ -170,7 +170,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 			this.mInvites = null;
 			this.mInviteMessage = null;
 			int result3 = CommunicationManager.GetResult();
-			if (result3 == 0)
+			if (result3 == (int)CommunicationResult.SUCCESS)
 			{
 				this.mInvites = CommunicationManager.GetInvites();
 				int count = this.mInvites.Length;
@@ -197,7 +197,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		case Menu_MessageBox.CommunicationState.RECEIVE_PRESENT:
 		{
 			int result4 = CommunicationManager.GetResult();
-			if (result4 == 0)
+			if (result4 == (int)CommunicationResult.SUCCESS)
 			{
 				this.mPresentMessage[this.mSelectItemIndex].IsActive = false;
 				Present receivedPresent = CommunicationManager.GetReceivedPresent();
@@ -231,7 +231,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		case Menu_MessageBox.CommunicationState.UPDATE_ACTIVITY:
 		{
 			int result5 = CommunicationManager.GetResult();
-			if (result5 == 0)
+			if (result5 == (int)CommunicationResult.SUCCESS)
 			{
 				this.mActivityMessage[this.mSelectItemIndex].IsActive = false;
 				int quantity = this.mActivities[this.mSelectItemIndex].Quantity;
@@ -256,7 +256,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		case Menu_MessageBox.CommunicationState.INVITE_REWARD:
 		{
 			int result6 = CommunicationManager.GetResult();
-			if (result6 == 0)
+			if (result6 == (int)CommunicationResult.SUCCESS)
 			{
 				this.mInviteMessage[this.mSelectItemIndex].IsActive = false;
 				CommunicationManager.PayInviteReward();

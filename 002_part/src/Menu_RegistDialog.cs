@@ -103,7 +103,7 @@ public class Menu_RegistDialog  :   Menu_CommunicationBase
             GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
         }
         // ニックネーム重複
-        else if (CommunicationManager.GetResult() == 2)
+        else if (CommunicationManager.GetResult() == CommunicationManager.RESULT_NICKNAME_USED)
         {
             string message = GameStrings.GetString("Communication_RegisterUser_NicknameOverlap");
             GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });

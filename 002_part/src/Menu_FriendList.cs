@@ -54,7 +54,7 @@ public class Menu_FriendList : Menu_CommunicationBase
     {
         base.OnBootFinish();
 
-        mCurrentTab = 0;
+        mCurrentTab = TAB_LIST;
         mFriendListUpdateRequest = false;
         mCityLoadStarted = false;
 

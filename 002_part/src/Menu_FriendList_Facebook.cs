@@ -162,7 +162,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                     (lFriendList != null)
                 &&  (lFriendList.Length > 0))
                 {
-                    this.FriendList.Generate(lFriendList, 3);
+                    this.FriendList.Generate(lFriendList, Menu_FriendList.TAB_FACEBOOK);
                 }
                 else
                 {

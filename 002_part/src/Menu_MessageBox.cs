@@ -26,7 +26,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		base.BringIn(iResumeObject);
 		this.mState = Menu_MessageBox.State.INITIALIZE;
 		this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
-		this.mCurrentTab = 0;
+		this.mCurrentTab = TAB_PRESENT;
 		this.mSelectItemIndex = 0;
 		this.UpdateTabState();
 	}
@@ -124,7 +124,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 					this.mPresentMessage[i].IsActive = !this.mPresents[i].IsReceived;
 					this.mPresentMessage[i].IsNew = false;
 				}
-				if (this.mCurrentTab == 0)
+				if (this.mCurrentTab == TAB_PRESENT)
 				{
 					this.UpdateTabState();
 				}
@@ -154,7 +154,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 					this.mActivityMessage[j].IsActive = !this.mActivities[j].IsReceived;
 					this.mActivityMessage[j].IsNew = false;
 				}
-				if (this.mCurrentTab == 1)
+				if (this.mCurrentTab == TAB_ACTIVITY)
 				{
 					this.UpdateTabState();
 				}
@@ -183,7 +183,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 					this.mInviteMessage[k].IsActive = !this.mInvites[k].ItemReceived;
 					this.mInviteMessage[k].IsNew = false;
 				}
-				if (this.mCurrentTab == 2)
+				if (this.mCurrentTab == TAB_INVITE)
 				{
 					this.UpdateTabState();
 				}
@@ -295,7 +295,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 			// can mark the same entry as claimed.
 			switch (this.mCurrentTab)
 			{
-			case 0:
+			case TAB_PRESENT:
 				if (this.mPresentMessage[this.mSelectItemIndex].IsActive)
 				{
 					string iID = this.mPresents[this.mSelectItemIndex].ID;
@@ -306,7 +306,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 					}
 				}
 				break;
-			case 1:
+			case TAB_ACTIVITY:
 				if (this.mActivityMessage[this.mSelectItemIndex].IsActive)
 				{
 					string iID2 = this.mActivities[this.mSelectItemIndex].ID;
@@ -317,7 +317,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 					}
 				}
 				break;
-			case 2:
+			case TAB_INVITE:
 				if (this.mInviteMessage[this.mSelectItemIndex].IsActive)
 				{
 					string iUserCode = this.mInvites[this.mSelectItemIndex].UserCode;
@@ -357,7 +357,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		}
 		switch (this.mCurrentTab)
 		{
-		case 0:
+		case TAB_PRESENT:
 			if (this.mPresentMessage == null || this.mPresentMessage.Length == 0)
 			{
 				this.Message.Hide(false);
@@ -372,7 +372,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				this.MessageList.Generate(this.mPresentMessage);
 			}
 			break;
-		case 1:
+		case TAB_ACTIVITY:
 			if (this.mActivityMessage == null || this.mActivityMessage.Length == 0)
 			{
 				this.Message.Hide(false);
@@ -385,7 +385,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				this.MessageList.Generate(this.mActivityMessage);
 			}
 			break;
-		case 2:
+		case TAB_INVITE:
 			if (this.mInviteMessage == null || this.mInviteMessage.Length == 0)
 			{
 				this.Message.Hide(false);

@@ -179,7 +179,7 @@ public class Menu_FriendList_Present : Menu_CommunicationBase2
         // The password reply chains directly into SendPresent with the chosen friend and draft id.
         if (this.mStep == STEP_MAKE_ONETIME_PASSWORD)
         {
-            if(CommunicationManager.SendPresent(mSelectFriend.UserCode, 3, this.mSendDraftID,1))
+            if(CommunicationManager.SendPresent(mSelectFriend.UserCode, (int)InviteItem.BUILDING_DRAFT, this.mSendDraftID,1))
             {
                     mStep = STEP_PRESENT_FRIEND;
                     // Cleared once the chained password step is over and the send itself starts.

@@ -193,8 +193,8 @@ public class Menu_FriendList : Menu_CommunicationBase
                 mState = MenuFriendListState.NONE;
                 break;
             case MenuFriendListState.VISIT_POPULARCITY:
-                int dogeResult = CommunicationManager.GetResult();
-                if (dogeResult == (int)CommunicationResult.SUCCESS)
+                int popularCityResult = CommunicationManager.GetResult();
+                if (popularCityResult == (int)CommunicationResult.SUCCESS)
                 {
                     SceneManager.LoadScene("Friend");
                 }

@@ -110,8 +110,8 @@ public class Menu_NoticeListSection : MonoBehaviour, GARRILIX_IController
 				}
 				break;
 			case ReceivedItemType.ACTIVITY:
-				int econ = CommunicationManager.GetAccessReward( mSelectedNotice.Quantity );
-				item = string.Format( GameStrings.GetString( "Menu_NoticeSectionActivityReward" ), econ );
+				int accessReward = CommunicationManager.GetAccessReward( mSelectedNotice.Quantity );
+				item = string.Format( GameStrings.GetString( "Menu_NoticeSectionActivityReward" ), accessReward );
 				break;
 			default:
 				break;

@@ -105,8 +105,7 @@ public class Menu_NoticeListSection : MonoBehaviour, GARRILIX_IController
 			case ReceivedItemType.INVITE:
 				{// ボーナスコイン送信
 					string reward = GameStrings.GetString( "RewardCoinFormat" );
-					string coinReward = string.Format( reward, CommunicationManager.GetInviteReward() );
-					item = coinReward;
+					item = string.Format( reward, CommunicationManager.GetInviteReward() );
 				}
 				break;
 			case ReceivedItemType.ACTIVITY:

@@ -99,13 +99,13 @@ public class Menu_NoticeListSection : MonoBehaviour, GARRILIX_IController
 			switch( mSelectedNotice.Type )
 			{
 			case ReceivedItemType.PRESENT:
-				string presentName = GameStrings.GetString( "PresentType_BuildingDraft" );
-				item = string.Format( presentName, Buildings.GetBuilding( mSelectedNotice.ItemID ).Name );
+				string presentFormat = GameStrings.GetString( "PresentType_BuildingDraft" );
+				item = string.Format( presentFormat, Buildings.GetBuilding( mSelectedNotice.ItemID ).Name );
 				break;
 			case ReceivedItemType.INVITE:
 				{// ボーナスコイン送信
-					string reward = GameStrings.GetString( "RewardCoinFormat" );
-					item = string.Format( reward, CommunicationManager.GetInviteReward() );
+					string rewardFormat = GameStrings.GetString( "RewardCoinFormat" );
+					item = string.Format( rewardFormat, CommunicationManager.GetInviteReward() );
 				}
 				break;
 			case ReceivedItemType.ACTIVITY:

@@ -93,21 +93,21 @@ public class ListItem_Notice : MonoBehaviour {
 
 		System.TimeSpan lDiff = System.DateTime.Now - lOrigin;
 		
-		int lCreated = (int)lDiff.TotalSeconds - int.Parse(aCreated);
+		int lElapsed = (int)lDiff.TotalSeconds - int.Parse(aCreated);
 		
 		string lPastString = string.Empty;
 		// A Created in the future gives a negative count and falls in the seconds case.
-		if(lCreated < MINUTE) {
-			lPastString = string.Format(GameStrings.GetString("PastMessageFormat_Seconds"),	(lCreated));
+		if(lElapsed < MINUTE) {
+			lPastString = string.Format(GameStrings.GetString("PastMessageFormat_Seconds"),	(lElapsed));
 		}
-		else if(lCreated < HOUR) {
-			lPastString = string.Format(GameStrings.GetString("PastMessageFormat_Minutes"), (lCreated/MINUTE));
+		else if(lElapsed < HOUR) {
+			lPastString = string.Format(GameStrings.GetString("PastMessageFormat_Minutes"), (lElapsed/MINUTE));
 		}
-		else if(lCreated < DAY) {
-			lPastString = string.Format(GameStrings.GetString("PastMessageFormat_Hours"), (lCreated/HOUR));
+		else if(lElapsed < DAY) {
+			lPastString = string.Format(GameStrings.GetString("PastMessageFormat_Hours"), (lElapsed/HOUR));
 		}
 		else {
-			lPastString = string.Format(GameStrings.GetString("PastMessageFormat_Days"), (lCreated/DAY));
+			lPastString = string.Format(GameStrings.GetString("PastMessageFormat_Days"), (lElapsed/DAY));
 		}
 		return lPastString;
 	}
@@ -123,25 +123,25 @@ public class ListItem_Notice : MonoBehaviour {
 			
 		string lInformation = string.Empty;
 	
-		string lTemplateKey = string.Empty;
+		string lTemplate = string.Empty;
 		
 		switch(mItem.Type) {
 		case(ReceivedItemType.INVITE):
-			lTemplateKey = GameStrings.GetString("Menu_NoticeSection_InviteInformation");
-			lInformation = string.Format(lTemplateKey, mItem.FriendName, lPast);
+			lTemplate = GameStrings.GetString("Menu_NoticeSection_InviteInformation");
+			lInformation = string.Format(lTemplate, mItem.FriendName, lPast);
 			REWARD_ReceiveLabel.Text = GameStrings.GetString("Menu_NoticeSection_ReceiveButtonLabel");
 		break;
 		case(ReceivedItemType.ACTIVITY):
-			lTemplateKey = GameStrings.GetString("Menu_NoticeSection_ActivityInformation");
-			lInformation = string.Format(lTemplateKey, mItem.FriendName, lPast);
+			lTemplate = GameStrings.GetString("Menu_NoticeSection_ActivityInformation");
+			lInformation = string.Format(lTemplate, mItem.FriendName, lPast);
 			ACTIVITY_ReceiveLabel.Text = GameStrings.GetString("Menu_NoticeSection_ReceiveButtonLabel");
 			ACTIVITY_TownLabel.Text = GameStrings.GetString("Menu_NoticeSection_VisitButtonLabel");
 		break;
 		case(ReceivedItemType.PRESENT):
-			lTemplateKey = GameStrings.GetString("Menu_NoticeSection_PresentInformation");
+			lTemplate = GameStrings.GetString("Menu_NoticeSection_PresentInformation");
 			// Present text uses the building name for ItemID, so the ID must exist in Buildings.
 			string lPresentMessage = string.Format(GameStrings.GetString("PresentType_BuildingDraft"), Buildings.GetBuilding(mItem.ItemID).Name);
-			lInformation = string.Format(lTemplateKey, mItem.FriendName, lPresentMessage, lPast);
+			lInformation = string.Format(lTemplate, mItem.FriendName, lPresentMessage, lPast);
 			PRESENT_ReceiveLabel.Text = GameStrings.GetString("Menu_NoticeSection_ReceiveButtonLabel");
 		break;
 		}

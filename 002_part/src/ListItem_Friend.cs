@@ -24,8 +24,7 @@ public class ListItem_Friend : MonoBehaviour {
 			ButtonGroups[i].SetActiveRecursively(i == (int)mFriendData.State);
 		} 
 		
-		string lInformation = mFriendData.FriendName;
-		InfomationText.Text = lInformation;
+		InfomationText.Text = mFriendData.FriendName;
 		
 		switch(mFriendData.State) {
 		case(FriendState.REQUESTING):

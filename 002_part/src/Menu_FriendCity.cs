@@ -27,8 +27,7 @@ public class Menu_FriendCity : Menu_CommunicationBase
 
     public override void OnButtonPressed(GARRILIX_ButtonAction iButton)
     {
-        string name = iButton.name;
-        switch (name)
+        switch (iButton.name)
         {
             case "CameraLeft":
                 StageController.Get().RotateCameraAround(AXIS_ROTATE_PER_SECOND);

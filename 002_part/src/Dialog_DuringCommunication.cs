@@ -83,13 +83,13 @@ public class Dialog_DuringCommunication : GARRILIX_Menu
 				return;
 			}
 
-			Menu_FriendList_Present menu2 = this.GetResumeObject().GetComponent<Menu_FriendList_Present>();
-			if (menu2 != null)
+			Menu_FriendList_Present presentMenu = this.GetResumeObject().GetComponent<Menu_FriendList_Present>();
+			if (presentMenu != null)
 			{
-				if (menu2.IsChainCommunication())
+				if (presentMenu.IsChainCommunication())
 				{
 					this.enabled = false;
-					menu2.enabled = true;
+					presentMenu.enabled = true;
 				}
 				else
 				{

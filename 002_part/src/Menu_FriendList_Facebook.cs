@@ -324,11 +324,11 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                     lData = (System.Collections.Generic.List<object>)lParam.Get("data");
 
                     lFriendIDList = new string[lData.Count];
-                    for (int lioopCount = 0;lioopCount < lFriendIDList.Length;lioopCount++)
+                    for (int lLoopCount = 0;lLoopCount < lFriendIDList.Length;lLoopCount++)
                     {
                         // Each entry is expected to be a JSON object holding a string "id";
                         // another shape throws a cast exception.
-                        lFriendIDList[lioopCount] =    (string)    ((System.Collections.Generic.Dictionary<string, object>)lData[lioopCount])["id"];
+                        lFriendIDList[lLoopCount] =    (string)    ((System.Collections.Generic.Dictionary<string, object>)lData[lLoopCount])["id"];
                     }
 
                     if (CommunicationManager.GetFacebookFriends( lFriendIDList ))

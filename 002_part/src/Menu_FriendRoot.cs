@@ -165,8 +165,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 		if (false == CommunicationManager.IsInitialize()) {
 			// エラーメッセージ設定
 			mCommunicationState = CommunicationState.ERROR;
-			string stringID = GameStrings.GetString("Communication_InitializeFailed");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, GUIManager.DIALOG_BUTTON_OK);
+			string message = GameStrings.GetString("Communication_InitializeFailed");
+			GUIManager.BootCommonDialog(this.gameObject, message, GUIManager.DIALOG_BUTTON_OK);
 			return;
 		}
 
@@ -287,8 +287,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 	protected override void OnCommunicationFinish() {
 		if (CommunicationManager.GetError() != null) {
 			// エラーメッセージ設定
-			string stringID = GameStrings.GetString("Communication_CommunicationFailed");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, GUIManager.DIALOG_BUTTON_OK);
+			string message = GameStrings.GetString("Communication_CommunicationFailed");
+			GUIManager.BootCommonDialog(this.gameObject, message, GUIManager.DIALOG_BUTTON_OK);
 			// エラーステートへ
 			mCommunicationState = CommunicationState.ERROR;
 			mIsChainCommunication = false;
@@ -465,8 +465,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			}
 			else
 			{// エラーメッセージ設定
-				string stringID = GameStrings.GetString("Communication_CommunicationFailed");
-				GUIManager.BootCommonDialog(this.gameObject, stringID, GUIManager.DIALOG_BUTTON_OK);
+				string message = GameStrings.GetString("Communication_CommunicationFailed");
+				GUIManager.BootCommonDialog(this.gameObject, message, GUIManager.DIALOG_BUTTON_OK);
 				FriendListSection.ReleaseFriendSelectState();
 				mCommunicationState = CommunicationState.ERROR;
 			}
@@ -706,8 +706,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			// The tutorial, when it is running, gets the error instead of the common dialog.
 			FacebookTutorialManager.GetInstance().Communication_FriendList_Facebook_FacebookError();
 		} else {
-			string stringID = GameStrings.GetString("Communication_FriendList_Facebook_FacebookError");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, GUIManager.DIALOG_BUTTON_OK);
+			string message = GameStrings.GetString("Communication_FriendList_Facebook_FacebookError");
+			GUIManager.BootCommonDialog(this.gameObject, message, GUIManager.DIALOG_BUTTON_OK);
 		}
 
 		mIsChainCommunication = false;
@@ -1032,8 +1032,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 		// If the start fails, the menu enters ERROR, and the next child menu dismissal terminates
 		// the menu.
 		if (false == StartCommunication()) {
-			string stringID = GameStrings.GetString("Communication_CommunicationFailed");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, GUIManager.DIALOG_BUTTON_OK);
+			string message = GameStrings.GetString("Communication_CommunicationFailed");
+			GUIManager.BootCommonDialog(this.gameObject, message, GUIManager.DIALOG_BUTTON_OK);
 			mCommunicationState = CommunicationState.ERROR;
 		}
 	}//AsyncSafetyStartCommunication

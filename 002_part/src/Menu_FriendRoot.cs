@@ -142,8 +142,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 		for (int i=0; i<TabButtons.Length; ++i) {
 			// The tab index is zero-padded to two digits, so index 3 becomes "TabButtonName_03".
 			string tabNameID = string.Format(TAB_BUTTON_NAMEFORMAT, i);
-			SpriteText buttonName = TabButtons[i].gameObject.GetComponentInChildren<SpriteText>();
-			buttonName.Text = GameStrings.GetString(tabNameID);
+			SpriteText buttonLabel = TabButtons[i].gameObject.GetComponentInChildren<SpriteText>();
+			buttonLabel.Text = GameStrings.GetString(tabNameID);
 			TabButtons[i].SetValue(false);
 		}//for
 

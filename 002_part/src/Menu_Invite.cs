@@ -23,14 +23,14 @@ public class Menu_Invite : GARRILIX_Menu
 
 	public override void OnButtonPressed(GARRILIX_ButtonAction iButton)
 	{
-		string text = iButton.name.Replace("Button_", string.Empty);
-		if (text == "Facebook")
+		string buttonName = iButton.name.Replace("Button_", string.Empty);
+		if (buttonName == "Facebook")
 		{
 			if (!this.mFacebookPost)
 			{
 				this.mFacebookQuestion = true;
-				string iText = GameStrings.GetString("Facebook_InviteQuestion");
-				GUIManager.BootCommonDialog(base.gameObject, iText, new int[]
+				string questionText = GameStrings.GetString("Facebook_InviteQuestion");
+				GUIManager.BootCommonDialog(base.gameObject, questionText, new int[]
 				{
 					GUIManager.DIALOG_BUTTON_YES,
 					GUIManager.DIALOG_BUTTON_NO
@@ -38,21 +38,21 @@ public class Menu_Invite : GARRILIX_Menu
 			}
 			return;
 		}
-		if (text == "Mail")
+		if (buttonName == "Mail")
 		{
 			string mailBody = string.Format(GameStrings.GetString("InviteMessage"), CommunicationManager.GetUserCode());
 			string mailTitle = GameStrings.GetString("Mail_InviteTitle");
 			Native.SendMail(string.Empty, mailTitle, mailBody);
 			return;
 		}
-		if (text == "Line")
+		if (buttonName == "Line")
 		{
 			string lineMessage = string.Format(GameStrings.GetString("InviteMessage"), CommunicationManager.GetUserCode());
 			// LINE takes the message escaped as a URI, whereas mail gets the raw text.
 			Native.SendLine(Uri.EscapeUriString(lineMessage));
 			return;
 		}
-		if (text == "Twitter")
+		if (buttonName == "Twitter")
 		{
 			if (!this.mTwitterPost)
 			{
@@ -66,11 +66,11 @@ public class Menu_Invite : GARRILIX_Menu
 			}
 			return;
 		}
-		if (text == "Reward")
+		if (buttonName == "Reward")
 		{
 			GUIManager.BootChildMenu(this, "Menu_RewardDialog");
 		}
-		if (text == "Back")
+		if (buttonName == "Back")
 		{
 			this.Terminate();
 		}
@@ -84,16 +84,16 @@ public class Menu_Invite : GARRILIX_Menu
 	private void Facebook_Callback(string iParameter)
 	{
 		string key = string.Format("Facebook_Invite_{0}", iParameter);
-		string iText = GameStrings.GetString(key);
-		GUIManager.BootCommonDialog(base.gameObject, iText, new int[] { GUIManager.DIALOG_BUTTON_OK });
+		string message = GameStrings.GetString(key);
+		GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 		this.mFacebookPost = false;
 	}
 
 	private void Twitter_Callback(string iParameter)
 	{
 		string key = string.Format("Twitter_Invite_{0}", iParameter);
-		string iText = GameStrings.GetString(key);
-		GUIManager.BootCommonDialog(base.gameObject, iText, new int[] { GUIManager.DIALOG_BUTTON_OK });
+		string message = GameStrings.GetString(key);
+		GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 		this.mTwitterPost = false;
 	}
 
@@ -105,14 +105,14 @@ public class Menu_Invite : GARRILIX_Menu
 			if (this.mFacebookQuestion)
 			{
 				this.mFacebookPost = true;
-				string iMessage = string.Format(GameStrings.GetString("InviteMessage"), CommunicationManager.GetUserCode());
-				Native.Facebook_WallPost(base.gameObject, iMessage, string.Empty);
+				string message = string.Format(GameStrings.GetString("InviteMessage"), CommunicationManager.GetUserCode());
+				Native.Facebook_WallPost(base.gameObject, message, string.Empty);
 			}
 			if (this.mTwitterQuestion)
 			{
 				this.mTwitterPost = true;
-				string iMessage2 = string.Format(GameStrings.GetString("InviteMessage"), CommunicationManager.GetUserCode());
-				Native.Twitter_Tweets(base.gameObject, iMessage2, string.Empty);
+				string message = string.Format(GameStrings.GetString("InviteMessage"), CommunicationManager.GetUserCode());
+				Native.Twitter_Tweets(base.gameObject, message, string.Empty);
 			}
 		}
 		this.mFacebookQuestion = false;

@@ -36,8 +36,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		base.OnBootFinish();
 		if (!CommunicationManager.IsInitialize())
 		{
-			string iText = GameStrings.GetString("Communication_InitializeFailed");
-			GUIManager.BootCommonDialog(base.gameObject, iText, new int[] { GUIManager.DIALOG_BUTTON_OK });
+			string message = GameStrings.GetString("Communication_InitializeFailed");
+			GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 		}
 		else if (!this.StepInitialize())
 		{
@@ -95,8 +95,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		// their tabs show as empty.
 		if (CommunicationManager.GetError() != null)
 		{
-			string iText = GameStrings.GetString("Communication_CommunicationFailed");
-			GUIManager.BootCommonDialog(base.gameObject, iText, new int[] { GUIManager.DIALOG_BUTTON_OK });
+			string message = GameStrings.GetString("Communication_CommunicationFailed");
+			GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 			this.mState = Menu_MessageBox.State.NONE;
 			this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
 			return;
@@ -140,8 +140,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		{
 			this.mActivities = null;
 			this.mActivityMessage = null;
-			int result2 = CommunicationManager.GetResult();
-			if (result2 == (int)CommunicationResult.SUCCESS)
+			int result = CommunicationManager.GetResult();
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mActivities = CommunicationManager.GetActivities();
 				int count = this.mActivities.Length;
@@ -169,8 +169,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		{
 			this.mInvites = null;
 			this.mInviteMessage = null;
-			int result3 = CommunicationManager.GetResult();
-			if (result3 == (int)CommunicationResult.SUCCESS)
+			int result = CommunicationManager.GetResult();
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mInvites = CommunicationManager.GetInvites();
 				int count = this.mInvites.Length;
@@ -196,8 +196,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		}
 		case Menu_MessageBox.CommunicationState.RECEIVE_PRESENT:
 		{
-			int result4 = CommunicationManager.GetResult();
-			if (result4 == (int)CommunicationResult.SUCCESS)
+			int result = CommunicationManager.GetResult();
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mPresentMessage[this.mSelectItemIndex].IsActive = false;
 				Present receivedPresent = CommunicationManager.GetReceivedPresent();
@@ -217,8 +217,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				string succeededFormat = GameStrings.GetString("MessageBox_GetPresentSucceeded");
 				string format = GameStrings.GetString("PresentType_BuildingDraft");
 				string itemText = string.Format(format, text);
-				string iText2 = string.Format(succeededFormat, itemText);
-				GUIManager.BootCommonDialog(base.gameObject, iText2, new int[] { GUIManager.DIALOG_BUTTON_OK });
+				string message = string.Format(succeededFormat, itemText);
+				GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 				this.UpdateTabState();
 			}
 			else
@@ -230,8 +230,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		}
 		case Menu_MessageBox.CommunicationState.UPDATE_ACTIVITY:
 		{
-			int result5 = CommunicationManager.GetResult();
-			if (result5 == (int)CommunicationResult.SUCCESS)
+			int result = CommunicationManager.GetResult();
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mActivityMessage[this.mSelectItemIndex].IsActive = false;
 				int quantity = this.mActivities[this.mSelectItemIndex].Quantity;
@@ -242,8 +242,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				// The reward is shown with a "$" prefix, so an accessReward of 500 displays as
 				// "$500".
 				string rewardText = string.Format("${0}", accessReward);
-				string iText3 = string.Format(succeededFormat, rewardText);
-				GUIManager.BootCommonDialog(base.gameObject, iText3, new int[] { GUIManager.DIALOG_BUTTON_OK });
+				string message = string.Format(succeededFormat, rewardText);
+				GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 				this.UpdateTabState();
 			}
 			else
@@ -255,16 +255,16 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		}
 		case Menu_MessageBox.CommunicationState.INVITE_REWARD:
 		{
-			int result6 = CommunicationManager.GetResult();
-			if (result6 == (int)CommunicationResult.SUCCESS)
+			int result = CommunicationManager.GetResult();
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mInviteMessage[this.mSelectItemIndex].IsActive = false;
 				CommunicationManager.PayInviteReward();
 				SaveLoadManager.Save();
 				string succeededFormat = GameStrings.GetString("MessageBox_GetRewardSucceeded");
 				string inviteReward = CommunicationManager.GetInviteReward();
-				string iText4 = string.Format(succeededFormat, inviteReward);
-				GUIManager.BootCommonDialog(base.gameObject, iText4, new int[] { GUIManager.DIALOG_BUTTON_OK });
+				string message = string.Format(succeededFormat, inviteReward);
+				GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 				this.UpdateTabState();
 			}
 			else

@@ -298,8 +298,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 			case TAB_PRESENT:
 				if (this.mPresentMessage[this.mSelectItemIndex].IsActive)
 				{
-					string iID = this.mPresents[this.mSelectItemIndex].ID;
-					if (CommunicationManager.ReceivePresent(iID))
+					string presentID = this.mPresents[this.mSelectItemIndex].ID;
+					if (CommunicationManager.ReceivePresent(presentID))
 					{
 						this.mCommunicationState = Menu_MessageBox.CommunicationState.RECEIVE_PRESENT;
 						this.StartCommunication();
@@ -309,8 +309,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 			case TAB_ACTIVITY:
 				if (this.mActivityMessage[this.mSelectItemIndex].IsActive)
 				{
-					string iID2 = this.mActivities[this.mSelectItemIndex].ID;
-					if (CommunicationManager.UpdateActivity(iID2, true))
+					string activityID = this.mActivities[this.mSelectItemIndex].ID;
+					if (CommunicationManager.UpdateActivity(activityID, true))
 					{
 						this.mCommunicationState = Menu_MessageBox.CommunicationState.UPDATE_ACTIVITY;
 						this.StartCommunication();
@@ -320,8 +320,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 			case TAB_INVITE:
 				if (this.mInviteMessage[this.mSelectItemIndex].IsActive)
 				{
-					string iUserCode = this.mInvites[this.mSelectItemIndex].UserCode;
-					if (CommunicationManager.InviteReward(iUserCode))
+					string userCode = this.mInvites[this.mSelectItemIndex].UserCode;
+					if (CommunicationManager.InviteReward(userCode))
 					{
 						this.mCommunicationState = Menu_MessageBox.CommunicationState.INVITE_REWARD;
 						this.StartCommunication();

@@ -201,14 +201,14 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 			{
 				this.mPresentMessage[this.mSelectItemIndex].IsActive = false;
 				Present receivedPresent = CommunicationManager.GetReceivedPresent();
-				string text = string.Empty;
+				string buildingName = string.Empty;
 				InviteItem itemType = receivedPresent.ItemType;
 				// Only building drafts are applied here. Other item types are saved and announced
 				// with an empty name.
 				if (itemType == InviteItem.BUILDING_DRAFT)
 				{
 					Building building = Buildings.GetBuilding(receivedPresent.ItemID);
-					text = building.Name;
+					buildingName = building.Name;
 					building.AddDraftCount(receivedPresent.Quantity);
 				}
 				// Progress is saved right after the server confirms the claim, so a later crash
@@ -216,7 +216,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				SaveLoadManager.Save();
 				string succeededFormat = GameStrings.GetString("MessageBox_GetPresentSucceeded");
 				string format = GameStrings.GetString("PresentType_BuildingDraft");
-				string itemText = string.Format(format, text);
+				string itemText = string.Format(format, buildingName);
 				string message = string.Format(succeededFormat, itemText);
 				GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 				this.UpdateTabState();

@@ -202,10 +202,9 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				this.mPresentMessage[this.mSelectItemIndex].IsActive = false;
 				Present receivedPresent = CommunicationManager.GetReceivedPresent();
 				string buildingName = string.Empty;
-				InviteItem itemType = receivedPresent.ItemType;
 				// Only building drafts are applied here. Other item types are saved and announced
 				// with an empty name.
-				if (itemType == InviteItem.BUILDING_DRAFT)
+				if (receivedPresent.ItemType == InviteItem.BUILDING_DRAFT)
 				{
 					Building building = Buildings.GetBuilding(receivedPresent.ItemID);
 					buildingName = building.Name;

@@ -71,11 +71,11 @@ public class Menu_FriendListSection : MonoBehaviour, GARRILIX_IController
 
         for (int i = 0; i < iFriends.Length; ++i)
         {
-            ListItem_Friend friend = (ListItem_Friend)Instantiate(FriendListResource);
-            friend.Setup(iFriends[i]);
-            FriendList.AddItem(friend.gameObject.GetComponent<UI_ScrollListItem>());
+            ListItem_Friend listItem = (ListItem_Friend)Instantiate(FriendListResource);
+            listItem.Setup(iFriends[i]);
+            FriendList.AddItem(listItem.gameObject.GetComponent<UI_ScrollListItem>());
 
-            friend.GetComponent<GARRILIX_ButtonGroup>().Setup();
+            listItem.GetComponent<GARRILIX_ButtonGroup>().Setup();
         }
 
         // Buttons of the new items are set up after all items are added.

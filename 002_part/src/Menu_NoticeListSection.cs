@@ -40,11 +40,11 @@ public class Menu_NoticeListSection : MonoBehaviour, GARRILIX_IController
 
 		for( int i = 0; i < iItems.Length; i++ )
 		{
-			ListItem_Notice notice = ( ListItem_Notice )Instantiate( NoticeListResource );
-			notice.Setup( iItems[ i ] );
-			NoticeList.AddItem( notice.gameObject.GetComponent<UI_ScrollListItem>() );
+			ListItem_Notice listItem = ( ListItem_Notice )Instantiate( NoticeListResource );
+			listItem.Setup( iItems[ i ] );
+			NoticeList.AddItem( listItem.gameObject.GetComponent<UI_ScrollListItem>() );
 
-			( notice.GetComponent<GARRILIX_ButtonGroup>() ).Setup();
+			( listItem.GetComponent<GARRILIX_ButtonGroup>() ).Setup();
 		}
 
 		// Runs after the loop so that buttons on the newly instantiated rows are set up as well.

@@ -24,11 +24,11 @@ public class Menu_PresentListSection : MonoBehaviour, GARRILIX_IController
 
 		for( int i = 0; i < iFriends.Length; i++ )
 		{
-			ListItem_Present present = ( ListItem_Present )Instantiate( PresentListResource );
-			present.Setup( iFriends[ i ] );
-			FriendList.AddItem( present.gameObject.GetComponent<UI_ScrollListItem>() );
+			ListItem_Present listItem = ( ListItem_Present )Instantiate( PresentListResource );
+			listItem.Setup( iFriends[ i ] );
+			FriendList.AddItem( listItem.gameObject.GetComponent<UI_ScrollListItem>() );
 
-			( present.GetComponent<GARRILIX_ButtonGroup>() ).Setup();
+			( listItem.GetComponent<GARRILIX_ButtonGroup>() ).Setup();
 		}
 
 		GARRILIX_Button[] buttons = GetComponentsInChildren<GARRILIX_Button>();

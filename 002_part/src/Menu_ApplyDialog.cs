@@ -48,7 +48,7 @@ public class Menu_ApplyDialog : Menu_CommunicationBase
             // An empty or malformed code never reaches the server.
             if (CommunicationManager.IsValidUserCode(mUserCode) != 0)
             {
-                GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_InvalidUserCode"), new int[] { 0 });
+                GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_InvalidUserCode"), new int[] { GUIManager.DIALOG_BUTTON_OK });
             }
             else if (CommunicationManager.RequestFriend(mUserCode))
             {
@@ -73,29 +73,29 @@ public class Menu_ApplyDialog : Menu_CommunicationBase
             // The same codes and texts as the Facebook friend search.
             switch (CommunicationManager.GetResult())
             {
-            case 0:
+            case (int)CommunicationResult.SUCCESS:
                 message = GameStrings.GetString("Communication_FriendRequest_Succeeded");
                 mIsApplied = true;
                 break;
-            case 2:
+            case CommunicationManager.RESULT_INVALID_USERCODE:
                 message = GameStrings.GetString("Communication_InvalidUserCode");
                 break;
-            case 3:
+            case CommunicationManager.RESULT_ALREADY_REQUESTING:
                 message = GameStrings.GetString("Communication_FriendRequest_RequestingUser");
                 break;
-            case 4:
+            case CommunicationManager.RESULT_ALREADY_REQUESTED:
                 message = GameStrings.GetString("Communication_FriendRequest_RequestedUser");
                 break;
-            case 5:
+            case CommunicationManager.RESULT_ALREADY_FRIEND:
                 message = GameStrings.GetString("Communication_FriendRequest_AlreadyApproved");
                 break;
-            case 6:
+            case CommunicationManager.RESULT_NOT_APPROVED:
                 message = GameStrings.GetString("Communication_FriendRequest_NotApproved");
                 break;
-            case 7:
+            case CommunicationManager.RESULT_FRIENDS_MAX_SELF:
                 message = GameStrings.GetString("Communication_FriendRequest_FriendsMaxSelf");
                 break;
-            case 8:
+            case CommunicationManager.RESULT_FRIENDS_MAX_TARGET:
                 message = GameStrings.GetString("Communication_FriendRequest_FriendsMaxTarget");
                 break;
             default:
@@ -103,7 +103,7 @@ public class Menu_ApplyDialog : Menu_CommunicationBase
                 break;
             }
         }
-        GUIManager.BootCommonDialog(this.gameObject, message, new int[] { 0 });
+        GUIManager.BootCommonDialog(this.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
     }
 
     private void OnDialogFinish(GARRILIX_Dialog iDialog)
@@ -142,15 +142,15 @@ public class Menu_ApplyDialog : Menu_CommunicationBase
 
                 if (result == 1)
                 {
-                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_InvalidUserCode"), new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_InvalidUserCode"), new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
                 else if (result == 2)
                 {
-                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_RegisterUser_NicknameInvalidCharacter"), new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_RegisterUser_NicknameInvalidCharacter"), new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
                 else if (result == 3)
                 {
-                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_RegisterUser_NicknameOverCount"), new int[] { 0 });
+                    GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_RegisterUser_NicknameOverCount"), new int[] { GUIManager.DIALOG_BUTTON_OK });
                 }
             }
             else

@@ -27,8 +27,7 @@ public class Menu_FriendCity : Menu_CommunicationBase
 
     public override void OnButtonPressed(GARRILIX_ButtonAction iButton)
     {
-        string name = iButton.name;
-        switch (name)
+        switch (iButton.name)
         {
             case "CameraLeft":
                 StageController.Get().RotateCameraAround(AXIS_ROTATE_PER_SECOND);
@@ -69,7 +68,7 @@ public class Menu_FriendCity : Menu_CommunicationBase
         // per save rather than on every boot.
         if (!SaveLoadManager.IsFriendCityFirstVisit)
         {
-            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("TryEliminateLecklessDrivers"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("TryEliminateLecklessDrivers"), new int[] { GUIManager.DIALOG_BUTTON_OK });
             SaveLoadManager.FirstVisitFriendCity();
         }
     }
@@ -116,7 +115,7 @@ public class Menu_FriendCity : Menu_CommunicationBase
         {
             string message = GameStrings.GetString("FriendCityExit");
             message = string.Format(message, mMayorName);
-            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
             mIsSendActivity = true;
         }
         else if(CommunicationManager.AddActivity(mVisitCityUserCode, mCrashCount))
@@ -125,7 +124,7 @@ public class Menu_FriendCity : Menu_CommunicationBase
         }
         else
         {
-            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("FriendCityRewardFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("FriendCityRewardFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
             mIsCommunicationFail = true;
         }
     }
@@ -139,7 +138,7 @@ public class Menu_FriendCity : Menu_CommunicationBase
             return;
         }
 
-        if(CommunicationManager.GetResult() == 0)
+        if(CommunicationManager.GetResult() == (int)CommunicationResult.SUCCESS)
         {
             // Five coins per car, e.g. 7 cars give 35.
             mCrashPrize = PRIZE_PER_POLICECAR * mCrashCount;
@@ -156,12 +155,12 @@ public class Menu_FriendCity : Menu_CommunicationBase
                 message = string.Format(message, mMayorName);
             }
 
-            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
             mIsSendActivity = true;
         }
         else
         {
-            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("FriendCityRewardFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("FriendCityRewardFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
             mIsCommunicationFail = true;
         }
     }

@@ -54,14 +54,14 @@ public class Menu_FriendList : Menu_CommunicationBase
     {
         base.OnBootFinish();
 
-        mCurrentTab = 0;
+        mCurrentTab = TAB_LIST;
         mFriendListUpdateRequest = false;
         mCityLoadStarted = false;
 
         if (!CommunicationManager.IsInitialize())
         {
             string message = GameStrings.GetString("Communication_InitializeFailed");
-            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK});
+            GUIManager.BootCommonDialog(gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK});
         }
         else if (CommunicationManager.GetFriendList())
         {
@@ -85,7 +85,7 @@ public class Menu_FriendList : Menu_CommunicationBase
         if(CommunicationManager.GetError() != null)
         {
             string message = GameStrings.GetString("Communication_CommunicationFailed");
-            GUIManager.BootCommonDialog(gameObject, message, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+            GUIManager.BootCommonDialog(gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
             mState = MenuFriendListState.NONE;
             mCityLoadStarted = false;
         }
@@ -150,7 +150,7 @@ public class Menu_FriendList : Menu_CommunicationBase
             case MenuFriendListState.FRIEND_APPROVE:
                 int approveResult = CommunicationManager.GetResult();
                 string message_approve = GameStrings.GetString("Communication_FriendList_ApproveFailed");
-                if (approveResult == 0)
+                if (approveResult == (int)CommunicationResult.SUCCESS)
                 {
                     message_approve = GameStrings.GetString("Communication_FriendList_ApproveSucceeded");
                     // The list is fetched again only after the result dialog closes, in
@@ -159,25 +159,25 @@ public class Menu_FriendList : Menu_CommunicationBase
                 }
                 message_approve = string.Format(message_approve, mTargetFriend.FriendName);
 
-                GUIManager.BootCommonDialog(gameObject, message_approve, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                GUIManager.BootCommonDialog(gameObject, message_approve, new int[] { GUIManager.DIALOG_BUTTON_OK });
                 mState = MenuFriendListState.NONE;
                 break;
             case MenuFriendListState.FRIEND_REMOVE:
                 int removeResult = CommunicationManager.GetResult();
                 string message_remove = GameStrings.GetString("Communication_FriendList_RemoveFailed");
-                if(removeResult == 0)
+                if(removeResult == (int)CommunicationResult.SUCCESS)
                 {
                     message_remove = GameStrings.GetString("Communication_FriendList_RemoveSucceeded");
                     mFriendListUpdateRequest = true;
                 }
                 message_remove = string.Format(message_remove, mTargetFriend.FriendName);
 
-                GUIManager.BootCommonDialog(gameObject, message_remove, new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                GUIManager.BootCommonDialog(gameObject, message_remove, new int[] { GUIManager.DIALOG_BUTTON_OK });
                 mState = MenuFriendListState.NONE;
                 break;
             case MenuFriendListState.FRIEND_VISIT:
                 int visitResult = CommunicationManager.GetResult();
-                if (visitResult == 0)
+                if (visitResult == (int)CommunicationResult.SUCCESS)
                 {
                     // City data is pulled from the finished request before the scene change that
                     // needs it.
@@ -187,20 +187,20 @@ public class Menu_FriendList : Menu_CommunicationBase
                 }
                 else
                 {
-                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
                     mCityLoadStarted = false;
                 }
                 mState = MenuFriendListState.NONE;
                 break;
             case MenuFriendListState.VISIT_POPULARCITY:
-                int dogeResult = CommunicationManager.GetResult();
-                if (dogeResult == 0)
+                int popularCityResult = CommunicationManager.GetResult();
+                if (popularCityResult == (int)CommunicationResult.SUCCESS)
                 {
                     SceneManager.LoadScene("Friend");
                 }
                 else
                 {
-                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { (int)GUIManager.DIALOG_BUTTON_OK });
+                    GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Communication_CommunicationFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
                     mCityLoadStarted = false;
                 }
                 mState = MenuFriendListState.NONE;
@@ -313,7 +313,7 @@ public class Menu_FriendList : Menu_CommunicationBase
 
             if (message != null)
             {
-                GUIManager.BootCommonDialog(gameObject, string.Format(message, mTargetFriend.FriendName), new int[] { (int)GUIManager.DIALOG_BUTTON_YES, (int)GUIManager.DIALOG_BUTTON_NO });
+                GUIManager.BootCommonDialog(gameObject, string.Format(message, mTargetFriend.FriendName), new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
             }
         }
     }
@@ -322,7 +322,7 @@ public class Menu_FriendList : Menu_CommunicationBase
     {
         int result = iDialog.GetResult();
 
-        if (result == (int)GUIManager.DIALOG_BUTTON_YES)
+        if (result == GUIManager.DIALOG_BUTTON_YES)
         {
             switch (mState)
             {
@@ -350,7 +350,7 @@ public class Menu_FriendList : Menu_CommunicationBase
                     break;
             }
         }
-        else if (result == (int)GUIManager.DIALOG_BUTTON_NO && mState == MenuFriendListState.FRIEND_VISIT)
+        else if (result == GUIManager.DIALOG_BUTTON_NO && mState == MenuFriendListState.FRIEND_VISIT)
         {
             mCityLoadStarted = false;
         }

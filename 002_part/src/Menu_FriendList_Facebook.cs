@@ -115,7 +115,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                 this.mSelectFriend = lFriend;
 
                 lMessage    = string.Format(GameStrings.GetString("Communication_FriendRequest_Question"),lFriend.FriendName);
-                GUIManager.BootCommonDialog(base.gameObject,lMessage,new int[]{ 2, 3 });
+                GUIManager.BootCommonDialog(base.gameObject,lMessage,new int[]{ GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
             }
         }
         else
@@ -129,8 +129,8 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
         // The server result 40 is treated as success alongside 0 at this step only.
         if (this.mStep == STEP_SET_FACEBOOK_ID)
         {
-            if (  (CommunicationManager.GetResult() == 0)
-                ||(CommunicationManager.GetResult() == 40))
+            if (  (CommunicationManager.GetResult() == (int)CommunicationResult.SUCCESS)
+                ||(CommunicationManager.GetResult() == (int)CommunicationResult.SKIP))
             {
                 this.mStep    = STEP_FACEBOOK_GET_FRIENDS;
 
@@ -140,7 +140,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
             {
                 // エラーダイアログ表示
                 string lMessage = GameStrings.GetString("Communication_FriendList_Facebook_FacebookError");
-                GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ 0 });
+                GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ GUIManager.DIALOG_BUTTON_OK });
 
                 // STEP_NONE makes OnDialogFinish close the screen when the error dialog is
                 // dismissed.
@@ -149,7 +149,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
         }
         else if (this.mStep == STEP_GET_FACEBOOK_FRIENDS)
         {
-            if (CommunicationManager.GetResult() == 0)
+            if (CommunicationManager.GetResult() == (int)CommunicationResult.SUCCESS)
             {
                 Friend[] lFriendList;
 
@@ -162,7 +162,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                     (lFriendList != null)
                 &&  (lFriendList.Length > 0))
                 {
-                    this.FriendList.Generate(lFriendList, 3);
+                    this.FriendList.Generate(lFriendList, Menu_FriendList.TAB_FACEBOOK);
                 }
                 else
                 {
@@ -175,7 +175,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
             {
                 // エラーダイアログ表示
                 string lMessage = GameStrings.GetString("Communication_FriendList_Facebook_FacebookError");
-                GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ 0 });
+                GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ GUIManager.DIALOG_BUTTON_OK });
 
                 this.mStep    = STEP_NONE;
             }
@@ -185,48 +185,48 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
             string    lMessage    = null;
             switch (CommunicationManager.GetResult())
             {
-                case 0:
+                case (int)CommunicationResult.SUCCESS:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_Succeeded");
                 }
                 break;
 
-                case 2:
+                case CommunicationManager.RESULT_INVALID_USERCODE:
                 {
                     lMessage    = GameStrings.GetString("Communication_InvalidUserCode");
                 }
                 break;
-                case 3:
+                case CommunicationManager.RESULT_ALREADY_REQUESTING:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_RequestingUser");
                 }
                 break;
 
-                case 4:
+                case CommunicationManager.RESULT_ALREADY_REQUESTED:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_RequestedUser");
                 }
                 break;
 
-                case 5:
+                case CommunicationManager.RESULT_ALREADY_FRIEND:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_AlreadyApproved");
                 }
                 break;
 
-                case 6:
+                case CommunicationManager.RESULT_NOT_APPROVED:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_NotApproved");
                 }
                 break;
 
-                case 7:
+                case CommunicationManager.RESULT_FRIENDS_MAX_SELF:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_FriendsMaxSelf");
                 }
                 break;
 
-                case 8:
+                case CommunicationManager.RESULT_FRIENDS_MAX_TARGET:
                 {
                     lMessage    = GameStrings.GetString("Communication_FriendRequest_FriendsMaxTarget");
                 }
@@ -239,11 +239,11 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                 break;
             }
 
-            GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ 0 });
+            GUIManager.BootCommonDialog(base.gameObject, lMessage, new int[]{ GUIManager.DIALOG_BUTTON_OK });
 
             // Only a successful request marks the friend as REQUESTING; every other result leaves
             // its state alone.
-            if (CommunicationManager.GetResult() == 0)
+            if (CommunicationManager.GetResult() == (int)CommunicationResult.SUCCESS)
             {
                 this.mSelectFriend.State = FriendState.REQUESTING;
             }
@@ -289,7 +289,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                     GUIManager.BootCommonDialog(
                         base.gameObject,
                         lMessage,
-                        new int[]{ 0 });
+                        new int[]{ GUIManager.DIALOG_BUTTON_OK });
                 }
             }
             else
@@ -302,7 +302,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                 GUIManager.BootCommonDialog(
                     base.gameObject,
                     lMessage,
-                    new int[]{ 0 });
+                    new int[]{ GUIManager.DIALOG_BUTTON_OK });
             }
         }
         else if (this.mStep == STEP_FACEBOOK_GET_FRIENDS)
@@ -324,11 +324,11 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                     lData = (System.Collections.Generic.List<object>)lParam.Get("data");
 
                     lFriendIDList = new string[lData.Count];
-                    for (int lioopCount = 0;lioopCount < lFriendIDList.Length;lioopCount++)
+                    for (int lLoopCount = 0;lLoopCount < lFriendIDList.Length;lLoopCount++)
                     {
                         // Each entry is expected to be a JSON object holding a string "id";
                         // another shape throws a cast exception.
-                        lFriendIDList[lioopCount] =    (string)    ((System.Collections.Generic.Dictionary<string, object>)lData[lioopCount])["id"];
+                        lFriendIDList[lLoopCount] =    (string)    ((System.Collections.Generic.Dictionary<string, object>)lData[lLoopCount])["id"];
                     }
 
                     if (CommunicationManager.GetFacebookFriends( lFriendIDList ))
@@ -349,7 +349,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                         GUIManager.BootCommonDialog(
                             base.gameObject,
                             lMessage,
-                            new int[]{ 0 });
+                            new int[]{ GUIManager.DIALOG_BUTTON_OK });
                     }
                 }
                 else
@@ -362,7 +362,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                     GUIManager.BootCommonDialog(
                         base.gameObject,
                         lMessage,
-                        new int[]{ 0 });
+                        new int[]{ GUIManager.DIALOG_BUTTON_OK });
                 }
             }
             else
@@ -375,7 +375,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
                 GUIManager.BootCommonDialog(
                     base.gameObject,
                     lMessage,
-                    new int[]{ 0 });
+                    new int[]{ GUIManager.DIALOG_BUTTON_OK });
             }
         }
 
@@ -399,7 +399,7 @@ public class Menu_FriendList_Facebook : Menu_CommunicationBase
         {
             // Dialog button 2 confirms; if RequestFriend refuses to queue the call, the selection
             // is dropped.
-            if ((iDialog.GetResult() == 2)
+            if ((iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
             &&  (CommunicationManager.RequestFriend(this.mSelectFriend.UserCode)))
             {
                 this.StartCommunication();

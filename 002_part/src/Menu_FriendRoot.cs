@@ -142,8 +142,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 		for (int i=0; i<TabButtons.Length; ++i) {
 			// The tab index is zero-padded to two digits, so index 3 becomes "TabButtonName_03".
 			string tabNameID = string.Format(TAB_BUTTON_NAMEFORMAT, i);
-			SpriteText buttonName = TabButtons[i].gameObject.GetComponentInChildren<SpriteText>();
-			buttonName.Text = GameStrings.GetString(tabNameID);
+			SpriteText buttonLabel = TabButtons[i].gameObject.GetComponentInChildren<SpriteText>();
+			buttonLabel.Text = GameStrings.GetString(tabNameID);
 			TabButtons[i].SetValue(false);
 		}//for
 
@@ -165,8 +165,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 		if (false == CommunicationManager.IsInitialize()) {
 			// エラーメッセージ設定
 			mCommunicationState = CommunicationState.ERROR;
-			string stringID = GameStrings.GetString("Communication_InitializeFailed");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, 0);
+			string message = GameStrings.GetString("Communication_InitializeFailed");
+			GUIManager.BootCommonDialog(this.gameObject, message, GUIManager.DIALOG_BUTTON_OK);
 			return;
 		}
 
@@ -287,8 +287,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 	protected override void OnCommunicationFinish() {
 		if (CommunicationManager.GetError() != null) {
 			// エラーメッセージ設定
-			string stringID = GameStrings.GetString("Communication_CommunicationFailed");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, 0);
+			string message = GameStrings.GetString("Communication_CommunicationFailed");
+			GUIManager.BootCommonDialog(this.gameObject, message, GUIManager.DIALOG_BUTTON_OK);
 			// エラーステートへ
 			mCommunicationState = CommunicationState.ERROR;
 			mIsChainCommunication = false;
@@ -465,8 +465,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			}
 			else
 			{// エラーメッセージ設定
-				string stringID = GameStrings.GetString("Communication_CommunicationFailed");
-				GUIManager.BootCommonDialog(this.gameObject, stringID, 0);
+				string message = GameStrings.GetString("Communication_CommunicationFailed");
+				GUIManager.BootCommonDialog(this.gameObject, message, GUIManager.DIALOG_BUTTON_OK);
 				FriendListSection.ReleaseFriendSelectState();
 				mCommunicationState = CommunicationState.ERROR;
 			}
@@ -636,9 +636,9 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			if (mOperationFinishMessage != null) {
 				ReserveAPIRequestOnDialogFinish(
 					"RefreshOperationFinishMessage",
-					0
+					GUIManager.DIALOG_BUTTON_OK
 				);
-				GUIManager.BootCommonDialog(this.gameObject, mOperationFinishMessage, 0);
+				GUIManager.BootCommonDialog(this.gameObject, mOperationFinishMessage, GUIManager.DIALOG_BUTTON_OK);
 			}
 		}//if
 
@@ -706,8 +706,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			// The tutorial, when it is running, gets the error instead of the common dialog.
 			FacebookTutorialManager.GetInstance().Communication_FriendList_Facebook_FacebookError();
 		} else {
-			string stringID = GameStrings.GetString("Communication_FriendList_Facebook_FacebookError");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, 0);
+			string message = GameStrings.GetString("Communication_FriendList_Facebook_FacebookError");
+			GUIManager.BootCommonDialog(this.gameObject, message, GUIManager.DIALOG_BUTTON_OK);
 		}
 
 		mIsChainCommunication = false;
@@ -861,7 +861,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 				dialog.enabled = true;
 			}//if
 			string messageString = string.Format(iFailedMessage, selectFriend.FriendName);
-			GUIManager.BootCommonDialog(this.gameObject, messageString, 0);
+			GUIManager.BootCommonDialog(this.gameObject, messageString, GUIManager.DIALOG_BUTTON_OK);
 		}
 	}//RemoveFriendFromList
 
@@ -883,7 +883,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 				mIsChainCommunication = false;
 				dialog.enabled = true;
 				string messageString = string.Format(iFailedMessage, selectFriend.FriendName);
-				GUIManager.BootCommonDialog(this.gameObject, messageString, 0);
+				GUIManager.BootCommonDialog(this.gameObject, messageString, GUIManager.DIALOG_BUTTON_OK);
 			}//if
 		}//if
 	}//UpdateFacebookFriendState
@@ -896,7 +896,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 		if ( iIsLoadingSuccess ) {
 			SceneManager.LoadScene("Friend");
 		} else {	// エラーメッセージ設定
-			GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), 0);
+			GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), GUIManager.DIALOG_BUTTON_OK);
 			FriendListSection.ReleaseFriendSelectState();
 		}
 	}//VisitOtherTown
@@ -991,10 +991,10 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			// ダイアログ終了処理で通信再スタート
 			ReserveAPIRequestOnDialogFinish(
 				"NoticeListRequest",
-				0
+				GUIManager.DIALOG_BUTTON_OK
 			);
 			// こちらの結果に対するレビバックを要求しないことで連鎖制御を行わない
-			GUIManager.BootCommonDialog(this.gameObject, messageString, 0);
+			GUIManager.BootCommonDialog(this.gameObject, messageString, GUIManager.DIALOG_BUTTON_OK);
 
 
 
@@ -1015,7 +1015,7 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 			NoticeSection.UpdateListState(updateItems);
 
 		} else {	// エラーメッセージ設定
-			GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), 0);
+			GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Communication_CommunicationFailed"), GUIManager.DIALOG_BUTTON_OK);
 			NoticeSection.ReleaseNoticeSelectState();
 		} //if
 		
@@ -1032,8 +1032,8 @@ public class Menu_FriendRoot : Menu_CommunicationBase2 {
 		// If the start fails, the menu enters ERROR, and the next child menu dismissal terminates
 		// the menu.
 		if (false == StartCommunication()) {
-			string stringID = GameStrings.GetString("Communication_CommunicationFailed");
-			GUIManager.BootCommonDialog(this.gameObject, stringID, 0);
+			string message = GameStrings.GetString("Communication_CommunicationFailed");
+			GUIManager.BootCommonDialog(this.gameObject, message, GUIManager.DIALOG_BUTTON_OK);
 			mCommunicationState = CommunicationState.ERROR;
 		}
 	}//AsyncSafetyStartCommunication

@@ -26,7 +26,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		base.BringIn(iResumeObject);
 		this.mState = Menu_MessageBox.State.INITIALIZE;
 		this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
-		this.mCurrentTab = 0;
+		this.mCurrentTab = TAB_PRESENT;
 		this.mSelectItemIndex = 0;
 		this.UpdateTabState();
 	}
@@ -36,8 +36,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		base.OnBootFinish();
 		if (!CommunicationManager.IsInitialize())
 		{
-			string iText = GameStrings.GetString("Communication_InitializeFailed");
-			GUIManager.BootCommonDialog(base.gameObject, iText, new int[1]);
+			string message = GameStrings.GetString("Communication_InitializeFailed");
+			GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 		}
 		else if (!this.StepInitialize())
 		{
@@ -95,8 +95,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		// their tabs show as empty.
 		if (CommunicationManager.GetError() != null)
 		{
-			string iText = GameStrings.GetString("Communication_CommunicationFailed");
-			GUIManager.BootCommonDialog(base.gameObject, iText, new int[1]);
+			string message = GameStrings.GetString("Communication_CommunicationFailed");
+			GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 			this.mState = Menu_MessageBox.State.NONE;
 			this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
 			return;
@@ -110,7 +110,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 			this.mPresents = null;
 			this.mPresentMessage = null;
 			int result = CommunicationManager.GetResult();
-			if (result == 0)
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mPresents = CommunicationManager.GetPresents();
 				int count = this.mPresents.Length;
@@ -124,7 +124,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 					this.mPresentMessage[i].IsActive = !this.mPresents[i].IsReceived;
 					this.mPresentMessage[i].IsNew = false;
 				}
-				if (this.mCurrentTab == 0)
+				if (this.mCurrentTab == TAB_PRESENT)
 				{
 					this.UpdateTabState();
 				}
@@ -140,8 +140,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		{
 			this.mActivities = null;
 			this.mActivityMessage = null;
-			int result2 = CommunicationManager.GetResult();
-			if (result2 == 0)
+			int result = CommunicationManager.GetResult();
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mActivities = CommunicationManager.GetActivities();
 				int count = this.mActivities.Length;
@@ -154,7 +154,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 					this.mActivityMessage[j].IsActive = !this.mActivities[j].IsReceived;
 					this.mActivityMessage[j].IsNew = false;
 				}
-				if (this.mCurrentTab == 1)
+				if (this.mCurrentTab == TAB_ACTIVITY)
 				{
 					this.UpdateTabState();
 				}
@@ -169,8 +169,8 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		{
 			this.mInvites = null;
 			this.mInviteMessage = null;
-			int result3 = CommunicationManager.GetResult();
-			if (result3 == 0)
+			int result = CommunicationManager.GetResult();
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mInvites = CommunicationManager.GetInvites();
 				int count = this.mInvites.Length;
@@ -183,7 +183,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 					this.mInviteMessage[k].IsActive = !this.mInvites[k].ItemReceived;
 					this.mInviteMessage[k].IsNew = false;
 				}
-				if (this.mCurrentTab == 2)
+				if (this.mCurrentTab == TAB_INVITE)
 				{
 					this.UpdateTabState();
 				}
@@ -196,19 +196,18 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		}
 		case Menu_MessageBox.CommunicationState.RECEIVE_PRESENT:
 		{
-			int result4 = CommunicationManager.GetResult();
-			if (result4 == 0)
+			int result = CommunicationManager.GetResult();
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mPresentMessage[this.mSelectItemIndex].IsActive = false;
 				Present receivedPresent = CommunicationManager.GetReceivedPresent();
-				string text = string.Empty;
-				InviteItem itemType = receivedPresent.ItemType;
+				string buildingName = string.Empty;
 				// Only building drafts are applied here. Other item types are saved and announced
 				// with an empty name.
-				if (itemType == InviteItem.BUILDING_DRAFT)
+				if (receivedPresent.ItemType == InviteItem.BUILDING_DRAFT)
 				{
 					Building building = Buildings.GetBuilding(receivedPresent.ItemID);
-					text = building.Name;
+					buildingName = building.Name;
 					building.AddDraftCount(receivedPresent.Quantity);
 				}
 				// Progress is saved right after the server confirms the claim, so a later crash
@@ -216,22 +215,22 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				SaveLoadManager.Save();
 				string succeededFormat = GameStrings.GetString("MessageBox_GetPresentSucceeded");
 				string format = GameStrings.GetString("PresentType_BuildingDraft");
-				string itemText = string.Format(format, text);
-				string iText2 = string.Format(succeededFormat, itemText);
-				GUIManager.BootCommonDialog(base.gameObject, iText2, new int[1]);
+				string itemText = string.Format(format, buildingName);
+				string message = string.Format(succeededFormat, itemText);
+				GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 				this.UpdateTabState();
 			}
 			else
 			{
-				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetPresentFailed"), new int[1]);
+				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetPresentFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
 			}
 			this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
 			break;
 		}
 		case Menu_MessageBox.CommunicationState.UPDATE_ACTIVITY:
 		{
-			int result5 = CommunicationManager.GetResult();
-			if (result5 == 0)
+			int result = CommunicationManager.GetResult();
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mActivityMessage[this.mSelectItemIndex].IsActive = false;
 				int quantity = this.mActivities[this.mSelectItemIndex].Quantity;
@@ -242,34 +241,34 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				// The reward is shown with a "$" prefix, so an accessReward of 500 displays as
 				// "$500".
 				string rewardText = string.Format("${0}", accessReward);
-				string iText3 = string.Format(succeededFormat, rewardText);
-				GUIManager.BootCommonDialog(base.gameObject, iText3, new int[1]);
+				string message = string.Format(succeededFormat, rewardText);
+				GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 				this.UpdateTabState();
 			}
 			else
 			{
-				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetActivityFailed"), new int[1]);
+				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetActivityFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
 			}
 			this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
 			break;
 		}
 		case Menu_MessageBox.CommunicationState.INVITE_REWARD:
 		{
-			int result6 = CommunicationManager.GetResult();
-			if (result6 == 0)
+			int result = CommunicationManager.GetResult();
+			if (result == (int)CommunicationResult.SUCCESS)
 			{
 				this.mInviteMessage[this.mSelectItemIndex].IsActive = false;
 				CommunicationManager.PayInviteReward();
 				SaveLoadManager.Save();
 				string succeededFormat = GameStrings.GetString("MessageBox_GetRewardSucceeded");
 				string inviteReward = CommunicationManager.GetInviteReward();
-				string iText4 = string.Format(succeededFormat, inviteReward);
-				GUIManager.BootCommonDialog(base.gameObject, iText4, new int[1]);
+				string message = string.Format(succeededFormat, inviteReward);
+				GUIManager.BootCommonDialog(base.gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_OK });
 				this.UpdateTabState();
 			}
 			else
 			{
-				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetRewardFailed"), new int[1]);
+				GUIManager.BootCommonDialog(base.gameObject, GameStrings.GetString("MessageBox_GetRewardFailed"), new int[] { GUIManager.DIALOG_BUTTON_OK });
 			}
 			this.mCommunicationState = Menu_MessageBox.CommunicationState.NONE;
 			break;
@@ -295,33 +294,33 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 			// can mark the same entry as claimed.
 			switch (this.mCurrentTab)
 			{
-			case 0:
+			case TAB_PRESENT:
 				if (this.mPresentMessage[this.mSelectItemIndex].IsActive)
 				{
-					string iID = this.mPresents[this.mSelectItemIndex].ID;
-					if (CommunicationManager.ReceivePresent(iID))
+					string presentID = this.mPresents[this.mSelectItemIndex].ID;
+					if (CommunicationManager.ReceivePresent(presentID))
 					{
 						this.mCommunicationState = Menu_MessageBox.CommunicationState.RECEIVE_PRESENT;
 						this.StartCommunication();
 					}
 				}
 				break;
-			case 1:
+			case TAB_ACTIVITY:
 				if (this.mActivityMessage[this.mSelectItemIndex].IsActive)
 				{
-					string iID2 = this.mActivities[this.mSelectItemIndex].ID;
-					if (CommunicationManager.UpdateActivity(iID2, true))
+					string activityID = this.mActivities[this.mSelectItemIndex].ID;
+					if (CommunicationManager.UpdateActivity(activityID, true))
 					{
 						this.mCommunicationState = Menu_MessageBox.CommunicationState.UPDATE_ACTIVITY;
 						this.StartCommunication();
 					}
 				}
 				break;
-			case 2:
+			case TAB_INVITE:
 				if (this.mInviteMessage[this.mSelectItemIndex].IsActive)
 				{
-					string iUserCode = this.mInvites[this.mSelectItemIndex].UserCode;
-					if (CommunicationManager.InviteReward(iUserCode))
+					string userCode = this.mInvites[this.mSelectItemIndex].UserCode;
+					if (CommunicationManager.InviteReward(userCode))
 					{
 						this.mCommunicationState = Menu_MessageBox.CommunicationState.INVITE_REWARD;
 						this.StartCommunication();
@@ -357,7 +356,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 		}
 		switch (this.mCurrentTab)
 		{
-		case 0:
+		case TAB_PRESENT:
 			if (this.mPresentMessage == null || this.mPresentMessage.Length == 0)
 			{
 				this.Message.Hide(false);
@@ -372,7 +371,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				this.MessageList.Generate(this.mPresentMessage);
 			}
 			break;
-		case 1:
+		case TAB_ACTIVITY:
 			if (this.mActivityMessage == null || this.mActivityMessage.Length == 0)
 			{
 				this.Message.Hide(false);
@@ -385,7 +384,7 @@ public class Menu_MessageBox : Menu_CommunicationBase2
 				this.MessageList.Generate(this.mActivityMessage);
 			}
 			break;
-		case 2:
+		case TAB_INVITE:
 			if (this.mInviteMessage == null || this.mInviteMessage.Length == 0)
 			{
 				this.Message.Hide(false);

@@ -40,11 +40,11 @@ public class Menu_NoticeListSection : MonoBehaviour, GARRILIX_IController
 
 		for( int i = 0; i < iItems.Length; i++ )
 		{
-			ListItem_Notice notice = ( ListItem_Notice )Instantiate( NoticeListResource );
-			notice.Setup( iItems[ i ] );
-			NoticeList.AddItem( notice.gameObject.GetComponent<UI_ScrollListItem>() );
+			ListItem_Notice listItem = ( ListItem_Notice )Instantiate( NoticeListResource );
+			listItem.Setup( iItems[ i ] );
+			NoticeList.AddItem( listItem.gameObject.GetComponent<UI_ScrollListItem>() );
 
-			( notice.GetComponent<GARRILIX_ButtonGroup>() ).Setup();
+			( listItem.GetComponent<GARRILIX_ButtonGroup>() ).Setup();
 		}
 
 		// Runs after the loop so that buttons on the newly instantiated rows are set up as well.
@@ -99,19 +99,18 @@ public class Menu_NoticeListSection : MonoBehaviour, GARRILIX_IController
 			switch( mSelectedNotice.Type )
 			{
 			case ReceivedItemType.PRESENT:
-				string presentName = GameStrings.GetString( "PresentType_BuildingDraft" );
-				item = string.Format( presentName, Buildings.GetBuilding( mSelectedNotice.ItemID ).Name );
+				string presentFormat = GameStrings.GetString( "PresentType_BuildingDraft" );
+				item = string.Format( presentFormat, Buildings.GetBuilding( mSelectedNotice.ItemID ).Name );
 				break;
 			case ReceivedItemType.INVITE:
 				{// ボーナスコイン送信
-					string reward = GameStrings.GetString( "RewardCoinFormat" );
-					string coinReward = string.Format( reward, CommunicationManager.GetInviteReward() );
-					item = coinReward;
+					string rewardFormat = GameStrings.GetString( "RewardCoinFormat" );
+					item = string.Format( rewardFormat, CommunicationManager.GetInviteReward() );
 				}
 				break;
 			case ReceivedItemType.ACTIVITY:
-				int econ = CommunicationManager.GetAccessReward( mSelectedNotice.Quantity );
-				item = string.Format( GameStrings.GetString( "Menu_NoticeSectionActivityReward" ), econ );
+				int accessReward = CommunicationManager.GetAccessReward( mSelectedNotice.Quantity );
+				item = string.Format( GameStrings.GetString( "Menu_NoticeSectionActivityReward" ), accessReward );
 				break;
 			default:
 				break;
@@ -120,13 +119,13 @@ public class Menu_NoticeListSection : MonoBehaviour, GARRILIX_IController
 		}
 
 		// Both OnDialogFinish implementations treat result 2 as the "yes" choice.
-		GUIManager.BootCommonDialog( gameObject, message, new int[] { 2, 3 } );
+		GUIManager.BootCommonDialog( gameObject, message, new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO } );
 	}
 
 	private void OnDialogFinish( GARRILIX_Dialog iDialog )
 	{
 		// ダイアログで「はい」が押されたら
-		if( iDialog.GetResult() == 2 )
+		if( iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES )
 		{
 			Menu_FriendRoot menu = GUIManager.GetMenu<Menu_FriendRoot>( "Menu_FriendRoot" );
 

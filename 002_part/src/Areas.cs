@@ -100,22 +100,22 @@ public class Areas : EL_XMLImportSingleton<Areas>
 	public static int GetNextUnlockArea()
 	{
 		// GetUnlockStatusとGetAreaInformationの突き合わせが必要な事柄だそうです。
-		int minPrice = 7;
+		int minUnlockNumber = 7;
 		for(int i = 0; i < sLockStatus.Length; i++) {
 			// Finds the smallest UnlockNumber among areas whose flag is false, using information
 			// ID i+1.
-			if(sLockStatus[i] == false && GetAreaInformation(i + 1).UnlockNumber < minPrice) {
-				minPrice = GetAreaInformation(i + 1).UnlockNumber;
+			if(sLockStatus[i] == false && GetAreaInformation(i + 1).UnlockNumber < minUnlockNumber) {
+				minUnlockNumber = GetAreaInformation(i + 1).UnlockNumber;
 			}
 		}
-		if(minPrice == 7) {
+		if(minUnlockNumber == 7) {
 			return 0;
 		}
 		int index = 0;
 		for(int i = 0; i < AREA_COUNT; i++) {
 			// If several locked areas share the minimum, the last one wins; the result is an
 			// information ID starting at 1, and 0 means none.
-			if(sLockStatus[i] == false && GetAreaInformation(i + 1).UnlockNumber == minPrice) {
+			if(sLockStatus[i] == false && GetAreaInformation(i + 1).UnlockNumber == minUnlockNumber) {
 				index = i + 1;
 			}
 		}

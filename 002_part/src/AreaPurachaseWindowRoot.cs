@@ -34,8 +34,8 @@ public class AreaPurachaseWindowRoot : MonoBehaviour {
 		SpriteText areaNameText = window.FindChild("AreaName").GetComponent<SpriteText>();
 		SpriteText priceText    = window.FindChild("Price")   .GetComponent<SpriteText>();
 		// Window index and lock-state index are shared, while area information IDs are one higher.
-		bool isLocked = Areas.GetAreaUnLockState(iWindowID);
-if(isLocked == false) {
+		bool isUnlocked = Areas.GetAreaUnLockState(iWindowID);
+if(isUnlocked == false) {
 			// Area information IDs start at 1, so window 0 shows area 1.
 			AreaInformation areaInfo = Areas.GetAreaInformation(iWindowID + 1);
 			areaNameText.Text = areaInfo.Name.ToString();

@@ -245,12 +245,12 @@ public class AIObjectController : MonoBehaviour
 				return;
 			}
 			// 次のポイント
-			int connectMap = UnityEngine.Random.Range (0, 3);
-			mNextPoint = CONNECT_MAP [mCurrentPoint] [connectMap];
+			int connectIndex = UnityEngine.Random.Range (0, 3);
+			mNextPoint = CONNECT_MAP [mCurrentPoint] [connectIndex];
 
 			// そして該当ポイントが戻り道なら隣を採用
 			if (mNextPoint == mPastPoint)
-				mNextPoint = CONNECT_MAP [mCurrentPoint] [((connectMap + 1) % 3)];
+				mNextPoint = CONNECT_MAP [mCurrentPoint] [((connectIndex + 1) % 3)];
 			
 			// 現在の状況から分岐を判断
 			motion += (mPastPoint >= 7) ? "S" + (mPastPoint - 7) : "J" + mPastPoint;

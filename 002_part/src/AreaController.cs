@@ -185,11 +185,11 @@ public class AreaController : MonoBehaviour
 			for(int j = 0; j < l; j++) {
 				// Marks every cell the building covers with its slot index, starting at its stored
 				// W/L origin.
-				mGridLocateState[i + iState.mPositionW, j + iState.mPositionL] = (int)iIndex;
+				mGridLocateState[i + iState.mPositionW, j + iState.mPositionL] = iIndex;
 			}
 		}
 		Transform building = iState.InstantiateAndStore();
-		GameObject buildingObject = (GameObject)building.GetChild(0).gameObject;
+		GameObject buildingObject = building.GetChild(0).gameObject;
 	    if(buildingObject.GetComponent<BoxCollider>() == null) {
     		buildingObject.AddComponent<BoxCollider>();
 	    }
@@ -301,7 +301,7 @@ public class AreaController : MonoBehaviour
 						// Chips are put on layer 13, separate from the building colliders.
 						cursorPanel.gameObject.layer = 13;
 						cursorPanel.localPosition = new Vector3(x, 0.3f, -z);
-						Transform child = (Transform)cursorPanel.GetChild(0);
+						Transform child = cursorPanel.GetChild(0);
 						child.renderer.material = DefaultColliderMaterial;
 						// Cells already occupied are drawn with the used material.
 						if(mGridLocateState[w, l] != GRID_BLANK) {
@@ -331,7 +331,7 @@ public class AreaController : MonoBehaviour
 						string chipName = string.Format("Chip_{0:00}_{1:00}", w, l);
 						// Finds the chip by the same "Chip_WW_LL" name used when it was created.
 						Transform cursorPanel = mTransform.FindChild(chipName);
-						Transform child = (Transform)cursorPanel.GetChild(0);
+						Transform child = cursorPanel.GetChild(0);
 						if(mGridLocateState[w, l] != GRID_BLANK) {
 							BuildingState buildingState = mAreaBuildings[mGridLocateState[w, l]];
 							// バグ回避：Nullチェック

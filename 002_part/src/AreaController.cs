@@ -842,11 +842,11 @@ void Update()
 			for(int w = 0; w < Mapping.AreaWidth; w++) {
 				// Prints two digits per cell: slot number, "--" for empty, "**" for a non-site
 				// cell.
-				string num = (mGridLocateState[w, l] == GRID_BLANK) ? ("--") : (mGridLocateState[w, l].ToString("D2"));
+				string cell = (mGridLocateState[w, l] == GRID_BLANK) ? ("--") : (mGridLocateState[w, l].ToString("D2"));
 				if(Mapping.Sites[l * Mapping.AreaWidth + w] == false) {
-					num = "**";
+					cell = "**";
 				}
-				dbgMap += num;
+				dbgMap += cell;
 			}
 			dbgMap += "\n";
 		}

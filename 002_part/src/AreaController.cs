@@ -821,8 +821,7 @@ void Update()
 	public void BuildingStatusForceBuiltTutorial()
 	{
 		// Acts on slot 0 only.
-		BuildingUnderConstruction con = mAreaBuildings[0].GetUnderConstruction();
-		con.SetForcedBuildingEnd();
+		mAreaBuildings[0].GetUnderConstruction().SetForcedBuildingEnd();
 	}
 	
 	// エリアのセットアップ状態を知る

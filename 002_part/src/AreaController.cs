@@ -364,11 +364,11 @@ void Update()
 	
 	//-------------------------------------------
 	// エリアを回転させるには、axisを回転させるのです
-	public void RotateCameraAround(float iRadian)
+	public void RotateCameraAround(float iDegree)
 	{
 		Vector3 eulerAngle = CameraLocatorAxis.localRotation.eulerAngles;
-		// The argument is added to Euler angles, which Unity reads in degrees, despite its name.
-		eulerAngle = eulerAngle + new Vector3(0,iRadian,0);
+		// The argument is added to Euler angles, which Unity reads in degrees.
+		eulerAngle = eulerAngle + new Vector3(0,iDegree,0);
 		CameraLocatorAxis.localRotation = Quaternion.Euler(eulerAngle);
 	}
 

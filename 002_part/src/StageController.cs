@@ -546,8 +546,8 @@ public class StageController : MonoBehaviour {
     /// カメラを回転させる
     /// この回転は終了処理などなしに無限に回る
     /// </summary>
-    /// <param name="iRadian"></param>
-    public void RotateCameraAround(float iRadian)
+    /// <param name="iDegree"></param>
+    public void RotateCameraAround(float iDegree)
     {
         // Manual rotation cancels any pending return to home.
         sIsRotateCameraToHome = false;
@@ -560,13 +560,13 @@ public class StageController : MonoBehaviour {
                 {
                     // The amount is added to the axis's Y Euler angle, which Quaternion.Euler
                     // reads as degrees. There is no bound, so repeated calls keep turning.
-                    Vector3 l_radian = CameraLocatorAxis.localRotation.eulerAngles;
-                    l_radian += new Vector3(0, iRadian, 0);
-                    CameraLocatorAxis.localRotation = Quaternion.Euler(l_radian);
+                    Vector3 lEulerAngle = CameraLocatorAxis.localRotation.eulerAngles;
+                    lEulerAngle += new Vector3(0, iDegree, 0);
+                    CameraLocatorAxis.localRotation = Quaternion.Euler(lEulerAngle);
                 }
                 break;
             case GamePhase.MAP3D_AREA:
-                mCurrentArea.RotateCameraAround(iRadian);
+                mCurrentArea.RotateCameraAround(iDegree);
                 break;
         }
     }

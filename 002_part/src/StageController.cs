@@ -95,8 +95,8 @@ public class StageController : MonoBehaviour {
         // The name is zero-padded to two digits, so index 3 looks up child Area_03. There is no
         // range check, and a missing child makes the GetComponent call throw.
         string lAreaName = string.Format("Area_{0:00}", iIndex);
-        Transform lTmp = this.transform.FindChild(lAreaName);
-        return lTmp.GetComponent<AreaController>();
+        Transform lArea = this.transform.FindChild(lAreaName);
+        return lArea.GetComponent<AreaController>();
     }
 
 
@@ -175,13 +175,13 @@ public class StageController : MonoBehaviour {
         }
 
         string lAreaName = string.Format("Area_{0:00}", aAreaIndex);
-        Transform lTmp = this.transform.FindChild(lAreaName);
+        Transform lArea = this.transform.FindChild(lAreaName);
 
         // Resets the locator to the fixed offset and moves the axis onto the area's local
         // position. The camera then sits at that offset from the chosen area, with no animated
         // transport.
         MapMainCameraLocator.localPosition = CAMERA_PADDING_ORIGIN;
-        CameraLocatorAxis.localPosition = lTmp.localPosition;
+        CameraLocatorAxis.localPosition = lArea.localPosition;
     }
     public void SetFocusToArea(int aAreaIndex)
     {
@@ -200,18 +200,18 @@ public class StageController : MonoBehaviour {
 
         string lAreaName = string.Format("Area_{0:00}", aAreaIndex);
 
-        Transform lTmp = this.transform.FindChild(lAreaName);
+        Transform lArea = this.transform.FindChild(lAreaName);
         // Each area child must contain CameraLocatorAxis with a CameraLocator under it; the
         // transporter carries the main camera to that locator.
-        Transform lArea = lTmp.FindChild(AREA_CAMERA_AXIS).FindChild(AREA_CAMERA_LOCATOR);
+        Transform lCameraLocator = lArea.FindChild(AREA_CAMERA_AXIS).FindChild(AREA_CAMERA_LOCATOR);
 
         // メインカメラにエリアを移動
         CameraTransporter lCameraTransporter = MainCamera.GetComponent<CameraTransporter>();
-        lCameraTransporter.Transporting(lArea);
+        lCameraTransporter.Transporting(lCameraLocator);
 
         // The focus is recorded even for a locked area, so SetFocusToMain can deactivate it later.
         // Only unlocked areas are activated and given a cursor and area input.
-        mCurrentArea = lTmp.GetComponent<AreaController>();
+        mCurrentArea = lArea.GetComponent<AreaController>();
 
         if (Areas.GetAreaUnLockState(aAreaIndex))
         {

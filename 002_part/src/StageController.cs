@@ -299,7 +299,7 @@ public class StageController : MonoBehaviour {
 
         // Stays zero for HUMAN, for a type the switch does not handle, or for an index outside the
         // matching array.
-        Vector3 ipos = Vector3.zero;
+        Vector3 lPosition = Vector3.zero;
 
         switch (iAIType)
         {
@@ -307,7 +307,7 @@ public class StageController : MonoBehaviour {
                 {
                     if ((0 <= aPositionIndex) && (aPositionIndex < mStageController.GenericPoints_Car.Length))
                     {
-                        ipos = mStageController.GenericPoints_Car[aPositionIndex].localPosition;
+                        lPosition = mStageController.GenericPoints_Car[aPositionIndex].localPosition;
                     }
                     break;
                 }
@@ -315,7 +315,7 @@ public class StageController : MonoBehaviour {
                 {
                     if ((0 <= aPositionIndex) && (aPositionIndex < mStageController.GenericPoints_Helicopter.Length))
                     {
-                        ipos = mStageController.GenericPoints_Helicopter[aPositionIndex].localPosition;
+                        lPosition = mStageController.GenericPoints_Helicopter[aPositionIndex].localPosition;
                     }
                     break;
                 }
@@ -324,14 +324,14 @@ public class StageController : MonoBehaviour {
         }
 
         // ポイント箱置き忘れ対策
-        if (ipos == Vector3.zero)
+        if (lPosition == Vector3.zero)
         {
             // A zero result is treated as a missing stop point, so a point placed exactly at the
             // origin is also reported.
             Debug.LogError("Position not found");
         }
 
-        return ipos;
+        return lPosition;
     }
 
     public static JunctionController[] GetJunctions()

@@ -257,22 +257,22 @@ public class StageController : MonoBehaviour {
 
         // The clone's scale is copied from the prefab explicitly, and setup then receives the
         // object's data and its stop point index.
-        Transform lPrefab = Instantiate(lRefPrefab) as Transform;
-        lPrefab.localScale = lRefPrefab.localScale;
+        Transform lInstance = Instantiate(lRefPrefab) as Transform;
+        lInstance.localScale = lRefPrefab.localScale;
 
-        var lAIObject = lPrefab.GetComponent<AIObjectController>();
+        var lController = lInstance.GetComponent<AIObjectController>();
 
-        lAIObject.Setup(AIObjects.GetAIObject(aAIObjectID), aPositionIndex);
+        lController.Setup(AIObjects.GetAIObject(aAIObjectID), aPositionIndex);
 
         // COLLIDER
-        lPrefab.GetChild(0).gameObject.AddComponent<BoxCollider>();
+        lInstance.GetChild(0).gameObject.AddComponent<BoxCollider>();
 
         // 剛体
-        lPrefab.GetChild(0).gameObject.AddComponent<Rigidbody>();
+        lInstance.GetChild(0).gameObject.AddComponent<Rigidbody>();
         // The collider and rigidbody go on the first child, so every AI prefab needs at least one
         // child. Gravity is off and position and rotation are frozen, so physics provides
         // collisions without moving the object.
-        Rigidbody body = lPrefab.GetComponentInChildren<Rigidbody>();
+        Rigidbody body = lInstance.GetComponentInChildren<Rigidbody>();
         body.useGravity = false;
         body.isKinematic = false;
         body.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePosition | RigidbodyConstraints.FreezePositionY;

@@ -47,7 +47,7 @@ public class EnvironmentController : UnityEngine.MonoBehaviour
         int unlockedCount = 0;
 
         // 各エリアに対して
-        for (int areaIndex = 0; areaIndex < 6; areaIndex++)
+        for (int areaIndex = 0; areaIndex < Areas.AREA_COUNT; areaIndex++)
         {
             // エリアが解放されているかを取得
             bool isUnlocked = areas[areaIndex];

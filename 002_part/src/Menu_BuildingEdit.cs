@@ -171,7 +171,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
                 mSelectedBuilding = null;
             }
             // Six areas wrap around: adding 5 mod 6 steps back, so index 0 goes to 5.
-            ChangeArea((mCurrentAreaIndex + 5) % 6);
+            ChangeArea((mCurrentAreaIndex + 5) % Areas.AREA_COUNT);
             UpdateStatus();
             return;
         }
@@ -182,7 +182,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
             {
                 mSelectedBuilding = null;
             }
-            ChangeArea((mCurrentAreaIndex + 1) % 6);
+            ChangeArea((mCurrentAreaIndex + 1) % Areas.AREA_COUNT);
             UpdateStatus();
             return;
         }

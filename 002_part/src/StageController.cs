@@ -168,7 +168,7 @@ public class StageController : MonoBehaviour {
     public void MoveCameraToArea(int aAreaIndex)
     {
         // Only six areas exist, indices 0 to 5.
-        if ((aAreaIndex < 0) || (6 <= aAreaIndex))
+        if ((aAreaIndex < 0) || (Areas.AREA_COUNT <= aAreaIndex))
         {
             Debug.LogError("Invalid Area ID");
             return;
@@ -192,7 +192,7 @@ public class StageController : MonoBehaviour {
             mCurrentArea.SetActive(false);
         }
 
-        if ((aAreaIndex < 0) || (6 <= aAreaIndex))
+        if ((aAreaIndex < 0) || (Areas.AREA_COUNT <= aAreaIndex))
         {
             Debug.LogError("Invalid Area ID");
             return;
@@ -614,14 +614,14 @@ public class StageController : MonoBehaviour {
     public void __DebugDumpBuildingStates()
     {
         // Walks all six areas by index, so every child from Area_00 to Area_05 must exist.
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < Areas.AREA_COUNT; ++i)
         {
             GetAreaControllerByIndex(i).__DebugDumpBuildingStatus();
         }
     }
     public void __DebugPrintMapStates()
     {
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < Areas.AREA_COUNT; ++i)
         {
             GetAreaControllerByIndex(i).__DebugPrintMapState();
         }

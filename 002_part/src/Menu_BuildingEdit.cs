@@ -586,8 +586,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
                     case EditState.NONE:
                         if (bottomMessage == null)
                         {
-                            string unUsedAreaMessage = GameStrings.GetString("BuildMessage_ThisAreaIsNotBuild");
-                            bottomMessage = unUsedAreaMessage;
+                            bottomMessage = GameStrings.GetString("BuildMessage_ThisAreaIsNotBuild");
                         }
                         if (bottomMessage == null)
                         {

@@ -385,12 +385,12 @@ public class UserController : MonoBehaviour
             rigbody.AddExplosionForce( HIT_EFFECT_CAR_CRUSH,RayResult.transform.position ,1);
                 
             //qbgObÎq[gƂɂ
-            Transform [] tmp = parent.GetComponentsInChildren<Transform>();
-            foreach(Transform i in tmp)
+            Transform [] transforms = parent.GetComponentsInChildren<Transform>();
+            foreach(Transform child in transforms)
             {
                 // Moving the whole object to the ground layer stops it from being hit again while
                 // it flies; it is destroyed after 3 seconds.
-                i.gameObject.layer = Game.LAYER_GROUND;
+                child.gameObject.layer = Game.LAYER_GROUND;
             }
             Destroy( parent.gameObject , 3f);
 

@@ -263,13 +263,13 @@ public class UserController : MonoBehaviour
     {
         bool[] Unlocks = Areas.GetAreaUnLockStatus();
         
-        int PriceCount = 0;    
+        int UnlockedCount = 0;    
         for(  int i = 0; i < Unlocks.Length; i++  )
         {
-            if( Unlocks[i] == true ) PriceCount++;    
+            if( Unlocks[i] == true ) UnlockedCount++;    
         }
         
-        return UNLOCK_PRICE_COUNT[PriceCount];
+        return UNLOCK_PRICE_COUNT[UnlockedCount];
     }
 
     //--------------------------------------------------------------------------------

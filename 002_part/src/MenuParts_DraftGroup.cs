@@ -35,7 +35,7 @@ public struct DraftInformation
 
         for (int i = 0; i < sourceCount; i++)
         {
-            bool isWorldIDExist = false;
+            bool isDraftIDExist = false;
 
             // This is a linear search over the entries found so far, so the cost is quadratic in
             // the input length.
@@ -44,12 +44,12 @@ public struct DraftInformation
                 if (iDraftIDs[i] == temporaryDrafts[INDEX_ID, j])
                 {
                     temporaryDrafts[INDEX_QUANTITY, j]++;
-                    isWorldIDExist = true;
+                    isDraftIDExist = true;
                     break;
                 }
             }
 
-            if (isWorldIDExist)
+            if (isDraftIDExist)
             {
                 continue;
             }

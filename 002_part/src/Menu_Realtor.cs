@@ -343,15 +343,15 @@ public class Menu_Realtor : GARRILIX_Menu
             SpriteText theName = iTargetItem.FindChild("Name").GetComponent<SpriteText>();
             SpriteText theCoin = iTargetItem.FindChild("Coin").GetComponentInChildren<SpriteText>();
 
-            AIObject theBuilding = AIObjects.GetAIObject(buildingId);
-            bool isUnlock = theBuilding.IsUnlocked();
+            AIObject theAIObject = AIObjects.GetAIObject(buildingId);
+            bool isUnlock = theAIObject.IsUnlocked();
 
-            theName.Text = theBuilding.Name;
-            theCoin.Text = (isUnlock == true) ? "----" : theBuilding.UnlockPrice.ToString();
+            theName.Text = theAIObject.Name;
+            theCoin.Text = (isUnlock == true) ? "----" : theAIObject.UnlockPrice.ToString();
 
             // ロック時はICON表示と名前を黒塗りに
-            iTargetItem.FindChild("LockIcon").localScale = (theBuilding.IsUnlocked() == false) ? Vector3.one : Vector3.zero;
-            iTargetItem.FindChild("Name").GetComponent<SpriteText>().SetColor((theBuilding.IsUnlocked() == false) ? LockColor : Color.white);
+            iTargetItem.FindChild("LockIcon").localScale = (theAIObject.IsUnlocked() == false) ? Vector3.one : Vector3.zero;
+            iTargetItem.FindChild("Name").GetComponent<SpriteText>().SetColor((theAIObject.IsUnlocked() == false) ? LockColor : Color.white);
         }
         else
         {

@@ -162,7 +162,7 @@ public class Menu_Realtor : GARRILIX_Menu
     public override void OnButtonPressed(GARRILIX_ButtonAction iButton)
     {
         string name   = iButton.name;
-        int    pageNum = 0;
+        int    tabIndex = 0;
 
         // チュートリアルでは一時的に名前をシンプルにする
         if (TutorialManager.IsTutorial() == true)
@@ -175,20 +175,20 @@ public class Menu_Realtor : GARRILIX_Menu
         {
             // The tab button's parent name carries the tab index at characters 10 and 11, as in
             // "TabButton_03"; renaming tab parents breaks this parse.
-            if (int.TryParse(iButton.transform.parent.name.Substring(10, 2), out pageNum) == true)
+            if (int.TryParse(iButton.transform.parent.name.Substring(10, 2), out tabIndex) == true)
             {
                 // Tab切り替わりの前後と基準Tabが同じ場合は中断する
-                if (mCurrentTab == pageNum) { return; }
+                if (mCurrentTab == tabIndex) { return; }
 
                 // Hides the old tab's highlight and shows the new one by scaling it, not by
                 // deactivating it.
                 Transform oldActivateTabTransform   = TabRoot.FindChild(string.Format("TabButton_{0:00}", mCurrentTab));
-                Transform newActivateTabTransform   = TabRoot.FindChild(string.Format("TabButton_{0:00}", pageNum));
+                Transform newActivateTabTransform   = TabRoot.FindChild(string.Format("TabButton_{0:00}", tabIndex));
 
                 oldActivateTabTransform.FindChild("Tab_Active").localScale = Vector3.zero;
                 newActivateTabTransform.FindChild("Tab_Active").localScale = Vector3.one;
 
-                mCurrentTab = pageNum;
+                mCurrentTab = tabIndex;
                 SetActiveTab(mCurrentTab);
             }
         }

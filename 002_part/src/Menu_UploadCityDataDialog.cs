@@ -102,7 +102,7 @@ public class Menu_UploadCityDataDialog : Menu_CommunicationBase
         // NONE, before registration is checked at all.
         if (!CommunicationManager.IsInitialize()) {
             string aMessage = GameStrings.GetString ("Communication_InitializeFailed");
-            GUIManager.BootCommonDialog(this.gameObject, aMessage, (int)GUIManager.DIALOG_BUTTON_OK);
+            GUIManager.BootCommonDialog(this.gameObject, aMessage, GUIManager.DIALOG_BUTTON_OK);
         } else 
         /// initialize後、Register情報がない場合、Register確認を行う
         if (!CommunicationManager.IsRegister ()) {
@@ -126,7 +126,7 @@ public class Menu_UploadCityDataDialog : Menu_CommunicationBase
         /// エラー終了
         if (CommunicationManager.GetError () != null) {
             string aMessage = GameStrings.GetString ("Communication_CommunicationFailed");
-            GUIManager.BootCommonDialog(this.gameObject, aMessage, (int)GUIManager.DIALOG_BUTTON_OK);
+            GUIManager.BootCommonDialog(this.gameObject, aMessage, GUIManager.DIALOG_BUTTON_OK);
             mState = UploadCityDialogState.NONE;
         } else
         /// Regist確認
@@ -147,7 +147,7 @@ public class Menu_UploadCityDataDialog : Menu_CommunicationBase
             } else {
                 aMessage = GameStrings.GetString("Communication_UplaodCity_Failed");
             }
-            GUIManager.BootCommonDialog(this.gameObject, aMessage, (int)GUIManager.DIALOG_BUTTON_OK);
+            GUIManager.BootCommonDialog(this.gameObject, aMessage, GUIManager.DIALOG_BUTTON_OK);
         }
     }
     
@@ -165,7 +165,7 @@ public class Menu_UploadCityDataDialog : Menu_CommunicationBase
                 {
                     mFacebookQuestion = true;
                     string aFacebookMessage = GameStrings.GetString ("Facebook_UploadQuestion");
-                    GUIManager.BootCommonDialog(this.gameObject, aFacebookMessage, (int)GUIManager.DIALOG_BUTTON_YES, (int)GUIManager.DIALOG_BUTTON_NO);
+                    GUIManager.BootCommonDialog(this.gameObject, aFacebookMessage, GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO);
                 }
                 break;
             case "PostToTwitter":
@@ -173,7 +173,7 @@ public class Menu_UploadCityDataDialog : Menu_CommunicationBase
                 {
                     mTwitterQuestion = true;
                     string aTwitterMessage = GameStrings.GetString ("Twitter_UploadQuestion");
-                    GUIManager.BootCommonDialog(this.gameObject, aTwitterMessage, (int)GUIManager.DIALOG_BUTTON_YES, (int)GUIManager.DIALOG_BUTTON_NO);
+                    GUIManager.BootCommonDialog(this.gameObject, aTwitterMessage, GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO);
                 }
                 break;
             case "UploadCity":
@@ -202,7 +202,7 @@ public class Menu_UploadCityDataDialog : Menu_CommunicationBase
     /// </summary>
     void OnDialogFinish(GARRILIX_Dialog iDialog)
     {
-        if(iDialog.GetResult() == (int)GUIManager.DIALOG_BUTTON_YES)
+        if(iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
         {
             if(mFacebookQuestion)
             {
@@ -290,7 +290,7 @@ public class Menu_UploadCityDataDialog : Menu_CommunicationBase
 		string aCallbackCode = string.Format("Facebook_Invite_{0}", iParameter);
 		
 		string aMessage = GameStrings.GetString(aCallbackCode);
-		GUIManager.BootCommonDialog(this.gameObject, aMessage, (int)GUIManager.DIALOG_BUTTON_OK);
+		GUIManager.BootCommonDialog(this.gameObject, aMessage, GUIManager.DIALOG_BUTTON_OK);
 		
 		mFacebookPost = false;
 	}
@@ -300,7 +300,7 @@ public class Menu_UploadCityDataDialog : Menu_CommunicationBase
 		string aCallbackCode = string.Format("Twitter_Invite_{0}", iParameter);
 		
 		string aMessage = GameStrings.GetString(aCallbackCode);
-		GUIManager.BootCommonDialog(this.gameObject, aMessage, (int)GUIManager.DIALOG_BUTTON_OK);
+		GUIManager.BootCommonDialog(this.gameObject, aMessage, GUIManager.DIALOG_BUTTON_OK);
 		
 		mTwitterPost = false;
 	}

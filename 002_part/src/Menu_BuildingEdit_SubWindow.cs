@@ -106,7 +106,7 @@ public class Menu_BuildingEdit_SubWindow : GARRILIX_Menu
 
         // Unknown names fall through and open the dialog with an empty message. Buttons 2 and 3
         // are the choice buttons, and result 2 is treated as yes in OnDialogFinish.
-        GUIManager.BootCommonDialog(gameObject, lastMessage, new int[] { 2, 3 });
+        GUIManager.BootCommonDialog(gameObject, lastMessage, new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
     }
 
     private void OnDialogFinish(GARRILIX_Dialog iDialog)
@@ -115,7 +115,7 @@ public class Menu_BuildingEdit_SubWindow : GARRILIX_Menu
         Player player = EL_Singleton<Player>.GetInstance();
 
         // はい を押したら金が足りるかどうか判定
-        if (selectedButton == 2)
+        if (selectedButton == GUIManager.DIALOG_BUTTON_YES)
         {
             // Each action is checked against the fixed cost its message displayed.
             switch (mState)
@@ -136,7 +136,7 @@ public class Menu_BuildingEdit_SubWindow : GARRILIX_Menu
             //コインが足りるか判定
             if( player.IsHaveEnoughMoney( mCost ) == false )
             {
-                GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Message_NotEnoughMoney"), new int[]{ 0 });
+                GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Message_NotEnoughMoney"), new int[]{ GUIManager.DIALOG_BUTTON_OK });
                 mState = STATE_NONE;
                 return;
             }

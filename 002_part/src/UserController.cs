@@ -245,7 +245,7 @@ public class UserController : MonoBehaviour
                             string Text        	= string.Format( TextFormat, GetAreaUnlockPrice(), mTargetArea.Name );
 								
 							UserController.sIsAreaDialogOpen = true;
-                            GUIManager.BootCommonDialog(gameObject, Text, new int[] {2,3});
+                            GUIManager.BootCommonDialog(gameObject, Text, new int[] {GUIManager.DIALOG_BUTTON_YES,GUIManager.DIALOG_BUTTON_NO});
 
                             // Camera and main menu stay disabled until the dialog returns 0 or 3.
                             this.GetComponent<CameraManager>().SetEnable( false );
@@ -283,7 +283,7 @@ public class UserController : MonoBehaviour
 		this.mIsOpenDialog		=	false;
 		// Result 2 is the OK button; its success message dialog reports 0, which then re-enables
 		// the camera.
-		if(_dialg_num == 2)
+		if(_dialg_num == GUIManager.DIALOG_BUTTON_YES)
 		{
 			//OK{Xs
             Player player = EL_Singleton<Player>.GetInstance();
@@ -311,7 +311,7 @@ public class UserController : MonoBehaviour
             }
 			this.AreaPurchaseDialogResult();
 		}
-		if(_dialg_num == 0 || _dialg_num ==3)
+		if(_dialg_num == GUIManager.DIALOG_BUTTON_OK || _dialg_num ==GUIManager.DIALOG_BUTTON_NO)
 		{
 			GetComponent<CameraManager>().SetEnable(true);
 			GUIManager.GetMenu <Menu_3DMapMain>("Menu_3DMapMain") . SetEnable (true);
@@ -323,7 +323,7 @@ public class UserController : MonoBehaviour
     private void AreaPurchaseDialogResult ()
 	{
         //҂AbZ[W\
-		bool _is_open	=	GUIManager.BootCommonDialog(gameObject, mAreaPurchaseMessage, new int[]{0});
+		bool _is_open	=	GUIManager.BootCommonDialog(gameObject, mAreaPurchaseMessage, new int[]{GUIManager.DIALOG_BUTTON_OK});
 		
         //őOɕ\ĂȂԊuĂmߕ\Ă
 		if(_is_open	==	false)

@@ -299,7 +299,7 @@ public class AreaController : MonoBehaviour
 						float z = l + GRID_SIZE / 2.0f;
 						cursorPanel.gameObject.AddComponent<BoxCollider>();
 						// Chips are put on layer 13, separate from the building colliders.
-						cursorPanel.gameObject.layer = 13;
+						cursorPanel.gameObject.layer = Game.LAYER_GROUND;
 						cursorPanel.localPosition = new Vector3(x, 0.3f, -z);
 						Transform child = cursorPanel.GetChild(0);
 						child.renderer.material = DefaultColliderMaterial;

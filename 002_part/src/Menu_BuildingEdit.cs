@@ -343,8 +343,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
             return false;
         }
 
-        AreaController currentAreaController = mStage.GetAreaControler();
-        currentAreaController.PutCurrentBuilding(false);
+        mStage.GetAreaControler().PutCurrentBuilding(false);
         return true;
     }
 
@@ -365,8 +364,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
         // The old building is removed from its source area before the copy is put down at the
         // cursor, which may be in another area.
         mSelectedArea.TrashBuilding(mSelectedBuildingState.mBuilding);
-        AreaController currentAreaController = mStage.GetAreaControler();
-        currentAreaController.PutCurrentBuilding(true);
+        mStage.GetAreaControler().PutCurrentBuilding(true);
         ClearSelected();
         return true;
     }
@@ -549,8 +547,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
 
         if (Areas.GetAreaUnLockState(mCurrentAreaIndex) == true)
         {
-            AreaController cursorAreaControler = mStage.GetAreaControler();
-            mIsPlacement = cursorAreaControler.CanPutCurrentBuilding();
+            mIsPlacement = mStage.GetAreaControler().CanPutCurrentBuilding();
         }
         else
         {

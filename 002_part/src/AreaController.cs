@@ -185,11 +185,11 @@ public class AreaController : MonoBehaviour
 			for(int j = 0; j < l; j++) {
 				// Marks every cell the building covers with its slot index, starting at its stored
 				// W/L origin.
-				mGridLocateState[i + iState.mPositionW, j + iState.mPositionL] = (int)iIndex;
+				mGridLocateState[i + iState.mPositionW, j + iState.mPositionL] = iIndex;
 			}
 		}
 		Transform building = iState.InstantiateAndStore();
-		GameObject buildingObject = (GameObject)building.GetChild(0).gameObject;
+		GameObject buildingObject = building.GetChild(0).gameObject;
 	    if(buildingObject.GetComponent<BoxCollider>() == null) {
     		buildingObject.AddComponent<BoxCollider>();
 	    }
@@ -299,9 +299,9 @@ public class AreaController : MonoBehaviour
 						float z = l + GRID_SIZE / 2.0f;
 						cursorPanel.gameObject.AddComponent<BoxCollider>();
 						// Chips are put on layer 13, separate from the building colliders.
-						cursorPanel.gameObject.layer = 13;
+						cursorPanel.gameObject.layer = Game.LAYER_GROUND;
 						cursorPanel.localPosition = new Vector3(x, 0.3f, -z);
-						Transform child = (Transform)cursorPanel.GetChild(0);
+						Transform child = cursorPanel.GetChild(0);
 						child.renderer.material = DefaultColliderMaterial;
 						// Cells already occupied are drawn with the used material.
 						if(mGridLocateState[w, l] != GRID_BLANK) {
@@ -331,7 +331,7 @@ public class AreaController : MonoBehaviour
 						string chipName = string.Format("Chip_{0:00}_{1:00}", w, l);
 						// Finds the chip by the same "Chip_WW_LL" name used when it was created.
 						Transform cursorPanel = mTransform.FindChild(chipName);
-						Transform child = (Transform)cursorPanel.GetChild(0);
+						Transform child = cursorPanel.GetChild(0);
 						if(mGridLocateState[w, l] != GRID_BLANK) {
 							BuildingState buildingState = mAreaBuildings[mGridLocateState[w, l]];
 							// バグ回避：Nullチェック
@@ -364,11 +364,11 @@ void Update()
 	
 	//-------------------------------------------
 	// エリアを回転させるには、axisを回転させるのです
-	public void RotateCameraAround(float iRadian)
+	public void RotateCameraAround(float iDegree)
 	{
 		Vector3 eulerAngle = CameraLocatorAxis.localRotation.eulerAngles;
-		// The argument is added to Euler angles, which Unity reads in degrees, despite its name.
-		eulerAngle = eulerAngle + new Vector3(0,iRadian,0);
+		// The argument is added to Euler angles, which Unity reads in degrees.
+		eulerAngle = eulerAngle + new Vector3(0,iDegree,0);
 		CameraLocatorAxis.localRotation = Quaternion.Euler(eulerAngle);
 	}
 
@@ -821,8 +821,7 @@ void Update()
 	public void BuildingStatusForceBuiltTutorial()
 	{
 		// Acts on slot 0 only.
-		BuildingUnderConstruction con = mAreaBuildings[0].GetUnderConstruction();
-		con.SetForcedBuildingEnd();
+		mAreaBuildings[0].GetUnderConstruction().SetForcedBuildingEnd();
 	}
 	
 	// エリアのセットアップ状態を知る
@@ -842,11 +841,11 @@ void Update()
 			for(int w = 0; w < Mapping.AreaWidth; w++) {
 				// Prints two digits per cell: slot number, "--" for empty, "**" for a non-site
 				// cell.
-				string num = (mGridLocateState[w, l] == GRID_BLANK) ? ("--") : (mGridLocateState[w, l].ToString("D2"));
+				string cell = (mGridLocateState[w, l] == GRID_BLANK) ? ("--") : (mGridLocateState[w, l].ToString("D2"));
 				if(Mapping.Sites[l * Mapping.AreaWidth + w] == false) {
-					num = "**";
+					cell = "**";
 				}
-				dbgMap += num;
+				dbgMap += cell;
 			}
 			dbgMap += "\n";
 		}

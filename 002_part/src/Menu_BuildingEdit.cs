@@ -171,7 +171,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
                 mSelectedBuilding = null;
             }
             // Six areas wrap around: adding 5 mod 6 steps back, so index 0 goes to 5.
-            ChangeArea((mCurrentAreaIndex + 5) % 6);
+            ChangeArea((mCurrentAreaIndex + 5) % Areas.AREA_COUNT);
             UpdateStatus();
             return;
         }
@@ -182,7 +182,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
             {
                 mSelectedBuilding = null;
             }
-            ChangeArea((mCurrentAreaIndex + 1) % 6);
+            ChangeArea((mCurrentAreaIndex + 1) % Areas.AREA_COUNT);
             UpdateStatus();
             return;
         }
@@ -343,8 +343,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
             return false;
         }
 
-        AreaController currentAreaController = mStage.GetAreaControler();
-        currentAreaController.PutCurrentBuilding(false);
+        mStage.GetAreaControler().PutCurrentBuilding(false);
         return true;
     }
 
@@ -365,8 +364,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
         // The old building is removed from its source area before the copy is put down at the
         // cursor, which may be in another area.
         mSelectedArea.TrashBuilding(mSelectedBuildingState.mBuilding);
-        AreaController currentAreaController = mStage.GetAreaControler();
-        currentAreaController.PutCurrentBuilding(true);
+        mStage.GetAreaControler().PutCurrentBuilding(true);
         ClearSelected();
         return true;
     }
@@ -549,8 +547,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
 
         if (Areas.GetAreaUnLockState(mCurrentAreaIndex) == true)
         {
-            AreaController cursorAreaControler = mStage.GetAreaControler();
-            mIsPlacement = cursorAreaControler.CanPutCurrentBuilding();
+            mIsPlacement = mStage.GetAreaControler().CanPutCurrentBuilding();
         }
         else
         {
@@ -586,8 +583,7 @@ public class Menu_BuildingEdit : GARRILIX_Menu
                     case EditState.NONE:
                         if (bottomMessage == null)
                         {
-                            string unUsedAreaMessage = GameStrings.GetString("BuildMessage_ThisAreaIsNotBuild");
-                            bottomMessage = unUsedAreaMessage;
+                            bottomMessage = GameStrings.GetString("BuildMessage_ThisAreaIsNotBuild");
                         }
                         if (bottomMessage == null)
                         {

@@ -95,8 +95,8 @@ public class StageController : MonoBehaviour {
         // The name is zero-padded to two digits, so index 3 looks up child Area_03. There is no
         // range check, and a missing child makes the GetComponent call throw.
         string lAreaName = string.Format("Area_{0:00}", iIndex);
-        Transform lTmp = this.transform.FindChild(lAreaName);
-        return lTmp.GetComponent<AreaController>();
+        Transform lArea = this.transform.FindChild(lAreaName);
+        return lArea.GetComponent<AreaController>();
     }
 
 
@@ -168,20 +168,20 @@ public class StageController : MonoBehaviour {
     public void MoveCameraToArea(int aAreaIndex)
     {
         // Only six areas exist, indices 0 to 5.
-        if ((aAreaIndex < 0) || (6 <= aAreaIndex))
+        if ((aAreaIndex < 0) || (Areas.AREA_COUNT <= aAreaIndex))
         {
             Debug.LogError("Invalid Area ID");
             return;
         }
 
         string lAreaName = string.Format("Area_{0:00}", aAreaIndex);
-        Transform lTmp = this.transform.FindChild(lAreaName);
+        Transform lArea = this.transform.FindChild(lAreaName);
 
         // Resets the locator to the fixed offset and moves the axis onto the area's local
         // position. The camera then sits at that offset from the chosen area, with no animated
         // transport.
         MapMainCameraLocator.localPosition = CAMERA_PADDING_ORIGIN;
-        CameraLocatorAxis.localPosition = lTmp.localPosition;
+        CameraLocatorAxis.localPosition = lArea.localPosition;
     }
     public void SetFocusToArea(int aAreaIndex)
     {
@@ -192,7 +192,7 @@ public class StageController : MonoBehaviour {
             mCurrentArea.SetActive(false);
         }
 
-        if ((aAreaIndex < 0) || (6 <= aAreaIndex))
+        if ((aAreaIndex < 0) || (Areas.AREA_COUNT <= aAreaIndex))
         {
             Debug.LogError("Invalid Area ID");
             return;
@@ -200,18 +200,18 @@ public class StageController : MonoBehaviour {
 
         string lAreaName = string.Format("Area_{0:00}", aAreaIndex);
 
-        Transform lTmp = this.transform.FindChild(lAreaName);
+        Transform lArea = this.transform.FindChild(lAreaName);
         // Each area child must contain CameraLocatorAxis with a CameraLocator under it; the
         // transporter carries the main camera to that locator.
-        Transform lArea = lTmp.FindChild(AREA_CAMERA_AXIS).FindChild(AREA_CAMERA_LOCATOR);
+        Transform lCameraLocator = lArea.FindChild(AREA_CAMERA_AXIS).FindChild(AREA_CAMERA_LOCATOR);
 
         // メインカメラにエリアを移動
         CameraTransporter lCameraTransporter = MainCamera.GetComponent<CameraTransporter>();
-        lCameraTransporter.Transporting(lArea);
+        lCameraTransporter.Transporting(lCameraLocator);
 
         // The focus is recorded even for a locked area, so SetFocusToMain can deactivate it later.
         // Only unlocked areas are activated and given a cursor and area input.
-        mCurrentArea = lTmp.GetComponent<AreaController>();
+        mCurrentArea = lArea.GetComponent<AreaController>();
 
         if (Areas.GetAreaUnLockState(aAreaIndex))
         {
@@ -257,22 +257,22 @@ public class StageController : MonoBehaviour {
 
         // The clone's scale is copied from the prefab explicitly, and setup then receives the
         // object's data and its stop point index.
-        Transform lPrefab = Instantiate(lRefPrefab) as Transform;
-        lPrefab.localScale = lRefPrefab.localScale;
+        Transform lInstance = Instantiate(lRefPrefab) as Transform;
+        lInstance.localScale = lRefPrefab.localScale;
 
-        var lAIObject = lPrefab.GetComponent<AIObjectController>();
+        var lController = lInstance.GetComponent<AIObjectController>();
 
-        lAIObject.Setup(AIObjects.GetAIObject(aAIObjectID), aPositionIndex);
+        lController.Setup(AIObjects.GetAIObject(aAIObjectID), aPositionIndex);
 
         // COLLIDER
-        lPrefab.GetChild(0).gameObject.AddComponent<BoxCollider>();
+        lInstance.GetChild(0).gameObject.AddComponent<BoxCollider>();
 
         // 剛体
-        lPrefab.GetChild(0).gameObject.AddComponent<Rigidbody>();
+        lInstance.GetChild(0).gameObject.AddComponent<Rigidbody>();
         // The collider and rigidbody go on the first child, so every AI prefab needs at least one
         // child. Gravity is off and position and rotation are frozen, so physics provides
         // collisions without moving the object.
-        Rigidbody body = lPrefab.GetComponentInChildren<Rigidbody>();
+        Rigidbody body = lInstance.GetComponentInChildren<Rigidbody>();
         body.useGravity = false;
         body.isKinematic = false;
         body.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePosition | RigidbodyConstraints.FreezePositionY;
@@ -299,7 +299,7 @@ public class StageController : MonoBehaviour {
 
         // Stays zero for HUMAN, for a type the switch does not handle, or for an index outside the
         // matching array.
-        Vector3 ipos = Vector3.zero;
+        Vector3 lPosition = Vector3.zero;
 
         switch (iAIType)
         {
@@ -307,7 +307,7 @@ public class StageController : MonoBehaviour {
                 {
                     if ((0 <= aPositionIndex) && (aPositionIndex < mStageController.GenericPoints_Car.Length))
                     {
-                        ipos = mStageController.GenericPoints_Car[aPositionIndex].localPosition;
+                        lPosition = mStageController.GenericPoints_Car[aPositionIndex].localPosition;
                     }
                     break;
                 }
@@ -315,7 +315,7 @@ public class StageController : MonoBehaviour {
                 {
                     if ((0 <= aPositionIndex) && (aPositionIndex < mStageController.GenericPoints_Helicopter.Length))
                     {
-                        ipos = mStageController.GenericPoints_Helicopter[aPositionIndex].localPosition;
+                        lPosition = mStageController.GenericPoints_Helicopter[aPositionIndex].localPosition;
                     }
                     break;
                 }
@@ -324,14 +324,14 @@ public class StageController : MonoBehaviour {
         }
 
         // ポイント箱置き忘れ対策
-        if (ipos == Vector3.zero)
+        if (lPosition == Vector3.zero)
         {
             // A zero result is treated as a missing stop point, so a point placed exactly at the
             // origin is also reported.
             Debug.LogError("Position not found");
         }
 
-        return ipos;
+        return lPosition;
     }
 
     public static JunctionController[] GetJunctions()
@@ -546,8 +546,8 @@ public class StageController : MonoBehaviour {
     /// カメラを回転させる
     /// この回転は終了処理などなしに無限に回る
     /// </summary>
-    /// <param name="iRadian"></param>
-    public void RotateCameraAround(float iRadian)
+    /// <param name="iDegree"></param>
+    public void RotateCameraAround(float iDegree)
     {
         // Manual rotation cancels any pending return to home.
         sIsRotateCameraToHome = false;
@@ -560,13 +560,13 @@ public class StageController : MonoBehaviour {
                 {
                     // The amount is added to the axis's Y Euler angle, which Quaternion.Euler
                     // reads as degrees. There is no bound, so repeated calls keep turning.
-                    Vector3 l_radian = CameraLocatorAxis.localRotation.eulerAngles;
-                    l_radian += new Vector3(0, iRadian, 0);
-                    CameraLocatorAxis.localRotation = Quaternion.Euler(l_radian);
+                    Vector3 lEulerAngle = CameraLocatorAxis.localRotation.eulerAngles;
+                    lEulerAngle += new Vector3(0, iDegree, 0);
+                    CameraLocatorAxis.localRotation = Quaternion.Euler(lEulerAngle);
                 }
                 break;
             case GamePhase.MAP3D_AREA:
-                mCurrentArea.RotateCameraAround(iRadian);
+                mCurrentArea.RotateCameraAround(iDegree);
                 break;
         }
     }
@@ -614,14 +614,14 @@ public class StageController : MonoBehaviour {
     public void __DebugDumpBuildingStates()
     {
         // Walks all six areas by index, so every child from Area_00 to Area_05 must exist.
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < Areas.AREA_COUNT; ++i)
         {
             GetAreaControllerByIndex(i).__DebugDumpBuildingStatus();
         }
     }
     public void __DebugPrintMapStates()
     {
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < Areas.AREA_COUNT; ++i)
         {
             GetAreaControllerByIndex(i).__DebugPrintMapState();
         }

@@ -245,7 +245,7 @@ public class UserController : MonoBehaviour
                             string Text        	= string.Format( TextFormat, GetAreaUnlockPrice(), mTargetArea.Name );
 								
 							UserController.sIsAreaDialogOpen = true;
-                            GUIManager.BootCommonDialog(gameObject, Text, new int[] {2,3});
+                            GUIManager.BootCommonDialog(gameObject, Text, new int[] {GUIManager.DIALOG_BUTTON_YES,GUIManager.DIALOG_BUTTON_NO});
 
                             // Camera and main menu stay disabled until the dialog returns 0 or 3.
                             this.GetComponent<CameraManager>().SetEnable( false );
@@ -263,13 +263,13 @@ public class UserController : MonoBehaviour
     {
         bool[] Unlocks = Areas.GetAreaUnLockStatus();
         
-        int PriceCount = 0;    
+        int UnlockedCount = 0;    
         for(  int i = 0; i < Unlocks.Length; i++  )
         {
-            if( Unlocks[i] == true ) PriceCount++;    
+            if( Unlocks[i] == true ) UnlockedCount++;    
         }
         
-        return UNLOCK_PRICE_COUNT[PriceCount];
+        return UNLOCK_PRICE_COUNT[UnlockedCount];
     }
 
     //--------------------------------------------------------------------------------
@@ -283,7 +283,7 @@ public class UserController : MonoBehaviour
 		this.mIsOpenDialog		=	false;
 		// Result 2 is the OK button; its success message dialog reports 0, which then re-enables
 		// the camera.
-		if(_dialg_num == 2)
+		if(_dialg_num == GUIManager.DIALOG_BUTTON_YES)
 		{
 			//OK{Xs
             Player player = EL_Singleton<Player>.GetInstance();
@@ -311,7 +311,7 @@ public class UserController : MonoBehaviour
             }
 			this.AreaPurchaseDialogResult();
 		}
-		if(_dialg_num == 0 || _dialg_num ==3)
+		if(_dialg_num == GUIManager.DIALOG_BUTTON_OK || _dialg_num ==GUIManager.DIALOG_BUTTON_NO)
 		{
 			GetComponent<CameraManager>().SetEnable(true);
 			GUIManager.GetMenu <Menu_3DMapMain>("Menu_3DMapMain") . SetEnable (true);
@@ -323,7 +323,7 @@ public class UserController : MonoBehaviour
     private void AreaPurchaseDialogResult ()
 	{
         //҂AbZ[W\
-		bool _is_open	=	GUIManager.BootCommonDialog(gameObject, mAreaPurchaseMessage, new int[]{0});
+		bool _is_open	=	GUIManager.BootCommonDialog(gameObject, mAreaPurchaseMessage, new int[]{GUIManager.DIALOG_BUTTON_OK});
 		
         //őOɕ\ĂȂԊuĂmߕ\Ă
 		if(_is_open	==	false)
@@ -385,12 +385,12 @@ public class UserController : MonoBehaviour
             rigbody.AddExplosionForce( HIT_EFFECT_CAR_CRUSH,RayResult.transform.position ,1);
                 
             //qbgObÎq[gƂɂ
-            Transform [] tmp = parent.GetComponentsInChildren<Transform>();
-            foreach(Transform i in tmp)
+            Transform [] transforms = parent.GetComponentsInChildren<Transform>();
+            foreach(Transform child in transforms)
             {
                 // Moving the whole object to the ground layer stops it from being hit again while
                 // it flies; it is destroyed after 3 seconds.
-                i.gameObject.layer = Game.LAYER_GROUND;
+                child.gameObject.layer = Game.LAYER_GROUND;
             }
             Destroy( parent.gameObject , 3f);
 

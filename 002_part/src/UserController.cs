@@ -281,7 +281,7 @@ public class UserController : MonoBehaviour
 		//Nݔ
 		int _dialg_num			=	iDialog.GetResult();
 		this.mIsOpenDialog		=	false;
-		// Result 2 is the OK button; its success message dialog reports 0, which then re-enables
+		// Result 2 is the Yes button; its success message dialog reports 0, which then re-enables
 		// the camera.
 		if(_dialg_num == GUIManager.DIALOG_BUTTON_YES)
 		{

@@ -57,22 +57,22 @@ public class Menu_QuestDialog : GARRILIX_Menu
 		
 		// クエストの情報を取得し、テキストに反映
 		QuestControler quest = Quests.GetQuestController(iQuestID);
-		string prizeMoneyMax 	= "$" + quest.GetPrizeMoneyBase();
+		string prizeMoneyBase 	= "$" + quest.GetPrizeMoneyBase();
 		
 		// Quest IDs count from 0, but the number is shown starting at 1.
 		TextManager.SetString("QuestNumber", (iQuestID + 1).ToString());
 		TextManager.SetString("HP",  quest.GetHp() + "/" + quest.GetMaxHp());
 		TextManager.SetString("Attack", quest.GetAttack().ToString());
 		
-		TextManager.SetString("Money", prizeMoneyMax);
+		TextManager.SetString("Money", prizeMoneyBase);
 		TextManager.SetString("QuestTitle", quest.GetQuestTitle());
-		string tmpReward = GameStrings.GetString("ClearRewardFormat");
-		string clearReward = string.Format(tmpReward, quest.GetPrizeMoneyMax());
+		string rewardFormat = GameStrings.GetString("ClearRewardFormat");
+		string clearReward = string.Format(rewardFormat, quest.GetPrizeMoneyMax());
 		
 		
 		int cost	 			= DayDifficultyTable.GetCurrentDayDifficulty().Cost;					// 体力消費量
-		string castText = GameStrings.GetString("CostStaminaText");
-		string costStamina 		= string.Format(castText, cost);
+		string costText = GameStrings.GetString("CostStaminaText");
+		string costStamina 		= string.Format(costText, cost);
 		TextManager.SetString("ClearReward", clearReward + "\n" +costStamina);
 
 		// =============

@@ -108,16 +108,16 @@ public class Menu_QuestDialog : GARRILIX_Menu
 		questObj.localRotation	= Quaternion.identity;
 
 
-		SetUseItem(0);
-		mDialogState = 0;
+		SetUseItem(ITEM_NO_USE);
+		mDialogState = DIALOG_NONE;
 	}
 	
 	// 使用アイテムをセットする
 	public void SetUseItem(int iItemID)
 	{
 		mUseItem = iItemID;
-		// The boost button is greyed out while no item is set. 0 is ITEM_NO_USE.
-		BonusBoost.SetColor(iItemID == 0 ? Color.gray : Color.white);
+		// The boost button is greyed out while no item is set.
+		BonusBoost.SetColor(iItemID == ITEM_NO_USE ? Color.gray : Color.white);
 	}
 	
 	// ボタン押下時のイベント
@@ -137,15 +137,15 @@ public class Menu_QuestDialog : GARRILIX_Menu
 			// is owned. Tapping it again with the item set clears the choice.
 			if (mUseItem == ITEM_NO_USE)
 			{
-				Item item = Items.GetItem(3);
+				Item item = Items.GetItem(Items.ITEM_BONUS_BOOST);
 				if (item.IsHas())
 				{
-					GUIManager.BootCommonDialog(this.gameObject, string.Format(GameStrings.GetString("Message_UseItemQuestion"), item.Name, item.Description), new int[]{2, 3});
+					GUIManager.BootCommonDialog(this.gameObject, string.Format(GameStrings.GetString("Message_UseItemQuestion"), item.Name, item.Description), new int[]{GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO});
 					mDialogState = DIALOG_USE_ITEM;
 				}
 				else
 				{
-					GUIManager.BootCommonDialog(this.gameObject,  GameStrings.GetString("Message_NotHaveItem"), new int[]{2, 3});
+					GUIManager.BootCommonDialog(this.gameObject,  GameStrings.GetString("Message_NotHaveItem"), new int[]{GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO});
 					mDialogState = DIALOG_OPEN_SHOP;
 				}
 			}
@@ -195,32 +195,32 @@ public class Menu_QuestDialog : GARRILIX_Menu
 	void OnDialogFinish(GARRILIX_Dialog iDialog)
 	{
 		// はいを押した時
-		if (iDialog.GetResult() == 2)	
+		if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)	
 		{
 			if (mDialogState == DIALOG_GUTSITEM_USE)
 			{
 				// 体力を全回復
 				Stamina.FullHeal();
 				// ガッツドリンクの個数を減らす
-				Items.GetItem(1).AddCount(-1);
+				Items.GetItem(Items.ITEM_GUTS_HEAL).AddCount(-1);
 				
-				GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Message_StaminaFullHealed"), new int[1]);
+				GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Message_StaminaFullHealed"), new int[]{GUIManager.DIALOG_BUTTON_OK});
 			}
 			else if (mDialogState == DIALOG_GUTSITEM_BUY)
 			{
 				Menu_Shop _screen = GUIManager.PreLoadMenu<Menu_Shop>("Menu_Shop");
-				_screen.SetupTab(1);
+				_screen.SetupTab(Menu_Shop.LAYOUT_ITEMS);
 				GUIManager.BootMenu(null, "Menu_Shop");
 			}
 			else if (mDialogState == DIALOG_USE_ITEM)
 			{
-				SetUseItem(3);
+				SetUseItem(Items.ITEM_BONUS_BOOST);
 			}
 			else if (mDialogState == DIALOG_OPEN_SHOP)
 			{
 				GUIManager.PreLoadMenu<Menu_Shop>("Menu_Shop");
 				Menu_Shop _screen = GUIManager.GetMenu<Menu_Shop>("Menu_Shop");
-				_screen.SetBootTab(1);
+				_screen.SetBootTab(Menu_Shop.LAYOUT_ITEMS);
 				GUIManager.BootChildMenu(this, "Menu_Shop");
 			}		
 		}

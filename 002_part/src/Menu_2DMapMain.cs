@@ -392,9 +392,9 @@ public class Menu_2DMapMain : GARRILIX_Menu
         string message;
         // Item 1 is the stamina-restore item. The player is offered to use one if held, otherwise
         // to buy one.
-        if (Items.GetItem(1).GetHasCount() != 0) {
+        if (Items.GetItem(Items.ITEM_GUTS_HEAL).GetHasCount() != 0) {
             string baseMessage = GameStrings.GetString("GutsHealItemUseConfirm");
-            message = string.Format(baseMessage, Items.GetItem(1).GetHasCount());
+            message = string.Format(baseMessage, Items.GetItem(Items.ITEM_GUTS_HEAL).GetHasCount());
             dialogState = DIALOG_GUTSITEM_USE;
         } else {
             message = GameStrings.GetString("GutsHealItemBuyConfirm");
@@ -577,7 +577,7 @@ public class Menu_2DMapMain : GARRILIX_Menu
         else if (mDialogState == DIALOG_GUTSITEM_USE) {
             if (iDialog.GetResult () == GUIManager.DIALOG_BUTTON_YES) {
                 Stamina.FullHeal ();
-                Items.GetItem (1).AddCount (-1);
+                Items.GetItem (Items.ITEM_GUTS_HEAL).AddCount (-1);
                 GUIManager.BootCommonDialog(gameObject, GameStrings.GetString("Message_StaminaFullHealed"),
                     new int[]{GUIManager.DIALOG_BUTTON_OK});
             }

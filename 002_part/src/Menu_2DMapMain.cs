@@ -253,7 +253,7 @@ public class Menu_2DMapMain : GARRILIX_Menu
             // Add list.
             mQuestIcons[i] = questIcon;
 
-            ((GARRILIX_ButtonAction)mQuestIcons[i].GetComponentInChildren<GARRILIX_ButtonGroup> ()).Setup ();
+            mQuestIcons[i].GetComponentInChildren<GARRILIX_ButtonGroup> ().Setup ();
             mQuestIcons[i].GetComponentInChildren<GARRILIX_Button> ().Setup ();
         }
     }

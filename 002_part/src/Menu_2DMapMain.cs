@@ -621,10 +621,10 @@ public class Menu_2DMapMain : GARRILIX_Menu
         }
 
         // マップ速度倍率計算
-        float angleX = iVelocity.x * SlideMagnification;
+        float moveX = iVelocity.x * SlideMagnification;
 
         Vector3 localPosition = QuestMapBG.localPosition;
-        localPosition += new Vector3(angleX, 0, 0);
+        localPosition += new Vector3(moveX, 0, 0);
         // The map scrolls within ±240. Past ±235, the arrow on that side is rotated by 90 degrees.
         localPosition.x = Mathf.Clamp(localPosition.x, -240, 240);
 

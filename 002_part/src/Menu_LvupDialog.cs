@@ -70,8 +70,8 @@ public class Menu_LvupDialog : GARRILIX_Menu
 			string iText = GameStrings.GetString("ShareLevelUp_Facebook");
 			GUIManager.BootCommonDialog(base.gameObject, iText, new int[]
 			{
-				2,
-				3
+				GUIManager.DIALOG_BUTTON_YES,
+				GUIManager.DIALOG_BUTTON_NO
 			});
 		}
 		else if (text == "Line" && !this.mIsLinePosting && !this.mIsLinePostDone)
@@ -80,8 +80,8 @@ public class Menu_LvupDialog : GARRILIX_Menu
 			string lineQuestion = GameStrings.GetString("ShareLevelUp_Line");
 			GUIManager.BootCommonDialog(base.gameObject, lineQuestion, new int[]
 			{
-				2,
-				3
+				GUIManager.DIALOG_BUTTON_YES,
+				GUIManager.DIALOG_BUTTON_NO
 			});
 		}
 		else if (text == "Close" && !this.mIsFacebookPosting)
@@ -110,7 +110,7 @@ public class Menu_LvupDialog : GARRILIX_Menu
 		if (this.mIsLinePosting)
 		{
 			this.mIsLinePosting = false;
-			if (iDialog.GetResult() == 2)
+			if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
 			{
 				string messageFormat = GameStrings.GetString("ShareLevelUpMessage");
 				string message = string.Format(messageFormat, this.mNewLv);
@@ -122,7 +122,7 @@ public class Menu_LvupDialog : GARRILIX_Menu
 		// and Facebook remain blocked in the meantime.
 		if (this.mIsFacebookPosting)
 		{
-			if (iDialog.GetResult() == 2)
+			if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
 			{
 				string messageFormat = GameStrings.GetString("ShareLevelUpMessage");
 				string iMessage = string.Format(messageFormat, this.mNewLv);
@@ -135,7 +135,7 @@ public class Menu_LvupDialog : GARRILIX_Menu
 		}
 		// Result 0 comes from the single-button notice opened by Facebook_Callback. It marks the
 		// post as done and unblocks Close.
-		if (iDialog.GetResult() == 0)
+		if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_OK)
 		{
 			this.mIsFacebookPostDone = true;
 			this.mIsFacebookPosting = false;
@@ -145,6 +145,6 @@ public class Menu_LvupDialog : GARRILIX_Menu
 	private void Facebook_Callback(string iParameter)
 	{
 		string iText = GameStrings.GetString("Facebook_Invite_Complete");
-		GUIManager.BootCommonDialog(base.gameObject, iText, new int[1]);
+		GUIManager.BootCommonDialog(base.gameObject, iText, new int[]{GUIManager.DIALOG_BUTTON_OK});
 	}
 }

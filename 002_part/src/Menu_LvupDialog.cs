@@ -63,18 +63,18 @@ public class Menu_LvupDialog : GARRILIX_Menu
 
 	public override void OnButtonPressed(GARRILIX_ButtonAction iButton)
 	{
-		string text = iButton.name.Replace("Button_", string.Empty);
-		if (text == "Facebook" && !this.mIsFacebookPosting && !this.mIsFacebookPostDone)
+		string buttonName = iButton.name.Replace("Button_", string.Empty);
+		if (buttonName == "Facebook" && !this.mIsFacebookPosting && !this.mIsFacebookPostDone)
 		{
 			this.mIsFacebookPosting = true;
-			string iText = GameStrings.GetString("ShareLevelUp_Facebook");
-			GUIManager.BootCommonDialog(base.gameObject, iText, new int[]
+			string facebookQuestion = GameStrings.GetString("ShareLevelUp_Facebook");
+			GUIManager.BootCommonDialog(base.gameObject, facebookQuestion, new int[]
 			{
 				GUIManager.DIALOG_BUTTON_YES,
 				GUIManager.DIALOG_BUTTON_NO
 			});
 		}
-		else if (text == "Line" && !this.mIsLinePosting && !this.mIsLinePostDone)
+		else if (buttonName == "Line" && !this.mIsLinePosting && !this.mIsLinePostDone)
 		{
 			this.mIsLinePosting = true;
 			string lineQuestion = GameStrings.GetString("ShareLevelUp_Line");
@@ -84,7 +84,7 @@ public class Menu_LvupDialog : GARRILIX_Menu
 				GUIManager.DIALOG_BUTTON_NO
 			});
 		}
-		else if (text == "Close" && !this.mIsFacebookPosting)
+		else if (buttonName == "Close" && !this.mIsFacebookPosting)
 		{
 			// The first Close press while the effect is still playing jumps every clip to its end
 			// instead of closing. mAnimation is cached after that, so the next press closes.
@@ -125,8 +125,8 @@ public class Menu_LvupDialog : GARRILIX_Menu
 			if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
 			{
 				string messageFormat = GameStrings.GetString("ShareLevelUpMessage");
-				string iMessage = string.Format(messageFormat, this.mNewLv);
-				Native.Facebook_WallPost(base.gameObject, iMessage, string.Empty);
+				string message = string.Format(messageFormat, this.mNewLv);
+				Native.Facebook_WallPost(base.gameObject, message, string.Empty);
 			}
 			else
 			{
@@ -144,7 +144,7 @@ public class Menu_LvupDialog : GARRILIX_Menu
 
 	private void Facebook_Callback(string iParameter)
 	{
-		string iText = GameStrings.GetString("Facebook_Invite_Complete");
-		GUIManager.BootCommonDialog(base.gameObject, iText, new int[]{GUIManager.DIALOG_BUTTON_OK});
+		string message = GameStrings.GetString("Facebook_Invite_Complete");
+		GUIManager.BootCommonDialog(base.gameObject, message, new int[]{GUIManager.DIALOG_BUTTON_OK});
 	}
 }

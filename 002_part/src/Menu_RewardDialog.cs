@@ -58,7 +58,7 @@ public class Menu_RewardDialog : Menu_CommunicationBase
 			// malformed code never reaches the server.
 			if ( _validResult != 0 )
 			{
-				GUIManager.BootCommonDialog( this.gameObject , GameStrings.GetString( "Communication_InvalidUserCode" ) , new int[]{ 0 } );
+				GUIManager.BootCommonDialog( this.gameObject , GameStrings.GetString( "Communication_InvalidUserCode" ) , new int[]{ GUIManager.DIALOG_BUTTON_OK } );
 				return ;
 				
 			}
@@ -84,7 +84,7 @@ public class Menu_RewardDialog : Menu_CommunicationBase
 			
 			_message = GameStrings.GetString( "Communication_InviteCode_Succeeded" );
 			
-			GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ 0 } );
+			GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ GUIManager.DIALOG_BUTTON_OK } );
 			// The introducer is recorded only after the server reports success, so a failed
 			// request leaves it unchanged.
 			CommunicationManager.SetIntroducer( this.mInviteCode );
@@ -96,7 +96,7 @@ public class Menu_RewardDialog : Menu_CommunicationBase
 		
 		else
 		{
-			GUIManager.BootCommonDialog( this.gameObject , GameStrings.GetString( "Communication_InviteCode_Failed" ) , new int[]{ 0 } );
+			GUIManager.BootCommonDialog( this.gameObject , GameStrings.GetString( "Communication_InviteCode_Failed" ) , new int[]{ GUIManager.DIALOG_BUTTON_OK } );
 		}
 		
 		this.UpdateStatus();
@@ -164,7 +164,7 @@ public class Menu_RewardDialog : Menu_CommunicationBase
 					string _message ;
 					
 					_message = GameStrings.GetString( "Communication_InvalidUserCode" );
-					GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ 0 } );
+					GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ GUIManager.DIALOG_BUTTON_OK } );
 				}
 				
 				else if ( _validResult == 2 )
@@ -172,7 +172,7 @@ public class Menu_RewardDialog : Menu_CommunicationBase
 					string _message ;
 					
 					_message = GameStrings.GetString( "Communication_RegisterUser_NicknameInvalidCharacter" );
-					GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ 0 } );
+					GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ GUIManager.DIALOG_BUTTON_OK } );
 				}
 				
 				else if ( _validResult == 3 )
@@ -180,7 +180,7 @@ public class Menu_RewardDialog : Menu_CommunicationBase
 					string _message ;
 					
 					_message = GameStrings.GetString( "Communication_RegisterUser_NicknameOverCount" );
-					GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ 0 } );
+					GUIManager.BootCommonDialog( this.gameObject , _message , new int[]{ GUIManager.DIALOG_BUTTON_OK } );
 				}
 			}
 			

@@ -176,7 +176,7 @@ public class Menu_SkillPowerUpDialog : GARRILIX_Menu
         	this.SetEnable( false );
         	
 			GUIManager.BootCommonDialog( this.gameObject , GameStrings.GetString(this.mIsUnlock ? "SkillUnlockComplete" : "SkillPowerUpComplete") ,
-									 new int[]{ 0 } );
+									 new int[]{ GUIManager.DIALOG_BUTTON_OK } );
             return ;
         }
 	}

@@ -78,7 +78,7 @@ public class Menu_RewardDialog : Menu_CommunicationBase
 	// 通信が終了した時の処理
 	protected override void OnCommunicationFinish()
 	{
-		if ( CommunicationManager.GetResult() == 0 )
+		if ( CommunicationManager.GetResult() == (int)CommunicationResult.SUCCESS )
 		{
 			string _message ;
 			

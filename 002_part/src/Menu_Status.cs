@@ -71,7 +71,7 @@ public class Menu_Status : GARRILIX_Menu
         this.GaugeExpBar.ChangeToValueImmediate( this.mPlayer.mExp );
 		        
         // Exactly six player skills are assumed here and in SkillIcons and the level arrays.
-        for ( int i = 0 ; i < 6 ; i++ )
+        for ( int i = 0 ; i < Player.USER_SKILL_COUNT ; i++ )
         {
             string _skillName = Skills.GetPlayerSkillNameBySkillID( i );
             string _skillKey = string.Format( "SkillDescription_{0:00}" , i );
@@ -86,7 +86,7 @@ public class Menu_Status : GARRILIX_Menu
 	
     protected override void OnBootFinish()
     {
-        for ( int i = 0 ; i < 6 ; i++ )
+        for ( int i = 0 ; i < Player.USER_SKILL_COUNT ; i++ )
         {
             // Every icon is reset first, then only the equipped skills are moved to slots A and B.
             this.SkillIcons[i].SetEquipmentImmediate( IconParent.DEFAULT );
@@ -129,11 +129,11 @@ public class Menu_Status : GARRILIX_Menu
     {
         this.mPlayerSkillPoint = this.mPlayer.GetSkillPoint();
         
-        this.mSkillLvsTemporary = new int[6];
+        this.mSkillLvsTemporary = new int[Player.USER_SKILL_COUNT];
         
         int[] _skillLvs = this.mPlayer.GetSkillLvs();
         
-        for ( int i = 0 ; i < 6 ; i++ )
+        for ( int i = 0 ; i < Player.USER_SKILL_COUNT ; i++ )
         {
             string _skillKey = string.Format( "SkillLv_{0:00}" , i );
             this.mSkillLvsTemporary[i] = _skillLvs[i];

@@ -141,16 +141,16 @@ public class Menu_Status : GARRILIX_Menu
             if ( this.mSkillLvsTemporary[i] == 0 )
             {
                 // ロックアイコンを設置
-                Transform _iconL = this.TextManager.GetSpriteText( _skillKey ).transform;
+                Transform _skillLvText = this.TextManager.GetSpriteText( _skillKey ).transform;
                 
                 // A child already present means a lock icon exists, so another is not added.
-                if ( _iconL.GetChildCount() != 0 )
+                if ( _skillLvText.GetChildCount() != 0 )
                 {
                     continue ;
                 }
                 
                 Transform _icon = ( Transform )GameObject.Instantiate( this.LockIconResource );
-                _icon.parent = _iconL;
+                _icon.parent = _skillLvText;
                 _icon.localScale = Vector3.one;
                 _icon.localPosition = new Vector3( 0f , 0f , -15f );
                 _icon.localRotation = Quaternion.identity;
@@ -162,11 +162,11 @@ public class Menu_Status : GARRILIX_Menu
             else
             {
                 // ロックアイコンを除去
-                Transform _iconL = this.TextManager.GetSpriteText( _skillKey ).transform;
-                if ( _iconL.GetChildCount() != 0 )
+                Transform _skillLvText = this.TextManager.GetSpriteText( _skillKey ).transform;
+                if ( _skillLvText.GetChildCount() != 0 )
                 {
                     // Assumes the only child is the lock icon.
-                    Destroy( _iconL.GetChild( 0 ).gameObject );
+                    Destroy( _skillLvText.GetChild( 0 ).gameObject );
                 }
                 
                 this.TextManager.SetString( _skillKey , _skillLvs[i].ToString() );

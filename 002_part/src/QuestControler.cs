@@ -168,10 +168,9 @@ public class QuestControler
         {
 			var dayDifficulty = DayDifficultyTable.GetCurrentDayDifficulty();
 			int level = 1;			
-			string s=Quests.GetQuest(mQuestID).SkillType;
 
 			// Skills not listed keep level 1.
-			switch (s)
+			switch (Quests.GetQuest(mQuestID).SkillType)
 			{
 				case "Enemy_Counter" :
 					level = dayDifficulty.CounterLv;
@@ -566,8 +565,7 @@ public class QuestControler
         else
         {
             // Power-up count is a percent bonus: attack 100 with 25 gives 125.
-            int ret = (int)(mAttack * (100.0f + mAttackPowerUpCount) / 100.0f);
-            return ret;
+            return (int)(mAttack * (100.0f + mAttackPowerUpCount) / 100.0f);
         }
     }
 
@@ -628,9 +626,7 @@ public class QuestControler
     public QuestControler Clone()
     {
         // Shallow copy: value fields are copied, references such as mPuzzleSystem are shared.
-        QuestControler aQuestControler = (QuestControler)this.MemberwiseClone();
-
-        return aQuestControler;
+        return (QuestControler)this.MemberwiseClone();
     }
     
     public void __DebugDumpQuestData()

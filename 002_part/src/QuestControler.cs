@@ -315,7 +315,7 @@ public class QuestControler
 
     public void SetLastHp(int iLastHp)
     {
-        mCurrentHp = (int)Mathf.Clamp(iLastHp, 0, mMaxHp);
+        mCurrentHp = Mathf.Clamp(iLastHp, 0, mMaxHp);
     }
 
     #endregion
@@ -495,8 +495,8 @@ public class QuestControler
     /// <returns></returns>
     public int GetCurrentQuestClearPrizeMoney()
     {
-        // The day's Cost is scaled by 100 and truncated.
-        return (int)(DayDifficultyTable.GetCurrentDayDifficulty().Cost * 100);
+        // The day's Cost is scaled by 100.
+        return DayDifficultyTable.GetCurrentDayDifficulty().Cost * 100;
     }    
 
     /// <summary>

@@ -631,23 +631,23 @@ public class QuestControler
     
     public void __DebugDumpQuestData()
     {
-        String mResultString = String.Empty;
+        String aResultString = String.Empty;
 
-        mResultString += "/ * DebugDumpQuestData ========================= \n";
-        mResultString += String.Format("    Hp         : {0:0000} / {1:0000}\n", mCurrentHp, mMaxHp);
-        mResultString += String.Format("    Attack     : {0:0000}\n\n", mAttack);
+        aResultString += "/ * DebugDumpQuestData ========================= \n";
+        aResultString += String.Format("    Hp         : {0:0000} / {1:0000}\n", mCurrentHp, mMaxHp);
+        aResultString += String.Format("    Attack     : {0:0000}\n\n", mAttack);
         
-        mResultString += String.Format("    NextAttack / Interval : {0} / {1}\n", mAttackCount, mAttackInterval);
-        mResultString += String.Format("    NextSkill  / Interval : {0} / {1}\n\n", mSkillCount, mSkillInterval);
+        aResultString += String.Format("    NextAttack / Interval : {0} / {1}\n", mAttackCount, mAttackInterval);
+        aResultString += String.Format("    NextSkill  / Interval : {0} / {1}\n\n", mSkillCount, mSkillInterval);
 
-        mResultString += String.Format("    Experience : {0}", mExp);
+        aResultString += String.Format("    Experience : {0}", mExp);
 
-        mResultString += String.Format("    Current  Coin  / Max   : {0} / {1} \n", mPrizeMoneyCurrent, mPrizeMoneyLimit );
-        mResultString += String.Format("    Current  Draft / Norma : {0} / ({1}\n", mCurrentDraft, mDraftNorma);
+        aResultString += String.Format("    Current  Coin  / Max   : {0} / {1} \n", mPrizeMoneyCurrent, mPrizeMoneyLimit );
+        aResultString += String.Format("    Current  Draft / Norma : {0} / ({1}\n", mCurrentDraft, mDraftNorma);
 
-        mResultString += "/ * ============================================ \n";
+        aResultString += "/ * ============================================ \n";
 
-        Debug.Log(mResultString);
+        Debug.Log(aResultString);
     }
 
     /// <summary>

@@ -215,7 +215,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         }
 
         // 将来的にはエリア数は可変になるかもしれない
-        int aAreaAmount = 6;
+        int aAreaAmount = Areas.AREA_COUNT;
         // エリアのアンロック状態
         bool[] aAreaUnLockStatus = Areas.GetAreaUnLockStatus();
         // The area count is fixed at six, so GetAreaUnLockStatus must return at least six entries.
@@ -236,7 +236,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
             // A first pass counts the filled slots, so Load knows how many indexed entries to
             // read.
             int aBuildingCount = 0;
-            for (int cntBuilding = 0; cntBuilding < 50; ++cntBuilding)
+            for (int cntBuilding = 0; cntBuilding < Areas.BUILDING_MAX; ++cntBuilding)
             {
                 if (aAreaBuildings[cntBuilding] != null)
                 {
@@ -248,7 +248,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
             // A second pass writes only filled slots under consecutive indexes. If slots 0, 3 and
             // 7 are filled, they are saved as 00, 01 and 02 and come back in slots 0 to 2, so the
             // slot position is not kept.
-            for (int cntBuilding = 0; cntBuilding < 50; ++cntBuilding)
+            for (int cntBuilding = 0; cntBuilding < Areas.BUILDING_MAX; ++cntBuilding)
             {
                 if(aAreaBuildings[cntBuilding] == null) continue;
 
@@ -322,7 +322,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
     public static void AreaStateLoad()
     {
         // 将来的にはエリアの数は可変
-        int aAreaAmount = 6;
+        int aAreaAmount = Areas.AREA_COUNT;
         // This is the same area reading that Load does, for callers that need only the area state
         // rebuilt.
         bool[] aAreaLoadedInfo = new bool[aAreaAmount];
@@ -347,7 +347,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
             int aAreaBuildingCount = PlayerPrefs.GetInt(aComAreaBuildingCount, 0);
             // Every area gets a fresh fifty-slot array; loaded buildings fill slots from 0 and the
             // rest stay null.
-            aAreaStates[cntArea] = new BuildingState[50];
+            aAreaStates[cntArea] = new BuildingState[Areas.BUILDING_MAX];
             for (int cntBuilding = 0; cntBuilding < aAreaBuildingCount; cntBuilding++)
             {
                 string aComAreaBuilding = string.Format(KEY_AREA_BUILDING_STATE_PREFIX, cntArea, cntBuilding);
@@ -398,25 +398,25 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         Player aPlayer = EL_Singleton<Player>.GetInstance();
 
         // ステータスをロード、登録
-        aPlayer.mMoney = PlayerPrefs.GetInt(KEY_MONEY, 0);
-        aPlayer.mLv = PlayerPrefs.GetInt(KEY_LEVEL, 1);
+        aPlayer.mMoney = PlayerPrefs.GetInt(KEY_MONEY, Player.DEFAULT_PLAUER_MONEY);
+        aPlayer.mLv = PlayerPrefs.GetInt(KEY_LEVEL, Player.DEFAULT_PLAYER_LV);
         aPlayer.mExp = PlayerPrefs.GetInt(KEY_EXP, 0);
-        aPlayer.mMaxHp = PlayerPrefs.GetInt(KEY_MAX_HP, 120);
-        aPlayer.mCurrentHp = PlayerPrefs.GetInt(KEY_HP, 120);
-        aPlayer.mMaxSp = PlayerPrefs.GetInt(KEY_MAX_SP, 30);
-        aPlayer.mCurrentSp = PlayerPrefs.GetInt(KEY_SP, 30);
-        aPlayer.mAttack = PlayerPrefs.GetInt(KEY_ATTACK, 8);
+        aPlayer.mMaxHp = PlayerPrefs.GetInt(KEY_MAX_HP, Player.DEFAULT_PLAYER_HP);
+        aPlayer.mCurrentHp = PlayerPrefs.GetInt(KEY_HP, Player.DEFAULT_PLAYER_HP);
+        aPlayer.mMaxSp = PlayerPrefs.GetInt(KEY_MAX_SP, Player.DEFAULT_PLAYER_SP);
+        aPlayer.mCurrentSp = PlayerPrefs.GetInt(KEY_SP, Player.DEFAULT_PLAYER_SP);
+        aPlayer.mAttack = PlayerPrefs.GetInt(KEY_ATTACK, Player.DEFAULT_PLAYER_ATTACK);
         aPlayer.mSkillPoint = PlayerPrefs.GetInt(KEY_SKILL_POINT, 0);
         
         // The arrays are rebuilt at fixed sizes; missing skill levels read as 0 and missing
         // equipment as an empty string.
-        aPlayer.mSkillLv = new int[6];
+        aPlayer.mSkillLv = new int[Player.USER_SKILL_COUNT];
         for (int aCountSkillLv = 0; aCountSkillLv < aPlayer.mSkillLv.Length; aCountSkillLv++)
         {
             string aSKey = string.Format(KEY_SKILL_LV_PREFIX, aCountSkillLv);
             aPlayer.mSkillLv[aCountSkillLv] = PlayerPrefs.GetInt(aSKey, 0);
         }
-        aPlayer.mSkillEquipment = new string[2];
+        aPlayer.mSkillEquipment = new string[Player.EQUIPMENT_SKILL_SLOT];
         for (int aCountSkillEqiupment = 0; aCountSkillEqiupment < aPlayer.mSkillEquipment.Length; aCountSkillEqiupment++)
         {
             string aSKey = string.Format(KEY_SKILL_EQUIPMENT_PREFIX, aCountSkillEqiupment);
@@ -469,7 +469,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         #region エリア
 
         // 将来的にはエリアの数は可変
-        int aAreaAmount = 6;
+        int aAreaAmount = Areas.AREA_COUNT;
         bool[] aAreaLoadedInfo = new bool[aAreaAmount];
         // アンロックされているかどうか
         for (int cntArea = 0; cntArea < aAreaAmount; cntArea++)
@@ -488,7 +488,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         {
             string aComAreaBuildingCount = string.Format(KEY_AREA_BUILDING_COUNT_PREFIX, cntArea);
             int aAreaBuildingCount = PlayerPrefs.GetInt(aComAreaBuildingCount, 0);
-            aAreaStates[cntArea] = new BuildingState[50];
+            aAreaStates[cntArea] = new BuildingState[Areas.BUILDING_MAX];
             for (int cntBuilding = 0; cntBuilding < aAreaBuildingCount; cntBuilding++)
             {
                 string aComAreaBuilding = string.Format(KEY_AREA_BUILDING_STATE_PREFIX, cntArea, cntBuilding);
@@ -563,7 +563,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
 
         #region アクセスログ
         // At most 256 entries are read, whatever count is stored.
-        int aAccessCount = Mathf.Min(PlayerPrefs.GetInt(KEY_ACCESS_COUNT, 0), 256);
+        int aAccessCount = Mathf.Min(PlayerPrefs.GetInt(KEY_ACCESS_COUNT, 0), AccessTimeManager.RECORD_MAX);
         AccessTime[] aATs = new AccessTime[aAccessCount];
         // アクセス情報
         for (int cntAccessTime = 0; cntAccessTime < aAccessCount; cntAccessTime++)

@@ -590,7 +590,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
     }
 
     /// <summary>
-    /// Sets the first skill to level 1 and the left skill slot to the value of KEY_ATTACK; Load
+    /// Sets the first skill to level 1 and the left skill slot to the Attack skill; Load
     /// calls this only while the tutorial is unfinished.
     /// </summary>
     private static void SetInitialSettings()
@@ -599,7 +599,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
 
         aPlayer.GetSkillLvs();
         aPlayer.mSkillLv[0] = 1;
-        aPlayer.SetSkillEquipment(PlayerSkillSlot.Left, KEY_ATTACK);
+        aPlayer.SetSkillEquipment(PlayerSkillSlot.Left, "Attack");
     }
 
     /// <summary>

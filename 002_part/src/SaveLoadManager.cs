@@ -297,12 +297,12 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         // アクセスログ
         PlayerPrefs.SetInt(KEY_ACCESS_COUNT, AccessTimeManager.GetAccessTimeCount());
         int aAccessTimeCounter = 0;
-        foreach(AccessTime aAT in AccessTimeManager.GetAccessTimes())
+        foreach(AccessTime aAccessTime in AccessTimeManager.GetAccessTimes())
         {
             string aComAccessTime = string.Format(KEY_ACCESS_PREFIX, aAccessTimeCounter);
-            PlayerPrefs.SetString(aComAccessTime + KEYPART_ACCESS_USER_CODE, aAT.UserCode);
+            PlayerPrefs.SetString(aComAccessTime + KEYPART_ACCESS_USER_CODE, aAccessTime.UserCode);
             // Load reads this text back with DateTime.Parse.
-            PlayerPrefs.SetString(aComAccessTime + KEYPART_ACCESS_DATE_TIME, aAT.DateTime.ToString());
+            PlayerPrefs.SetString(aComAccessTime + KEYPART_ACCESS_DATE_TIME, aAccessTime.DateTime.ToString());
 
             ++aAccessTimeCounter;
         }
@@ -564,22 +564,22 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         #region アクセスログ
         // At most 256 entries are read, whatever count is stored.
         int aAccessCount = Mathf.Min(PlayerPrefs.GetInt(KEY_ACCESS_COUNT, 0), AccessTimeManager.RECORD_MAX);
-        AccessTime[] aATs = new AccessTime[aAccessCount];
+        AccessTime[] aAccessTimes = new AccessTime[aAccessCount];
         // アクセス情報
         for (int cntAccessTime = 0; cntAccessTime < aAccessCount; cntAccessTime++)
         {
-            AccessTime aAT = new AccessTime();
+            AccessTime aAccessTime = new AccessTime();
             string aComAccessTime = string.Format(KEY_ACCESS_PREFIX, cntAccessTime);
-            aAT.UserCode = PlayerPrefs.GetString(aComAccessTime + KEYPART_ACCESS_USER_CODE, null);
+            aAccessTime.UserCode = PlayerPrefs.GetString(aComAccessTime + KEYPART_ACCESS_USER_CODE, null);
             string aDateText = PlayerPrefs.GetString(aComAccessTime + KEYPART_ACCESS_DATE_TIME, null);
             // GetString returns the null default when the key is missing, and a missing date then
             // falls back to the current time.
-            aAT.DateTime = (aDateText != null) ? (DateTime.Parse(aDateText)) : DateTime.Now;
+            aAccessTime.DateTime = (aDateText != null) ? (DateTime.Parse(aDateText)) : DateTime.Now;
 
-            aATs[cntAccessTime] = aAT;
+            aAccessTimes[cntAccessTime] = aAccessTime;
         }
         // The rebuilt list replaces the access history in AccessTimeManager.
-        AccessTimeManager.Initialize(aATs);
+        AccessTimeManager.Initialize(aAccessTimes);
         #endregion
 
         #region 音関連

@@ -62,18 +62,18 @@ public class TutorialManagerTemplate : EL_Singleton<TutorialManagerTemplate>
 	private void GetTouchState()
 	{
 		mIsTouch = false;
-		EL_InputManager.Touch iTouch = default(EL_InputManager.Touch);
-		if (EL_InputManager.GetTouch(out iTouch))
+		EL_InputManager.Touch touch = default(EL_InputManager.Touch);
+		if (EL_InputManager.GetTouch(out touch))
 		{
 			// A tap counts only when an Ended phase follows a Began seen earlier, so a release
 			// without a recorded press is ignored.
-			if (mIsTouchBegan && iTouch.phase == TouchPhase.Ended)
+			if (mIsTouchBegan && touch.phase == TouchPhase.Ended)
 			{
 				//	タッチされたのを検出
 				mIsTouch = true;
 				mIsTouchBegan = false;
 			}
-			if (iTouch.phase == TouchPhase.Began)
+			if (touch.phase == TouchPhase.Began)
 			{
 				//	タッチし始めたのを検知
 				mIsTouchBegan = true;

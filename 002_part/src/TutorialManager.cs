@@ -182,9 +182,9 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 
 	static public void SetEnableMenu( bool iEnable, string iMenuName )
 	{
-		GARRILIX_Menu aMenu3DMap = GUIManager.GetMenu<GARRILIX_Menu>( iMenuName );
-		if( aMenu3DMap != null )
-			aMenu3DMap.SetEnable( iEnable );
+		GARRILIX_Menu aMenu = GUIManager.GetMenu<GARRILIX_Menu>( iMenuName );
+		if( aMenu != null )
+			aMenu.SetEnable( iEnable );
 	}
 
 	private	void	GetTouchState()
@@ -685,8 +685,8 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 			}
 
 			GUIManager.BootMenu(null,"Menu_3DMapMain");
-			GARRILIX_Menu aMenli3D  = GUIManager.GetMenu<Menu_3DMapMain>("Menu_3DMapMain");
-			aMenli3D.SetEnable(true);
+			GARRILIX_Menu aMenu3DMap  = GUIManager.GetMenu<Menu_3DMapMain>("Menu_3DMapMain");
+			aMenu3DMap.SetEnable(true);
 
 			GameObject aSkyAnchor = GameObject.Find( "SkyAnchor" );
 			Transform  aSky = aSkyAnchor.transform.GetChild( 0 );

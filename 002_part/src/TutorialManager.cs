@@ -1148,10 +1148,10 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 			}
 
 
-			foreach( int ILC in SkillIconsIndexes )
+			foreach( int aPanelIndex in SkillIconsIndexes )
 			{
-				mPanels[ ILC ].SetTutorialActive(true);
-				mPanels[ ILC ].SetColorDown(false);
+				mPanels[ aPanelIndex ].SetTutorialActive(true);
+				mPanels[ aPanelIndex ].SetColorDown(false);
 			}
 
 
@@ -1172,9 +1172,9 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 			}
 			
 			
-			foreach( int ILC in SkillIconsIndexes )
+			foreach( int aPanelIndex in SkillIconsIndexes )
 			{
-				mPanels[ ILC ].SetTutorialActive(false);
+				mPanels[ aPanelIndex ].SetTutorialActive(false);
 			}
 			
 

@@ -477,7 +477,7 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 
 	//--------------------------
 
-	Menu_Realtor aMenuBuilding = null;
+	Menu_Realtor mMenuBuilding = null;
 	Menu_BuildingDialog mDialog = null;
 	void Tutorial_OpenBuildingMenuReady()
 	{
@@ -510,8 +510,8 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 
 	void Tutorial_WaitBuildingMenuOpening()
 	{
-		aMenuBuilding = GUIManager.GetMenu<Menu_Realtor>("Menu_Building");
-		if( aMenuBuilding == null ) {
+		mMenuBuilding = GUIManager.GetMenu<Menu_Realtor>("Menu_Building");
+		if( mMenuBuilding == null ) {
 			// Polling a missing menu re-arms a short wait instead of advancing, and this repeats
 			// until the menu appears.
 			mInterval = 0.3f;
@@ -1191,7 +1191,7 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 		NextExecute();
 	}
 	
-	Menu_Puzzle aMenuPuzzle=null;
+	Menu_Puzzle mMenuPuzzle=null;
 	void Tutorial_PuzzleSkillAttackReady()
 	{
 		
@@ -1201,12 +1201,12 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 
 			SetNameFilter( new string[]{ "SkillButton_Attack(Clone)" } );
 
-			aMenuPuzzle = GUIManager.GetMenu<Menu_Puzzle>("Menu_Puzzle");
+			mMenuPuzzle = GUIManager.GetMenu<Menu_Puzzle>("Menu_Puzzle");
 
-			SetArrow( GetChildRecursively( "SkillButton_Attack(Clone)", aMenuPuzzle.transform ) , new Vector3( 80.00f, 00.00f, -20.00f ) );
+			SetArrow( GetChildRecursively( "SkillButton_Attack(Clone)", mMenuPuzzle.transform ) , new Vector3( 80.00f, 00.00f, -20.00f ) );
 			// This looks up the arrow by the clone name Unity gives it, under the puzzle menu the
 			// arrow was just parented to.
-			Transform aArrow = GetChildRecursively( "TutorialArrow(Clone)", aMenuPuzzle.transform );
+			Transform aArrow = GetChildRecursively( "TutorialArrow(Clone)", mMenuPuzzle.transform );
 			aArrow.localRotation = Quaternion.Euler( new Vector3( 0.00f, 0.00f, -90.00f ) );
 			
 			NextExecute();
@@ -1215,7 +1215,7 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 	
 	void Tutorial_PuzzleSkillAttackWait()
 	{
-		if( aMenuPuzzle.GetTutorialSkillAffected() == false )
+		if( mMenuPuzzle.GetTutorialSkillAffected() == false )
 		{
 			return;
 		}
@@ -1277,11 +1277,11 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 		}
 	}
 
-	Menu_2DMapMain aMenu2DMapMain = null;
+	Menu_2DMapMain mMenu2DMapMain = null;
 	void Tutorial_Is2DMapMainOpenWait()
 	{
-		aMenu2DMapMain = GUIManager.GetMenu<Menu_2DMapMain>("Menu_2DMapMain");
-		if( aMenu2DMapMain != null )
+		mMenu2DMapMain = GUIManager.GetMenu<Menu_2DMapMain>("Menu_2DMapMain");
+		if( mMenu2DMapMain != null )
 		{
 			NextExecute();
 		}
@@ -1289,7 +1289,7 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 
 	void Tutorial_QuestReGenerate()
 	{
-		if( aMenu2DMapMain.IsQuestRegenerated() )
+		if( mMenu2DMapMain.IsQuestRegenerated() )
 		{
 			NextExecute( 1.0f );
 		}
@@ -1341,7 +1341,7 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 			DisableMessage();
 
 
-			SetArrow( GetChildRecursively( "Button_MenuOpen", aMenu2DMapMain.transform ) , 
+			SetArrow( GetChildRecursively( "Button_MenuOpen", mMenu2DMapMain.transform ) , 
 				new Vector3( 00.00f, 80.0f, -20.00f ) );
 		
 
@@ -1350,13 +1350,13 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 
 	}
 
-	Menu_Status aMenuStatus = null;
+	Menu_Status mMenuStatus = null;
 	void Tutorial_IsOpen2DMapMenuButtons()
 	{
-		if( !aMenu2DMapMain.IsOpenMenuButtons() ) {
+		if( !mMenu2DMapMain.IsOpenMenuButtons() ) {
 			return;
 		}
-		SetArrow( GetChildRecursively( "Button_Status", aMenu2DMapMain.transform ) , 
+		SetArrow( GetChildRecursively( "Button_Status", mMenu2DMapMain.transform ) , 
 			new Vector3( 00.00f, 80.0f, -20.00f ) );
 		NextExecute();
 	}
@@ -1364,9 +1364,9 @@ public class TutorialManager : EL_Singleton<TutorialManager> {
 	void Tutorial_OpenStatusMenuWait()
 	{
 		
-	    aMenuStatus = GUIManager.GetMenu<Menu_Status>("Menu_Status");
+	    mMenuStatus = GUIManager.GetMenu<Menu_Status>("Menu_Status");
 
-		if( aMenuStatus== null ) {
+		if( mMenuStatus== null ) {
 			mInterval = 0.3f;
 			return;
 	    }

@@ -63,28 +63,28 @@ public class Menu_LvupDialog : GARRILIX_Menu
 
 	public override void OnButtonPressed(GARRILIX_ButtonAction iButton)
 	{
-		string text = iButton.name.Replace("Button_", string.Empty);
-		if (text == "Facebook" && !this.mIsFacebookPosting && !this.mIsFacebookPostDone)
+		string buttonName = iButton.name.Replace("Button_", string.Empty);
+		if (buttonName == "Facebook" && !this.mIsFacebookPosting && !this.mIsFacebookPostDone)
 		{
 			this.mIsFacebookPosting = true;
-			string iText = GameStrings.GetString("ShareLevelUp_Facebook");
-			GUIManager.BootCommonDialog(base.gameObject, iText, new int[]
+			string facebookQuestion = GameStrings.GetString("ShareLevelUp_Facebook");
+			GUIManager.BootCommonDialog(base.gameObject, facebookQuestion, new int[]
 			{
-				2,
-				3
+				GUIManager.DIALOG_BUTTON_YES,
+				GUIManager.DIALOG_BUTTON_NO
 			});
 		}
-		else if (text == "Line" && !this.mIsLinePosting && !this.mIsLinePostDone)
+		else if (buttonName == "Line" && !this.mIsLinePosting && !this.mIsLinePostDone)
 		{
 			this.mIsLinePosting = true;
 			string lineQuestion = GameStrings.GetString("ShareLevelUp_Line");
 			GUIManager.BootCommonDialog(base.gameObject, lineQuestion, new int[]
 			{
-				2,
-				3
+				GUIManager.DIALOG_BUTTON_YES,
+				GUIManager.DIALOG_BUTTON_NO
 			});
 		}
-		else if (text == "Close" && !this.mIsFacebookPosting)
+		else if (buttonName == "Close" && !this.mIsFacebookPosting)
 		{
 			// The first Close press while the effect is still playing jumps every clip to its end
 			// instead of closing. mAnimation is cached after that, so the next press closes.
@@ -110,7 +110,7 @@ public class Menu_LvupDialog : GARRILIX_Menu
 		if (this.mIsLinePosting)
 		{
 			this.mIsLinePosting = false;
-			if (iDialog.GetResult() == 2)
+			if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
 			{
 				string messageFormat = GameStrings.GetString("ShareLevelUpMessage");
 				string message = string.Format(messageFormat, this.mNewLv);
@@ -122,11 +122,11 @@ public class Menu_LvupDialog : GARRILIX_Menu
 		// and Facebook remain blocked in the meantime.
 		if (this.mIsFacebookPosting)
 		{
-			if (iDialog.GetResult() == 2)
+			if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_YES)
 			{
 				string messageFormat = GameStrings.GetString("ShareLevelUpMessage");
-				string iMessage = string.Format(messageFormat, this.mNewLv);
-				Native.Facebook_WallPost(base.gameObject, iMessage, string.Empty);
+				string message = string.Format(messageFormat, this.mNewLv);
+				Native.Facebook_WallPost(base.gameObject, message, string.Empty);
 			}
 			else
 			{
@@ -135,7 +135,7 @@ public class Menu_LvupDialog : GARRILIX_Menu
 		}
 		// Result 0 comes from the single-button notice opened by Facebook_Callback. It marks the
 		// post as done and unblocks Close.
-		if (iDialog.GetResult() == 0)
+		if (iDialog.GetResult() == GUIManager.DIALOG_BUTTON_OK)
 		{
 			this.mIsFacebookPostDone = true;
 			this.mIsFacebookPosting = false;
@@ -144,7 +144,7 @@ public class Menu_LvupDialog : GARRILIX_Menu
 
 	private void Facebook_Callback(string iParameter)
 	{
-		string iText = GameStrings.GetString("Facebook_Invite_Complete");
-		GUIManager.BootCommonDialog(base.gameObject, iText, new int[1]);
+		string message = GameStrings.GetString("Facebook_Invite_Complete");
+		GUIManager.BootCommonDialog(base.gameObject, message, new int[]{GUIManager.DIALOG_BUTTON_OK});
 	}
 }

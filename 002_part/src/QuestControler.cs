@@ -168,10 +168,9 @@ public class QuestControler
         {
 			var dayDifficulty = DayDifficultyTable.GetCurrentDayDifficulty();
 			int level = 1;			
-			string s=Quests.GetQuest(mQuestID).SkillType;
 
 			// Skills not listed keep level 1.
-			switch (s)
+			switch (Quests.GetQuest(mQuestID).SkillType)
 			{
 				case "Enemy_Counter" :
 					level = dayDifficulty.CounterLv;
@@ -316,7 +315,7 @@ public class QuestControler
 
     public void SetLastHp(int iLastHp)
     {
-        mCurrentHp = (int)Mathf.Clamp(iLastHp, 0, mMaxHp);
+        mCurrentHp = Mathf.Clamp(iLastHp, 0, mMaxHp);
     }
 
     #endregion
@@ -496,8 +495,8 @@ public class QuestControler
     /// <returns></returns>
     public int GetCurrentQuestClearPrizeMoney()
     {
-        // The day's Cost is scaled by 100 and truncated.
-        return (int)(DayDifficultyTable.GetCurrentDayDifficulty().Cost * 100);
+        // The day's Cost is scaled by 100.
+        return DayDifficultyTable.GetCurrentDayDifficulty().Cost * 100;
     }    
 
     /// <summary>
@@ -566,8 +565,7 @@ public class QuestControler
         else
         {
             // Power-up count is a percent bonus: attack 100 with 25 gives 125.
-            int ret = (int)(mAttack * (100.0f + mAttackPowerUpCount) / 100.0f);
-            return ret;
+            return (int)(mAttack * (100.0f + mAttackPowerUpCount) / 100.0f);
         }
     }
 
@@ -628,30 +626,28 @@ public class QuestControler
     public QuestControler Clone()
     {
         // Shallow copy: value fields are copied, references such as mPuzzleSystem are shared.
-        QuestControler aQuestControler = (QuestControler)this.MemberwiseClone();
-
-        return aQuestControler;
+        return (QuestControler)this.MemberwiseClone();
     }
     
     public void __DebugDumpQuestData()
     {
-        String mResultString = String.Empty;
+        String aResultString = String.Empty;
 
-        mResultString += "/ * DebugDumpQuestData ========================= \n";
-        mResultString += String.Format("    Hp         : {0:0000} / {1:0000}\n", mCurrentHp, mMaxHp);
-        mResultString += String.Format("    Attack     : {0:0000}\n\n", mAttack);
+        aResultString += "/ * DebugDumpQuestData ========================= \n";
+        aResultString += String.Format("    Hp         : {0:0000} / {1:0000}\n", mCurrentHp, mMaxHp);
+        aResultString += String.Format("    Attack     : {0:0000}\n\n", mAttack);
         
-        mResultString += String.Format("    NextAttack / Interval : {0} / {1}\n", mAttackCount, mAttackInterval);
-        mResultString += String.Format("    NextSkill  / Interval : {0} / {1}\n\n", mSkillCount, mSkillInterval);
+        aResultString += String.Format("    NextAttack / Interval : {0} / {1}\n", mAttackCount, mAttackInterval);
+        aResultString += String.Format("    NextSkill  / Interval : {0} / {1}\n\n", mSkillCount, mSkillInterval);
 
-        mResultString += String.Format("    Experience : {0}", mExp);
+        aResultString += String.Format("    Experience : {0}", mExp);
 
-        mResultString += String.Format("    Current  Coin  / Max   : {0} / {1} \n", mPrizeMoneyCurrent, mPrizeMoneyLimit );
-        mResultString += String.Format("    Current  Draft / Norma : {0} / ({1}\n", mCurrentDraft, mDraftNorma);
+        aResultString += String.Format("    Current  Coin  / Max   : {0} / {1} \n", mPrizeMoneyCurrent, mPrizeMoneyLimit );
+        aResultString += String.Format("    Current  Draft / Norma : {0} / ({1}\n", mCurrentDraft, mDraftNorma);
 
-        mResultString += "/ * ============================================ \n";
+        aResultString += "/ * ============================================ \n";
 
-        Debug.Log(mResultString);
+        Debug.Log(aResultString);
     }
 
     /// <summary>

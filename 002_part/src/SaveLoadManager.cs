@@ -215,7 +215,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         }
 
         // 将来的にはエリア数は可変になるかもしれない
-        int aAreaAmount = 6;
+        int aAreaAmount = Areas.AREA_COUNT;
         // エリアのアンロック状態
         bool[] aAreaUnLockStatus = Areas.GetAreaUnLockStatus();
         // The area count is fixed at six, so GetAreaUnLockStatus must return at least six entries.
@@ -236,7 +236,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
             // A first pass counts the filled slots, so Load knows how many indexed entries to
             // read.
             int aBuildingCount = 0;
-            for (int cntBuilding = 0; cntBuilding < 50; ++cntBuilding)
+            for (int cntBuilding = 0; cntBuilding < Areas.BUILDING_MAX; ++cntBuilding)
             {
                 if (aAreaBuildings[cntBuilding] != null)
                 {
@@ -248,7 +248,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
             // A second pass writes only filled slots under consecutive indexes. If slots 0, 3 and
             // 7 are filled, they are saved as 00, 01 and 02 and come back in slots 0 to 2, so the
             // slot position is not kept.
-            for (int cntBuilding = 0; cntBuilding < 50; ++cntBuilding)
+            for (int cntBuilding = 0; cntBuilding < Areas.BUILDING_MAX; ++cntBuilding)
             {
                 if(aAreaBuildings[cntBuilding] == null) continue;
 
@@ -297,12 +297,12 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         // アクセスログ
         PlayerPrefs.SetInt(KEY_ACCESS_COUNT, AccessTimeManager.GetAccessTimeCount());
         int aAccessTimeCounter = 0;
-        foreach(AccessTime aAT in AccessTimeManager.GetAccessTimes())
+        foreach(AccessTime aAccessTime in AccessTimeManager.GetAccessTimes())
         {
             string aComAccessTime = string.Format(KEY_ACCESS_PREFIX, aAccessTimeCounter);
-            PlayerPrefs.SetString(aComAccessTime + KEYPART_ACCESS_USER_CODE, aAT.UserCode);
+            PlayerPrefs.SetString(aComAccessTime + KEYPART_ACCESS_USER_CODE, aAccessTime.UserCode);
             // Load reads this text back with DateTime.Parse.
-            PlayerPrefs.SetString(aComAccessTime + KEYPART_ACCESS_DATE_TIME, aAT.DateTime.ToString());
+            PlayerPrefs.SetString(aComAccessTime + KEYPART_ACCESS_DATE_TIME, aAccessTime.DateTime.ToString());
 
             ++aAccessTimeCounter;
         }
@@ -322,7 +322,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
     public static void AreaStateLoad()
     {
         // 将来的にはエリアの数は可変
-        int aAreaAmount = 6;
+        int aAreaAmount = Areas.AREA_COUNT;
         // This is the same area reading that Load does, for callers that need only the area state
         // rebuilt.
         bool[] aAreaLoadedInfo = new bool[aAreaAmount];
@@ -347,7 +347,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
             int aAreaBuildingCount = PlayerPrefs.GetInt(aComAreaBuildingCount, 0);
             // Every area gets a fresh fifty-slot array; loaded buildings fill slots from 0 and the
             // rest stay null.
-            aAreaStates[cntArea] = new BuildingState[50];
+            aAreaStates[cntArea] = new BuildingState[Areas.BUILDING_MAX];
             for (int cntBuilding = 0; cntBuilding < aAreaBuildingCount; cntBuilding++)
             {
                 string aComAreaBuilding = string.Format(KEY_AREA_BUILDING_STATE_PREFIX, cntArea, cntBuilding);
@@ -398,25 +398,25 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         Player aPlayer = EL_Singleton<Player>.GetInstance();
 
         // ステータスをロード、登録
-        aPlayer.mMoney = PlayerPrefs.GetInt(KEY_MONEY, 0);
-        aPlayer.mLv = PlayerPrefs.GetInt(KEY_LEVEL, 1);
+        aPlayer.mMoney = PlayerPrefs.GetInt(KEY_MONEY, Player.DEFAULT_PLAUER_MONEY);
+        aPlayer.mLv = PlayerPrefs.GetInt(KEY_LEVEL, Player.DEFAULT_PLAYER_LV);
         aPlayer.mExp = PlayerPrefs.GetInt(KEY_EXP, 0);
-        aPlayer.mMaxHp = PlayerPrefs.GetInt(KEY_MAX_HP, 120);
-        aPlayer.mCurrentHp = PlayerPrefs.GetInt(KEY_HP, 120);
-        aPlayer.mMaxSp = PlayerPrefs.GetInt(KEY_MAX_SP, 30);
-        aPlayer.mCurrentSp = PlayerPrefs.GetInt(KEY_SP, 30);
-        aPlayer.mAttack = PlayerPrefs.GetInt(KEY_ATTACK, 8);
+        aPlayer.mMaxHp = PlayerPrefs.GetInt(KEY_MAX_HP, Player.DEFAULT_PLAYER_HP);
+        aPlayer.mCurrentHp = PlayerPrefs.GetInt(KEY_HP, Player.DEFAULT_PLAYER_HP);
+        aPlayer.mMaxSp = PlayerPrefs.GetInt(KEY_MAX_SP, Player.DEFAULT_PLAYER_SP);
+        aPlayer.mCurrentSp = PlayerPrefs.GetInt(KEY_SP, Player.DEFAULT_PLAYER_SP);
+        aPlayer.mAttack = PlayerPrefs.GetInt(KEY_ATTACK, Player.DEFAULT_PLAYER_ATTACK);
         aPlayer.mSkillPoint = PlayerPrefs.GetInt(KEY_SKILL_POINT, 0);
         
         // The arrays are rebuilt at fixed sizes; missing skill levels read as 0 and missing
         // equipment as an empty string.
-        aPlayer.mSkillLv = new int[6];
+        aPlayer.mSkillLv = new int[Player.USER_SKILL_COUNT];
         for (int aCountSkillLv = 0; aCountSkillLv < aPlayer.mSkillLv.Length; aCountSkillLv++)
         {
             string aSKey = string.Format(KEY_SKILL_LV_PREFIX, aCountSkillLv);
             aPlayer.mSkillLv[aCountSkillLv] = PlayerPrefs.GetInt(aSKey, 0);
         }
-        aPlayer.mSkillEquipment = new string[2];
+        aPlayer.mSkillEquipment = new string[Player.EQUIPMENT_SKILL_SLOT];
         for (int aCountSkillEqiupment = 0; aCountSkillEqiupment < aPlayer.mSkillEquipment.Length; aCountSkillEqiupment++)
         {
             string aSKey = string.Format(KEY_SKILL_EQUIPMENT_PREFIX, aCountSkillEqiupment);
@@ -469,7 +469,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         #region エリア
 
         // 将来的にはエリアの数は可変
-        int aAreaAmount = 6;
+        int aAreaAmount = Areas.AREA_COUNT;
         bool[] aAreaLoadedInfo = new bool[aAreaAmount];
         // アンロックされているかどうか
         for (int cntArea = 0; cntArea < aAreaAmount; cntArea++)
@@ -488,7 +488,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
         {
             string aComAreaBuildingCount = string.Format(KEY_AREA_BUILDING_COUNT_PREFIX, cntArea);
             int aAreaBuildingCount = PlayerPrefs.GetInt(aComAreaBuildingCount, 0);
-            aAreaStates[cntArea] = new BuildingState[50];
+            aAreaStates[cntArea] = new BuildingState[Areas.BUILDING_MAX];
             for (int cntBuilding = 0; cntBuilding < aAreaBuildingCount; cntBuilding++)
             {
                 string aComAreaBuilding = string.Format(KEY_AREA_BUILDING_STATE_PREFIX, cntArea, cntBuilding);
@@ -563,23 +563,23 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
 
         #region アクセスログ
         // At most 256 entries are read, whatever count is stored.
-        int aAccessCount = Mathf.Min(PlayerPrefs.GetInt(KEY_ACCESS_COUNT, 0), 256);
-        AccessTime[] aATs = new AccessTime[aAccessCount];
+        int aAccessCount = Mathf.Min(PlayerPrefs.GetInt(KEY_ACCESS_COUNT, 0), AccessTimeManager.RECORD_MAX);
+        AccessTime[] aAccessTimes = new AccessTime[aAccessCount];
         // アクセス情報
         for (int cntAccessTime = 0; cntAccessTime < aAccessCount; cntAccessTime++)
         {
-            AccessTime aAT = new AccessTime();
+            AccessTime aAccessTime = new AccessTime();
             string aComAccessTime = string.Format(KEY_ACCESS_PREFIX, cntAccessTime);
-            aAT.UserCode = PlayerPrefs.GetString(aComAccessTime + KEYPART_ACCESS_USER_CODE, null);
+            aAccessTime.UserCode = PlayerPrefs.GetString(aComAccessTime + KEYPART_ACCESS_USER_CODE, null);
             string aDateText = PlayerPrefs.GetString(aComAccessTime + KEYPART_ACCESS_DATE_TIME, null);
             // GetString returns the null default when the key is missing, and a missing date then
             // falls back to the current time.
-            aAT.DateTime = (aDateText != null) ? (DateTime.Parse(aDateText)) : DateTime.Now;
+            aAccessTime.DateTime = (aDateText != null) ? (DateTime.Parse(aDateText)) : DateTime.Now;
 
-            aATs[cntAccessTime] = aAT;
+            aAccessTimes[cntAccessTime] = aAccessTime;
         }
         // The rebuilt list replaces the access history in AccessTimeManager.
-        AccessTimeManager.Initialize(aATs);
+        AccessTimeManager.Initialize(aAccessTimes);
         #endregion
 
         #region 音関連
@@ -590,7 +590,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
     }
 
     /// <summary>
-    /// Sets the first skill to level 1 and the left skill slot to the value of KEY_ATTACK; Load
+    /// Sets the first skill to level 1 and the left skill slot to the Attack skill; Load
     /// calls this only while the tutorial is unfinished.
     /// </summary>
     private static void SetInitialSettings()
@@ -599,7 +599,7 @@ public class SaveLoadManager : EL_Singleton<SaveLoadManager>
 
         aPlayer.GetSkillLvs();
         aPlayer.mSkillLv[0] = 1;
-        aPlayer.SetSkillEquipment(PlayerSkillSlot.Left, KEY_ATTACK);
+        aPlayer.SetSkillEquipment(PlayerSkillSlot.Left, "Attack");
     }
 
     /// <summary>

@@ -365,11 +365,11 @@ public class Panel : MonoBehaviour {
     private bool TrashContentLock() {
         if( mLockObject == null ) { return false; }
 
-        GameObject mLockObjectTemp  = mLockObject;
+        GameObject aLockObject  = mLockObject;
         // The field is cleared before Destroy, since Unity destroys the object later in the frame
         // and the field would still point to it.
         mLockObject = null;
-        Destroy( mLockObjectTemp );
+        Destroy( aLockObject );
 
         Transform   aOriginalPrefab = Resources.Load( EffectUnlockPath, typeof( Transform ) ) as Transform ;
         Transform   aTransformTemp  = Instantiate( aOriginalPrefab ) as Transform ;
@@ -411,9 +411,9 @@ public class Panel : MonoBehaviour {
             mPanelContent = null;
 			mSelected = false;
         } else {
-            GameObject mPanelContentTemp	= mPanelContent;
+            GameObject aOldContent	= mPanelContent;
             mPanelContent                   = null ;
-            Destroy( mPanelContentTemp );
+            Destroy( aOldContent );
             mPanelContent                   = iPanelContent;
 
             // These three types get a short overlay effect on the new content that removes itself

@@ -372,12 +372,12 @@ public class Panel : MonoBehaviour {
         Destroy( aLockObject );
 
         Transform   aOriginalPrefab = Resources.Load( EffectUnlockPath, typeof( Transform ) ) as Transform ;
-        Transform   aTransformTemp  = Instantiate( aOriginalPrefab ) as Transform ;
-        aTransformTemp.parent    = transform ;
-        aTransformTemp.localPosition   = new Vector3( 0.0f, 0.0f, -20.0f );
+        Transform   aUnlockEffect  = Instantiate( aOriginalPrefab ) as Transform ;
+        aUnlockEffect.parent    = transform ;
+        aUnlockEffect.localPosition   = new Vector3( 0.0f, 0.0f, -20.0f );
 
         // The unlock effect removes itself after one second.
-        Destroy( aTransformTemp.gameObject, 1.0f ) ;
+        Destroy( aUnlockEffect.gameObject, 1.0f ) ;
 
         return true;
     }
@@ -429,12 +429,12 @@ public class Panel : MonoBehaviour {
                     aOriginalPanelObject = Resources.Load( WILDCARD_OBJECT_PATH, typeof( GameObject ) ) as GameObject;
                 }
 
-                GameObject aPanelObjectTemp             = Instantiate( aOriginalPanelObject ) as GameObject;
-                aPanelObjectTemp.transform.parent       = mPanelContent.transform;
-                aPanelObjectTemp.transform.localScale   = Vector3.one;
-                aPanelObjectTemp.transform.localPosition= LOCKSTATE_PANEL_POSITION;
-                aPanelObjectTemp.transform.localRotation= Quaternion.identity;
-                Destroy( aPanelObjectTemp, 1.5f );
+                GameObject aPanelObject             = Instantiate( aOriginalPanelObject ) as GameObject;
+                aPanelObject.transform.parent       = mPanelContent.transform;
+                aPanelObject.transform.localScale   = Vector3.one;
+                aPanelObject.transform.localPosition= LOCKSTATE_PANEL_POSITION;
+                aPanelObject.transform.localRotation= Quaternion.identity;
+                Destroy( aPanelObject, 1.5f );
             }
         }
     }

@@ -394,8 +394,7 @@ public class Panel : MonoBehaviour {
             TrashContentLock() ;
 
             // 破壊エフェクトのタグが付いたゲームオブジェクトを削除(タイプ変更時に残るので)
-            GameObject	aContentObject	= mPanelContent ;
-            Destroy( aContentObject ) ;
+            Destroy( mPanelContent ) ;
 
 			// Searches the whole hierarchy of the cell, so effect objects under the cell as well
 			// as under the content are removed by name prefix.

@@ -45,7 +45,7 @@ public class Panel : MonoBehaviour {
     private				Transform	mContentImage;
     private				PanelType	mType;
     private				BoardController mBoard;
-    private				int			mIsBoundCount;
+    private				int			mBoundCount;
     protected			int			mLastTimeBombCount;
     protected			int			mTimeBombDamage;
     protected			SpriteText	mLastTimeBombCountDisplay;
@@ -98,7 +98,7 @@ public class Panel : MonoBehaviour {
                 mNextContentType        = PanelType.NONE;
                 mAddFallSpeed           = FREEFALL_ACCELERATION;
                 mIsBound                = true;
-                mIsBoundCount           = 0;
+                mBoundCount             = 0;
             }
         }
 
@@ -106,13 +106,13 @@ public class Panel : MonoBehaviour {
             Vector3 aNextContentPosition    = mPanelContent.transform.localPosition;
             // Indexes by frame count, so the bounce lasts BOUND_TABLE.Length frames (six) and is
             // tied to frame rate rather than time.
-            aNextContentPosition.y          = BOUND_TABLE[mIsBoundCount];
+            aNextContentPosition.y          = BOUND_TABLE[mBoundCount];
             mPanelContent.transform.localPosition   = aNextContentPosition;
 
-            mIsBoundCount++;
-            if( mIsBoundCount == BOUND_TABLE.Length ) {
+            mBoundCount++;
+            if( mBoundCount == BOUND_TABLE.Length ) {
                 mIsBound = false;
-                mIsBoundCount = 0;
+                mBoundCount = 0;
             }
         }
     }

@@ -117,16 +117,16 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         GameObject lPuzzleBoard = GameObject.Find("PuzzleBoard");
         mPuzzleBoard = lPuzzleBoard.GetComponent<BoardController>();
 
-        if (sUseItemID != 0)
+        if (sUseItemID != ITEM_NO_USE)
         {
             mPuzzleBoard.SetUseItem(Items.GetItem(sUseItemID));
         }
 
         // Item 3 scales both the starting coin and draft counts by its effect value before the
         // first turn.
-        if (sUseItemID == 3)//夜食チェック
+        if (sUseItemID == Items.ITEM_BONUS_BOOST)//夜食チェック
         {
-            Item lDropItem = Items.GetItem(3);
+            Item lDropItem = Items.GetItem(Items.ITEM_BONUS_BOOST);
             mEnemy.SetPrizeMoneyFromRate(lDropItem.EffectValue);
             mEnemy.SetDraftCountFromRate(lDropItem.EffectValue);
             mPuzzleMenu.UpdateCoin(mEnemy.GetPrizeMoneyCount());
@@ -1058,7 +1058,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
             // The dialog is booted with button results 2 and 3. Result 2 is the accept button.
             if (lResult == 2)//YESを押したら
             {
-                Item lItem = Items.GetItem(2);
+                Item lItem = Items.GetItem(Items.ITEM_REVENGE);
                 if (lItem.IsHas()) // アイテムの持ち数あるかチェック
                 {
                     lItem.SubHasCount();
@@ -1115,7 +1115,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         // Otherwise the buy prompt is shown again.
         if (iMenu.name == "Menu_Shop") // ショップのメニューのDismissが終わったら
         {
-            Item lItem = Items.GetItem(2);
+            Item lItem = Items.GetItem(Items.ITEM_REVENGE);
             if (lItem.IsHas()) // アイテムの持ち数あるかチェック
             {
                 // アイテム持ち数あったらリベンジ確認のダイアログを開く
@@ -1223,7 +1223,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         mEnemy.SetBattleEnd();
 
         // ベリーノート使用してたら
-        if (sUseItemID != 0)
+        if (sUseItemID != ITEM_NO_USE)
         {
             Items.GetItem(sUseItemID).SubHasCount();
         }
@@ -1232,7 +1232,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
 
         // The item choice lasts one battle only. It must be set again through SetUseItemID before
         // the next SetupPuzzle.
-        sUseItemID = 0;
+        sUseItemID = ITEM_NO_USE;
     }
 
     /// <summary>

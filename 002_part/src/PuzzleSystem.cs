@@ -781,22 +781,22 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         // appear animation and a count of 1 plays the action animation. Other values play nothing.
         if (mEnemy.GetAttackCount() == 2)
         {
-            mPuzzleMenu.EnemyCounterAciton(0, "EnemyAppear");
+            mPuzzleMenu.EnemyCounterAciton(Menu_Puzzle.ACTION_COUNT, "EnemyAppear");
         }
 
         if (mEnemy.GetAttackCount() == 1)
         {
-            mPuzzleMenu.EnemyCounterAciton(0, "EnemyAction");
+            mPuzzleMenu.EnemyCounterAciton(Menu_Puzzle.ACTION_COUNT, "EnemyAction");
         }
 
         if (mEnemy.GetSkillCount() == 2)
         {
-            mPuzzleMenu.EnemyCounterAciton(1, "EnemyAppear");
+            mPuzzleMenu.EnemyCounterAciton(Menu_Puzzle.SKILL_COUNT, "EnemyAppear");
         }
 
         if (mEnemy.GetSkillCount() == 1)
         {
-            mPuzzleMenu.EnemyCounterAciton(1, "EnemyAction");
+            mPuzzleMenu.EnemyCounterAciton(Menu_Puzzle.SKILL_COUNT, "EnemyAction");
         }
 
     }

@@ -836,17 +836,17 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         Menu_Result lResultMenu = GUIManager.PreLoadMenu<Menu_Result>("Menu_Result");
         lResultMenu.SetupResult(iIsWin, mEnemy, mPlayer);
 
-        PuzzleUserController lBoardController =
+        PuzzleUserController lUserController =
             GameObject.FindGameObjectWithTag("PuzzleBoard").GetComponent<PuzzleUserController>();
 
         // 解放の終了を待つ
-        while (!lBoardController.IsTerminatable())
+        while (!lUserController.IsTerminatable())
         {
             yield return null;
         }
 
         // ユーザーの入力を不許可にする
-        lBoardController.SetEnable(false);
+        lUserController.SetEnable(false);
         GameObject.FindGameObjectWithTag("PuzzleBoard").GetComponent<PuzzleUserController>().SetEnable(false);
 
         string lResultResourcePath = string.Format(RESULT_RESOURCE_PATH, (iIsWin) ? "Victory" : "Lose");

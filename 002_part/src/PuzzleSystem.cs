@@ -715,14 +715,13 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         Panel[] lPanelArray = mPuzzleBoard.GetBoardPanels();
         int lPanelCount = mPuzzleBoard.GetPanelCount();
 
-        int lMaxDraftID = 1;
-        int lMinDraftID = 6;
+        int lMinPanelID = 1;
+        int lMaxPanelID = 6;
 
         for (int i = 0; i < lPanelCount; i++)
         {
-            // The min and max argument names are the reverse of their use here. The call is
-            // Range(1, 6), which gives types 1 to 5 for every panel on the board.
-            PanelType lPanelType = (PanelType)(UnityEngine.Random.Range(lMaxDraftID, lMinDraftID));
+            // The call is Range(1, 6), which gives types 1 to 5 for every panel on the board.
+            PanelType lPanelType = (PanelType)(UnityEngine.Random.Range(lMinPanelID, lMaxPanelID));
 
             mPuzzleBoard.SetPanelContentImmidiate(lPanelArray[i], lPanelType);
         }

@@ -172,7 +172,7 @@ public class Menu_Result : GARRILIX_Menu
         // Result 2 means the player accepted; it spends one of item 2 and restarts the puzzle.
         if (mIsRevenge && (result == 2))
         {
-            Item item = Items.GetItem(2);
+            Item item = Items.GetItem(Items.ITEM_REVENGE);
             item.SubHasCount();
             Terminate();
             GUIManager.BootMenu(null, "Menu_Puzzle");

@@ -528,7 +528,7 @@ public class Menu_Puzzle : GARRILIX_Menu
 			mCutInSerif.localScale = Vector3.one;
 			MenuPart_CutinMessage cutIn = mCutInSerif.GetComponent<MenuPart_CutinMessage>();
 			cutIn.SetText(iSerif);
-			cutIn.Action("Clip_Enter");
+			cutIn.Action(MenuPart_CutinMessage.ANIMATION_ENTER);
 			
 			// False here arms Update, so the next tap after the wait closes this message.
 			mIsDisplayedSerif = false;
@@ -540,7 +540,7 @@ public class Menu_Puzzle : GARRILIX_Menu
 			if (mCutInSerif == null) { return; }
 			
 			MenuPart_CutinMessage cutIn = mCutInSerif.GetComponent<MenuPart_CutinMessage>();
-			cutIn.Action("Clip_Exit");
+			cutIn.Action(MenuPart_CutinMessage.ANIMATION_EXIT);
 			mIsDisplayedSerif = true;
 			
 			// The 1.5 second destroy delay and the CutInDone delay match, so the done flag is

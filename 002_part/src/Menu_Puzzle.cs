@@ -406,9 +406,9 @@ public class Menu_Puzzle : GARRILIX_Menu
 			{
 				Transform hitMark = (Transform)Instantiate(EnemyDamageHit);
 				hitMark.parent = EnemyLocators[(int)EnemyImagePosition.CENTER];
-				float tmpX = UnityEngine.Random.Range(-20f, 20f);
-				float tmpY = UnityEngine.Random.Range(-20f, 20f) + 20f;
-				hitMark.localPosition = new Vector3(tmpX, tmpY,-20f);
+				float offsetX = UnityEngine.Random.Range(-20f, 20f);
+				float offsetY = UnityEngine.Random.Range(-20f, 20f) + 20f;
+				hitMark.localPosition = new Vector3(offsetX, offsetY,-20f);
 			}
 			
 			mEnemyCurrentHp = iQuest.GetHp();

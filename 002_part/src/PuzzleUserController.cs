@@ -136,9 +136,9 @@ public class PuzzleUserController : MonoBehaviour
         mIndicators = new ComboIndicator[UseIndicatorCount];
         for (int i = 0; i < UseIndicatorCount; ++i)
         {
-            var transform = (Transform)Instantiate( IndicatorResource );
-            transform.parent = this.transform;
-            mIndicators[i] = transform.GetComponent<ComboIndicator>();
+            var indicator = (Transform)Instantiate( IndicatorResource );
+            indicator.parent = this.transform;
+            mIndicators[i] = indicator.GetComponent<ComboIndicator>();
             mIndicators[i].DisAppear();
         }
 

@@ -201,8 +201,8 @@ public class PuzzleUserController : MonoBehaviour
         {
         	// Random.Range with ints excludes the upper bound, so 1 or 2 effects spawn per panel,
         	// each scaled larger by its index.
-        	var iRandomRange = Random.Range( 1, 3 );
-            for (int i = 0; i < iRandomRange; i++)
+        	var aEffectCount = Random.Range( 1, 3 );
+            for (int i = 0; i < aEffectCount; i++)
             {
                 StartCoroutine(PanelDestruction(mChainPanel[mDestructionStartIndex].transform, mChainPanel[mDestructionStartIndex].GetPanelType(), i + 1));
             }

@@ -463,7 +463,7 @@ public class PuzzleUserController : MonoBehaviour
 
                                 // -1 means aVisit is not adjacent to the chain end, so the touch
                                 // is ignored.
-                                if (aConnectableIndex != -1)
+                                if (aConnectableIndex != Panel.NO_CONNECTABLE)
                                 {
                                     mBoard.CombinePanels(mChainPanel[mChainCount - 1], aVisit, aConnectableIndex);
 

@@ -55,12 +55,12 @@ public class Stamina : MonoBehaviour
         System.TimeSpan lSpan = System.DateTime.Now - sPreviousTime;
         // Whole seconds elapsed. For 2000 seconds the division below grants 2 points, and Heal's
         // new timestamp drops the remaining 200 seconds.
-        int lHealCount = (int)lSpan.TotalSeconds;
+        int lElapsedSeconds = (int)lSpan.TotalSeconds;
 
-        if (lHealCount >= HEAL_SECONDS)
+        if (lElapsedSeconds >= HEAL_SECONDS)
         {
             // スタミナ回復
-            Heal(Mathf.Max(lHealCount / HEAL_SECONDS, 1));
+            Heal(Mathf.Max(lElapsedSeconds / HEAL_SECONDS, 1));
         }
         #endregion
 
@@ -239,12 +239,12 @@ public class Stamina : MonoBehaviour
         #region 回復処理
         // Same catch-up as Initialize, run each frame only while initialized and healing.
         System.TimeSpan lSpan = System.DateTime.Now - sPreviousTime;
-        int lHealCount = (int)lSpan.TotalSeconds;
+        int lElapsedSeconds = (int)lSpan.TotalSeconds;
 
-        if (lHealCount >= HEAL_SECONDS)
+        if (lElapsedSeconds >= HEAL_SECONDS)
         {
             // スタミナ回復
-            Heal(Mathf.Max(lHealCount / HEAL_SECONDS, 1));
+            Heal(Mathf.Max(lElapsedSeconds / HEAL_SECONDS, 1));
         }
 
         #endregion

@@ -1027,15 +1027,15 @@ public class BoardController : MonoBehaviour
                 lCount++;
             }
         }
-        Panel[] ppp = new Panel[lCount];
+        Panel[] lLockPanels = new Panel[lCount];
         lCount = 0;
         foreach( Panel p in this.mBoardPanels){
             if (p.GetPanelState () == PanelState.LOCKED) {
-                ppp[lCount] = p;
+                lLockPanels[lCount] = p;
                 lCount++;
             }
         }
-        return ppp;
+        return lLockPanels;
     }
 
     /// <summary>

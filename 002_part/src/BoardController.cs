@@ -363,7 +363,7 @@ public class BoardController : MonoBehaviour
 	/// </summary>
 	private int GetAroundPanelCount( int iPositionX, int iPositionY )
 	{
-		bool	lUpperLine = iPositionX % 2 == 1;
+		bool	lUpperLine = iPositionX % 2 == UPPER_LINE_MOD2;
 
 		int lCount = AROUND_PANEL_COUNT;
 
@@ -394,7 +394,7 @@ public class BoardController : MonoBehaviour
 	/// </summary>
 	private void SetAroundPanels( Panel iPanel, int iPositionX, int iPositionY )
 	{
-		bool lUpperLine = iPositionX % 2 == 1;
+		bool lUpperLine = iPositionX % 2 == UPPER_LINE_MOD2;
 		int lIndexArray = 0;
 
 		iPanel.NextPanels[ lIndexArray ] = this.GetPanel( iPositionX, iPositionY + 1 );

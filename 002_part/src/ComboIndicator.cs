@@ -40,9 +40,9 @@ public class ComboIndicator : MonoBehaviour {
 		mAlphaSubPerFrame = ( 1.0f - LastAlpha ) / ( AppearTime * 30 );
 
 		//まず消しておく
-		foreach( Transform a in TenCarryNumbers)
+		foreach( Transform aTen in TenCarryNumbers)
 		{
-			a.localScale = Vector3.zero;
+			aTen.localScale = Vector3.zero;
 		}
 		foreach( Transform aOne in OneCarryNumbers)
 		{

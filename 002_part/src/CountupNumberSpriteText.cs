@@ -84,7 +84,7 @@ public class CountupNumberSpriteText : UnityEngine.MonoBehaviour {
 		{
 			// With a format set, the value is shown as hundredths with an "x" prefix, so 150 with
 			// "0.0" shows "x1.5".
-			this.mSpriteText.Text = "x" + ((float)this.mValue/100f).ToString(this.mFormat);
+			this.mSpriteText.Text = "x" + (this.mValue/100f).ToString(this.mFormat);
 		}
 		// 数値表示後のディレイが必要な時
 		this.mIsDelayOut = (true && this.Delay)? true:false;
@@ -111,7 +111,7 @@ public class CountupNumberSpriteText : UnityEngine.MonoBehaviour {
 				}
 				else
 				{
-					this.mSpriteText.Text = "x" + ((float)this.mValue/100f).ToString(this.mFormat);
+					this.mSpriteText.Text = "x" + (this.mValue/100f).ToString(this.mFormat);
 				}
 			}
 			// Countup Final

@@ -83,10 +83,10 @@ public class Menu_ResultDrafts : GARRILIX_Menu
         {
             return;
         }
-        float x = iVelocity.y * SlideMagnification;
+        float deltaY = iVelocity.y * SlideMagnification;
         Vector3 thePosition = ScrollLocator.localPosition;
         // The clamp keeps the list between -230 and a bound that moves with the list length.
-        thePosition.y = Mathf.Clamp(thePosition.y + x, -230, -230 - (mListLength + SCROLL_ENABLE_LENGTH - 80));
+        thePosition.y = Mathf.Clamp(thePosition.y + deltaY, -230, -230 - (mListLength + SCROLL_ENABLE_LENGTH - 80));
         ScrollLocator.localPosition = thePosition;
     }
 }

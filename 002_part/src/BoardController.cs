@@ -363,7 +363,7 @@ public class BoardController : MonoBehaviour
 	/// </summary>
 	private int GetAroundPanelCount( int iPositionX, int iPositionY )
 	{
-		bool	lUpperLine = iPositionX % 2 == 1;
+		bool	lUpperLine = iPositionX % 2 == UPPER_LINE_MOD2;
 
 		int lCount = AROUND_PANEL_COUNT;
 
@@ -394,7 +394,7 @@ public class BoardController : MonoBehaviour
 	/// </summary>
 	private void SetAroundPanels( Panel iPanel, int iPositionX, int iPositionY )
 	{
-		bool lUpperLine = iPositionX % 2 == 1;
+		bool lUpperLine = iPositionX % 2 == UPPER_LINE_MOD2;
 		int lIndexArray = 0;
 
 		iPanel.NextPanels[ lIndexArray ] = this.GetPanel( iPositionX, iPositionY + 1 );
@@ -1027,15 +1027,15 @@ public class BoardController : MonoBehaviour
                 lCount++;
             }
         }
-        Panel[] ppp = new Panel[lCount];
+        Panel[] lLockPanels = new Panel[lCount];
         lCount = 0;
         foreach( Panel p in this.mBoardPanels){
             if (p.GetPanelState () == PanelState.LOCKED) {
-                ppp[lCount] = p;
+                lLockPanels[lCount] = p;
                 lCount++;
             }
         }
-        return ppp;
+        return lLockPanels;
     }
 
     /// <summary>

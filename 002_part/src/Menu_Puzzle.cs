@@ -406,9 +406,9 @@ public class Menu_Puzzle : GARRILIX_Menu
 			{
 				Transform hitMark = (Transform)Instantiate(EnemyDamageHit);
 				hitMark.parent = EnemyLocators[(int)EnemyImagePosition.CENTER];
-				float tmpX = UnityEngine.Random.Range(-20f, 20f);
-				float tmpY = UnityEngine.Random.Range(-20f, 20f) + 20f;
-				hitMark.localPosition = new Vector3(tmpX, tmpY,-20f);
+				float offsetX = UnityEngine.Random.Range(-20f, 20f);
+				float offsetY = UnityEngine.Random.Range(-20f, 20f) + 20f;
+				hitMark.localPosition = new Vector3(offsetX, offsetY,-20f);
 			}
 			
 			mEnemyCurrentHp = iQuest.GetHp();
@@ -528,7 +528,7 @@ public class Menu_Puzzle : GARRILIX_Menu
 			mCutInSerif.localScale = Vector3.one;
 			MenuPart_CutinMessage cutIn = mCutInSerif.GetComponent<MenuPart_CutinMessage>();
 			cutIn.SetText(iSerif);
-			cutIn.Action("Clip_Enter");
+			cutIn.Action(MenuPart_CutinMessage.ANIMATION_ENTER);
 			
 			// False here arms Update, so the next tap after the wait closes this message.
 			mIsDisplayedSerif = false;
@@ -540,7 +540,7 @@ public class Menu_Puzzle : GARRILIX_Menu
 			if (mCutInSerif == null) { return; }
 			
 			MenuPart_CutinMessage cutIn = mCutInSerif.GetComponent<MenuPart_CutinMessage>();
-			cutIn.Action("Clip_Exit");
+			cutIn.Action(MenuPart_CutinMessage.ANIMATION_EXIT);
 			mIsDisplayedSerif = true;
 			
 			// The 1.5 second destroy delay and the CutInDone delay match, so the done flag is

@@ -45,7 +45,7 @@ public class Panel : MonoBehaviour {
     private				Transform	mContentImage;
     private				PanelType	mType;
     private				BoardController mBoard;
-    private				int			mIsBoundCount;
+    private				int			mBoundCount;
     protected			int			mLastTimeBombCount;
     protected			int			mTimeBombDamage;
     protected			SpriteText	mLastTimeBombCountDisplay;
@@ -98,7 +98,7 @@ public class Panel : MonoBehaviour {
                 mNextContentType        = PanelType.NONE;
                 mAddFallSpeed           = FREEFALL_ACCELERATION;
                 mIsBound                = true;
-                mIsBoundCount           = 0;
+                mBoundCount             = 0;
             }
         }
 
@@ -106,13 +106,13 @@ public class Panel : MonoBehaviour {
             Vector3 aNextContentPosition    = mPanelContent.transform.localPosition;
             // Indexes by frame count, so the bounce lasts BOUND_TABLE.Length frames (six) and is
             // tied to frame rate rather than time.
-            aNextContentPosition.y          = BOUND_TABLE[mIsBoundCount];
+            aNextContentPosition.y          = BOUND_TABLE[mBoundCount];
             mPanelContent.transform.localPosition   = aNextContentPosition;
 
-            mIsBoundCount++;
-            if( mIsBoundCount == BOUND_TABLE.Length ) {
+            mBoundCount++;
+            if( mBoundCount == BOUND_TABLE.Length ) {
                 mIsBound = false;
-                mIsBoundCount = 0;
+                mBoundCount = 0;
             }
         }
     }
@@ -365,19 +365,19 @@ public class Panel : MonoBehaviour {
     private bool TrashContentLock() {
         if( mLockObject == null ) { return false; }
 
-        GameObject mLockObjectTemp  = mLockObject;
+        GameObject aLockObject  = mLockObject;
         // The field is cleared before Destroy, since Unity destroys the object later in the frame
         // and the field would still point to it.
         mLockObject = null;
-        Destroy( mLockObjectTemp );
+        Destroy( aLockObject );
 
         Transform   aOriginalPrefab = Resources.Load( EffectUnlockPath, typeof( Transform ) ) as Transform ;
-        Transform   aTransformTemp  = Instantiate( aOriginalPrefab ) as Transform ;
-        aTransformTemp.parent    = transform ;
-        aTransformTemp.localPosition   = new Vector3( 0.0f, 0.0f, -20.0f );
+        Transform   aUnlockEffect  = Instantiate( aOriginalPrefab ) as Transform ;
+        aUnlockEffect.parent    = transform ;
+        aUnlockEffect.localPosition   = new Vector3( 0.0f, 0.0f, -20.0f );
 
         // The unlock effect removes itself after one second.
-        Destroy( aTransformTemp.gameObject, 1.0f ) ;
+        Destroy( aUnlockEffect.gameObject, 1.0f ) ;
 
         return true;
     }
@@ -394,8 +394,7 @@ public class Panel : MonoBehaviour {
             TrashContentLock() ;
 
             // 破壊エフェクトのタグが付いたゲームオブジェクトを削除(タイプ変更時に残るので)
-            GameObject	aContentObject	= mPanelContent ;
-            Destroy( aContentObject ) ;
+            Destroy( mPanelContent ) ;
 
 			// Searches the whole hierarchy of the cell, so effect objects under the cell as well
 			// as under the content are removed by name prefix.
@@ -411,9 +410,9 @@ public class Panel : MonoBehaviour {
             mPanelContent = null;
 			mSelected = false;
         } else {
-            GameObject mPanelContentTemp	= mPanelContent;
+            GameObject aOldContent	= mPanelContent;
             mPanelContent                   = null ;
-            Destroy( mPanelContentTemp );
+            Destroy( aOldContent );
             mPanelContent                   = iPanelContent;
 
             // These three types get a short overlay effect on the new content that removes itself
@@ -429,12 +428,12 @@ public class Panel : MonoBehaviour {
                     aOriginalPanelObject = Resources.Load( WILDCARD_OBJECT_PATH, typeof( GameObject ) ) as GameObject;
                 }
 
-                GameObject aPanelObjectTemp             = Instantiate( aOriginalPanelObject ) as GameObject;
-                aPanelObjectTemp.transform.parent       = mPanelContent.transform;
-                aPanelObjectTemp.transform.localScale   = Vector3.one;
-                aPanelObjectTemp.transform.localPosition= LOCKSTATE_PANEL_POSITION;
-                aPanelObjectTemp.transform.localRotation= Quaternion.identity;
-                Destroy( aPanelObjectTemp, 1.5f );
+                GameObject aPanelObject             = Instantiate( aOriginalPanelObject ) as GameObject;
+                aPanelObject.transform.parent       = mPanelContent.transform;
+                aPanelObject.transform.localScale   = Vector3.one;
+                aPanelObject.transform.localPosition= LOCKSTATE_PANEL_POSITION;
+                aPanelObject.transform.localRotation= Quaternion.identity;
+                Destroy( aPanelObject, 1.5f );
             }
         }
     }

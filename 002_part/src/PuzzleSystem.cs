@@ -117,16 +117,16 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         GameObject lPuzzleBoard = GameObject.Find("PuzzleBoard");
         mPuzzleBoard = lPuzzleBoard.GetComponent<BoardController>();
 
-        if (sUseItemID != 0)
+        if (sUseItemID != ITEM_NO_USE)
         {
             mPuzzleBoard.SetUseItem(Items.GetItem(sUseItemID));
         }
 
         // Item 3 scales both the starting coin and draft counts by its effect value before the
         // first turn.
-        if (sUseItemID == 3)//夜食チェック
+        if (sUseItemID == Items.ITEM_BONUS_BOOST)//夜食チェック
         {
-            Item lDropItem = Items.GetItem(3);
+            Item lDropItem = Items.GetItem(Items.ITEM_BONUS_BOOST);
             mEnemy.SetPrizeMoneyFromRate(lDropItem.EffectValue);
             mEnemy.SetDraftCountFromRate(lDropItem.EffectValue);
             mPuzzleMenu.UpdateCoin(mEnemy.GetPrizeMoneyCount());
@@ -715,14 +715,13 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         Panel[] lPanelArray = mPuzzleBoard.GetBoardPanels();
         int lPanelCount = mPuzzleBoard.GetPanelCount();
 
-        int lMaxDraftID = 1;
-        int lMinDraftID = 6;
+        int lMinPanelID = 1;
+        int lMaxPanelID = 6;
 
         for (int i = 0; i < lPanelCount; i++)
         {
-            // The min and max argument names are the reverse of their use here. The call is
-            // Range(1, 6), which gives types 1 to 5 for every panel on the board.
-            PanelType lPanelType = (PanelType)(UnityEngine.Random.Range(lMaxDraftID, lMinDraftID));
+            // The call is Range(1, 6), which gives types 1 to 5 for every panel on the board.
+            PanelType lPanelType = (PanelType)(UnityEngine.Random.Range(lMinPanelID, lMaxPanelID));
 
             mPuzzleBoard.SetPanelContentImmidiate(lPanelArray[i], lPanelType);
         }
@@ -781,22 +780,22 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         // appear animation and a count of 1 plays the action animation. Other values play nothing.
         if (mEnemy.GetAttackCount() == 2)
         {
-            mPuzzleMenu.EnemyCounterAciton(0, "EnemyAppear");
+            mPuzzleMenu.EnemyCounterAciton(Menu_Puzzle.ACTION_COUNT, "EnemyAppear");
         }
 
         if (mEnemy.GetAttackCount() == 1)
         {
-            mPuzzleMenu.EnemyCounterAciton(0, "EnemyAction");
+            mPuzzleMenu.EnemyCounterAciton(Menu_Puzzle.ACTION_COUNT, "EnemyAction");
         }
 
         if (mEnemy.GetSkillCount() == 2)
         {
-            mPuzzleMenu.EnemyCounterAciton(1, "EnemyAppear");
+            mPuzzleMenu.EnemyCounterAciton(Menu_Puzzle.SKILL_COUNT, "EnemyAppear");
         }
 
         if (mEnemy.GetSkillCount() == 1)
         {
-            mPuzzleMenu.EnemyCounterAciton(1, "EnemyAction");
+            mPuzzleMenu.EnemyCounterAciton(Menu_Puzzle.SKILL_COUNT, "EnemyAction");
         }
 
     }
@@ -836,17 +835,17 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         Menu_Result lResultMenu = GUIManager.PreLoadMenu<Menu_Result>("Menu_Result");
         lResultMenu.SetupResult(iIsWin, mEnemy, mPlayer);
 
-        PuzzleUserController lBoardController =
+        PuzzleUserController lUserController =
             GameObject.FindGameObjectWithTag("PuzzleBoard").GetComponent<PuzzleUserController>();
 
         // 解放の終了を待つ
-        while (!lBoardController.IsTerminatable())
+        while (!lUserController.IsTerminatable())
         {
             yield return null;
         }
 
         // ユーザーの入力を不許可にする
-        lBoardController.SetEnable(false);
+        lUserController.SetEnable(false);
         GameObject.FindGameObjectWithTag("PuzzleBoard").GetComponent<PuzzleUserController>().SetEnable(false);
 
         string lResultResourcePath = string.Format(RESULT_RESOURCE_PATH, (iIsWin) ? "Victory" : "Lose");
@@ -1058,7 +1057,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
             // The dialog is booted with button results 2 and 3. Result 2 is the accept button.
             if (lResult == 2)//YESを押したら
             {
-                Item lItem = Items.GetItem(2);
+                Item lItem = Items.GetItem(Items.ITEM_REVENGE);
                 if (lItem.IsHas()) // アイテムの持ち数あるかチェック
                 {
                     lItem.SubHasCount();
@@ -1115,7 +1114,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         // Otherwise the buy prompt is shown again.
         if (iMenu.name == "Menu_Shop") // ショップのメニューのDismissが終わったら
         {
-            Item lItem = Items.GetItem(2);
+            Item lItem = Items.GetItem(Items.ITEM_REVENGE);
             if (lItem.IsHas()) // アイテムの持ち数あるかチェック
             {
                 // アイテム持ち数あったらリベンジ確認のダイアログを開く
@@ -1223,7 +1222,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         mEnemy.SetBattleEnd();
 
         // ベリーノート使用してたら
-        if (sUseItemID != 0)
+        if (sUseItemID != ITEM_NO_USE)
         {
             Items.GetItem(sUseItemID).SubHasCount();
         }
@@ -1232,7 +1231,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
 
         // The item choice lasts one battle only. It must be set again through SetUseItemID before
         // the next SetupPuzzle.
-        sUseItemID = 0;
+        sUseItemID = ITEM_NO_USE;
     }
 
     /// <summary>

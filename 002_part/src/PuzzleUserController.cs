@@ -136,9 +136,9 @@ public class PuzzleUserController : MonoBehaviour
         mIndicators = new ComboIndicator[UseIndicatorCount];
         for (int i = 0; i < UseIndicatorCount; ++i)
         {
-            var transform = (Transform)Instantiate( IndicatorResource );
-            transform.parent = this.transform;
-            mIndicators[i] = transform.GetComponent<ComboIndicator>();
+            var indicator = (Transform)Instantiate( IndicatorResource );
+            indicator.parent = this.transform;
+            mIndicators[i] = indicator.GetComponent<ComboIndicator>();
             mIndicators[i].DisAppear();
         }
 
@@ -201,8 +201,8 @@ public class PuzzleUserController : MonoBehaviour
         {
         	// Random.Range with ints excludes the upper bound, so 1 or 2 effects spawn per panel,
         	// each scaled larger by its index.
-        	var iRandomRange = Random.Range( 1, 3 );
-            for (int i = 0; i < iRandomRange; i++)
+        	var aEffectCount = Random.Range( 1, 3 );
+            for (int i = 0; i < aEffectCount; i++)
             {
                 StartCoroutine(PanelDestruction(mChainPanel[mDestructionStartIndex].transform, mChainPanel[mDestructionStartIndex].GetPanelType(), i + 1));
             }
@@ -463,7 +463,7 @@ public class PuzzleUserController : MonoBehaviour
 
                                 // -1 means aVisit is not adjacent to the chain end, so the touch
                                 // is ignored.
-                                if (aConnectableIndex != -1)
+                                if (aConnectableIndex != Panel.NO_CONNECTABLE)
                                 {
                                     mBoard.CombinePanels(mChainPanel[mChainCount - 1], aVisit, aConnectableIndex);
 

@@ -1044,7 +1044,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
     {
         string lMessage = GameStrings.GetString("AskConfirmRevenge");
         string lStr = string.Format(lMessage, mEnemy.GetClearDraftCount(), mEnemy.GetPrizeMoney());
-        GUIManager.BootCommonDialog(this.gameObject, lStr, new int[] { 2, 3 });
+        GUIManager.BootCommonDialog(this.gameObject, lStr, new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
         mState = STATE_OPEN_REVENGE_DIALOG;
     }
 
@@ -1055,7 +1055,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         if (mState == STATE_OPEN_REVENGE_DIALOG) // リベンジ確認のダイアログの戻り値による処理分岐
         {
             // The dialog is booted with button results 2 and 3. Result 2 is the accept button.
-            if (lResult == 2)//YESを押したら
+            if (lResult == GUIManager.DIALOG_BUTTON_YES)//YESを押したら
             {
                 Item lItem = Items.GetItem(Items.ITEM_REVENGE);
                 if (lItem.IsHas()) // アイテムの持ち数あるかチェック
@@ -1077,11 +1077,11 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
         }
         else if (mState == STATE_OPEN_SHOP_DIALOG) // アイテムなくてショップへ誘導する確認ダイアログからの処理分岐
         {
-            if (lResult == 2)//YESを押したら
+            if (lResult == GUIManager.DIALOG_BUTTON_YES)//YESを押したら
             {
                 GUIManager.PreLoadMenu<Menu_Shop>("Menu_Shop");
                 Menu_Shop lMenu = GUIManager.GetMenu<Menu_Shop>("Menu_Shop");
-                lMenu.SetBootTab(1);
+                lMenu.SetBootTab(Menu_Shop.LAYOUT_ITEMS);
                 GUIManager.BootMenu(this.gameObject, "Menu_Shop");
             }
             else
@@ -1095,7 +1095,7 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
     // 持ち数が足りないのでショッピングしますかメッセージを表示
     bool BootShopMenu_ConfirmDialog()
     {
-        bool lResult = GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Message_ConfirmBuyRevengeItem"), new int[] { 2, 3 });
+        bool lResult = GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Message_ConfirmBuyRevengeItem"), new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
         if (!lResult)
         {
             // If the dialog cannot open yet, it is retried every 0.5 seconds until it opens.
@@ -1118,13 +1118,13 @@ public class PuzzleSystem : EL_Singleton<PuzzleSystem>
             if (lItem.IsHas()) // アイテムの持ち数あるかチェック
             {
                 // アイテム持ち数あったらリベンジ確認のダイアログを開く
-                GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Message_ConfirmRevenge"), new int[] { 2, 3 });
+                GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Message_ConfirmRevenge"), new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
                 mState = STATE_OPEN_REVENGE_DIALOG;
             }
             else
             {
                 // なかったらショップのモーダルを開く前に出してた持ち数足りなくてショップ開きますダイアログを開く
-                GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Message_ConfirmBuyRevengeItem"), new int[] { 2, 3 });
+                GUIManager.BootCommonDialog(this.gameObject, GameStrings.GetString("Message_ConfirmBuyRevengeItem"), new int[] { GUIManager.DIALOG_BUTTON_YES, GUIManager.DIALOG_BUTTON_NO });
                 mState = STATE_OPEN_SHOP_DIALOG;
             }
         }

@@ -168,7 +168,7 @@ public class Menu_DailyBonus : GARRILIX_Menu
 		cutin.SetText(drawString);
 
 		//-- Animationさせる
-		cutin.Action("Clip_Enter");
+		cutin.Action(MenuPart_CutinMessage.ANIMATION_ENTER);
 	}
 
 	/**

@@ -62,8 +62,8 @@ public class Session
                 for (int i = 1; i <= (int)Math.Round(seconds * 30f); i++)
                 {
                     Engine.Frame();
-                    TimeSpan due = TimeSpan.FromSeconds(i / 30.0);
-                    if (clock.Elapsed < due) Thread.Sleep(due - clock.Elapsed);
+                    TimeSpan left = TimeSpan.FromSeconds(i / 30.0) - clock.Elapsed;
+                    if (left > TimeSpan.Zero) Thread.Sleep(left);
                 }
                 return null;
             case "tap":
